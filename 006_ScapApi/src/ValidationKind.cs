@@ -1,0 +1,17 @@
+using System;
+
+namespace Scap.Api
+{
+    [Flags]
+    public enum ValidationKind
+    {
+        /// <summary>
+        /// Combines the three flags, 0x07. None is 0, so HasFlag(None) is always true.
+        /// </summary>
+        All = Schema | Schematron | VerifyLinks,
+        None = 0x00,
+        Schema = 0x01,
+        Schematron = 0x02,
+        VerifyLinks = 0x04
+    }
+}
