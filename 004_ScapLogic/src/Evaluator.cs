@@ -1013,9 +1013,8 @@ namespace Scap.Logic
                 return true;
             }
 
-            // This message reads variable.Message, so a failing variable is expected to carry a
-            // message.
-            AddMessageError("Evaluator: Variable \"" + varId + "\" has incorrect status - \"" + variable.Flag.GetNameOrDescription() + "\". Reason: \"" + variable.Message.Value + "\".");
+            // A variable that is not collected or does not exist may carry no message.
+            AddMessageError("Evaluator: Variable \"" + varId + "\" has incorrect status - \"" + variable.Flag.GetNameOrDescription() + "\". Reason: \"" + variable.Message?.Value + "\".");
             return false;
         }
 

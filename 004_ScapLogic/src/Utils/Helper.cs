@@ -10,7 +10,7 @@ using Scap.Bridge.Oval.Model.Sc;
 
 namespace Scap.Logic.Utils
 {
-    internal class Helper
+    internal static class Helper
     {
         #region combining results
 
@@ -21,7 +21,7 @@ namespace Scap.Logic.Utils
         /// <param name="input"></param>
         /// <param name="termCombine"></param>
         /// <returns></returns>
-        public static ResultEnumeration CombineResultsByOperator(List<ResultEnumeration> input,
+        public static ResultEnumeration CombineResultsByOperator(this List<ResultEnumeration> input,
             OperatorEnumeration termCombine)
         {
             // The result is decided only by how many inputs fall in each category, so the order of
@@ -275,7 +275,7 @@ namespace Scap.Logic.Utils
         /// </summary>
         /// <param name="flags"></param>
         /// <returns></returns>
-        public static FlagEnumeration MatchFlagItemsToFlagsVariables(List<FlagEnumeration> flags)
+        public static FlagEnumeration MatchFlagItemsToFlagsVariables(this List<FlagEnumeration> flags)
         {
             var errorFlagCount = flags.Count(flag => flag == FlagEnumeration.Error);
             var completeFlagCount = flags.Count(flag => flag == FlagEnumeration.Complete);

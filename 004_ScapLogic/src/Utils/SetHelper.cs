@@ -45,7 +45,7 @@ namespace Scap.Logic.Utils
             switch (operation)
             {
                 case SetOperatorEnumeration.COMPLEMENT:
-                    return _matrixComplementFlags[key];
+                    return _matrixComplementFlags[GetNameCombination(secondOperandFlag, firstOperandFlag)];
                 case SetOperatorEnumeration.INTERSECTION:
                     return _matrixIntersectionFlags[key];
                 case SetOperatorEnumeration.UNION:
@@ -74,16 +74,16 @@ namespace Scap.Logic.Utils
         /// </summary>
         private void LoadMatrixFlags()
         {
-            // Complement table: the result holds the first set's items minus those in the second
-            // set, so the first operand mostly decides the flag.
+            // Complement table, keyed second-first: the result holds the first set's items minus
+            // those in the second set, so the first operand (the column) mostly decides the flag.
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.error, FlagEnumeration.error),
                 FlagEnumeration.error);
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.error, FlagEnumeration.complete),
                 FlagEnumeration.error);
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.error, FlagEnumeration.incomplete),
                 FlagEnumeration.error);
-            // A second operand of doesnotexist gives doesnotexist in every row of the complement
-            // table but the notapplicable row.
+            // A first operand of doesnotexist gives doesnotexist whatever the second flag is,
+            // unless that is notapplicable.
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.error, FlagEnumeration.doesnotexist),
                 FlagEnumeration.doesnotexist);
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.error, FlagEnumeration.notcollected),
@@ -107,7 +107,7 @@ namespace Scap.Logic.Utils
 
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.incomplete, FlagEnumeration.error),
                 FlagEnumeration.error);
-            // An incomplete first set minus a complete one gives error, not incomplete.
+            // A complete first set minus an incomplete one gives error, not incomplete.
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.incomplete, FlagEnumeration.complete),
                 FlagEnumeration.error);
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.incomplete, FlagEnumeration.incomplete),
@@ -147,8 +147,8 @@ namespace Scap.Logic.Utils
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.notcollected, FlagEnumeration.notapplicable),
                 FlagEnumeration.error);
 
-            // A first operand of notapplicable gives error in the complement table whatever the
-            // second flag is.
+            // A second operand of notapplicable gives error in the complement table whatever the
+            // first flag is.
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.notapplicable, FlagEnumeration.error),
                 FlagEnumeration.error);
             _matrixComplementFlags.Add(GetNameCombination(FlagEnumeration.notapplicable, FlagEnumeration.complete),

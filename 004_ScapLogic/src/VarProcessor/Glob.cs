@@ -85,6 +85,14 @@ namespace Scap.Logic.VarProcessor
                 else if (GlobPattern[i] == '[' || GlobPattern[i] == '{')
                 {
                     curlyDepth++;
+
+                    // "[!" negates the class, as "[^" does in a regex.
+                    if (GlobPattern[i] == '[' && Next(i, "!"))
+                    {
+                        sb.Append("[^");
+                        i++;
+                        continue;
+                    }
                 }
                 else if (GlobPattern[i] == ']' || GlobPattern[i] == '}')
                 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Scap.Bridge.Oval.Schema.Ns;
+using static Scap.Bridge.Oval.Schema.Ns;
 using Scap.Bridge.Targets;
 
 namespace Scap.Bridge.Oval.Probe

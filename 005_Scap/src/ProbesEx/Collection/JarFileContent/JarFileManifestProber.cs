@@ -14,7 +14,7 @@ using Scap.Bridge.Oval.Model.Base;
 using Scap.Bridge.Oval.Model.Sc;
 using Scap.Bridge.Oval.Probe;
 using Scap.Bridge.Oval.Schema;
-using Scap.Bridge.Oval.Schema.Ns;
+using static Scap.Bridge.Oval.Schema.Ns;
 using Scap.Bridge.Targets;
 using Scap.Bridge.Tunnels;
 using Scap.Misc.Parsers.Jar;
