@@ -793,10 +793,10 @@ namespace Scap.Logic.VarProcessor
 					? valuesList[0].Select(val => date1Converter(val))
 					: new List<DateTime> { DateTime.UtcNow };
 
-				// With two operands the first supplies the later date and the second the earlier
-				// one, so each result is first minus second in whole seconds; with one operand the
-				// later date is the current UTC time. Format1 is applied to the first operand and
-				// format2 to the second. Example: values "20240102" and "20240101" give 86400.
+				// With two operands the first is subtracted from the second, so each result is
+				// second minus first in whole seconds; with one operand it is subtracted from the
+				// current UTC time. Format1 is applied to the first operand and format2 to the
+				// second. Example: values "20240101" and "20240102" give 86400.
 				var date1Collection = valuesList[twoDatesProvided ? 1 : 0].Select(val => date2Converter(val)).ToList();
 
 				foreach (var date2 in date2Collection)
@@ -804,9 +804,9 @@ namespace Scap.Logic.VarProcessor
 					foreach (var date1 in date1Collection)
 					{
 						// Integer division truncates toward zero, so a difference of -1.5 seconds
-						// yields -1 and a negative result means the first date is earlier than the
+						// yields -1 and a negative result means the first date is later than the
 						// second.
-						var diff = (date2.Ticks - date1.Ticks) / TimeSpan.TicksPerSecond;
+						var diff = (twoDatesProvided ? date1.Ticks - date2.Ticks : date2.Ticks - date1.Ticks) / TimeSpan.TicksPerSecond;
 						values.Add(diff.ToString(CultureInfo.InvariantCulture));
 					}
 				}
