@@ -173,7 +173,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// profile element exists, in the order written here, which is also its order in the
         /// report.
         /// </summary>
-        public XmlDocument RetrieveAll(XmlDocument xJob, ManagementScope scope)
+        public XmlDocument RetrieveAll(XmlDocument xJob, ManagementScope scope = null)
         {
             if (scope != null)
             {

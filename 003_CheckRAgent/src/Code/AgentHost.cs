@@ -78,7 +78,11 @@ namespace Check.R.Agent.Code
             _svcHost.AddServiceEndpoint(typeof(IAgentSvc), bindingBuffered, "RcBuffered");
             // Both endpoints expose the same contract under the base address, named "RcBuffered"
             // and "RcStreamed".
-            _svcHost.AddServiceEndpoint(typeof(IAgentSvc), bindingStreamed, "RcStreamed");
+            // Not under Mono: it opens one TCP listener per binding object, so a second binding on
+            // the port fails Open with "Address already in use", and its streamed transfer fails on
+            // the second call. There only RcBuffered is served.
+            if (System.Type.GetType("Mono.Runtime") == null)
+                _svcHost.AddServiceEndpoint(typeof(IAgentSvc), bindingStreamed, "RcStreamed");
 
             try
             {

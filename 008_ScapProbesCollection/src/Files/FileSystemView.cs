@@ -7,6 +7,7 @@ namespace Scap.Probes.Collection.Files
     {
         Default,
         FileSystem64,
-        FileSystem32
+        FileSystem32,
+        SixtyFour = FileSystem64, ThirtyTwo = FileSystem32
     }    
 }
