@@ -182,7 +182,7 @@ namespace Scap.Logic
                     DataAttributes(e, e.Fields.Count > 0 ? DatatypeEnumeration.Record : e.DataType),
                     e.XsiNil ? new XAttribute(Ns.Xsi + "nil", "true") : null,
                     e.Fields.Count > 0
-                        ? e.Fields.Select(f => new XElement(ns + "field", new XAttribute("name", f.Name), DataAttributes(f, f.DataType), f.Value))
+                        ? e.Fields.Select(f => new XElement(Sc + "field", new XAttribute("name", f.Name), DataAttributes(f, f.DataType), f.Value))
                         : (object)e.Value)));
         }
 

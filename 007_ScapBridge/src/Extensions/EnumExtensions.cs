@@ -37,5 +37,47 @@ namespace Scap.Bridge.Extensions
         {
             return value.HasFlag(flag);
         }
+
+        /// <summary>
+        /// The member of the enum type whose name is the text, ignoring case.
+        /// </summary>
+        public static object EnumValueOf(this Type enumType, string text)
+        {
+            return Enum.Parse(enumType, text, true);
+        }
+
+        /// <summary>
+        /// The member named by the text, trying these variants in turn: the text and the text
+        /// without trailing digits ("Int32" gives "Int"), each against member names and [Description]
+        /// texts, ignoring case.
+        /// </summary>
+        public static bool TryEnumValueWithVariants(this Type enumType, string text, out object value)
+        {
+            value = null;
+            if (string.IsNullOrEmpty(text))
+                return false;
+            var fields = enumType.GetFields(BindingFlags.Public | BindingFlags.Static);
+            foreach (var variant in new[] { text, text.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9') })
+            {
+                var field = fields.FirstOrDefault(f => string.Equals(f.Name, variant, StringComparison.OrdinalIgnoreCase) ||
+                    string.Equals(((DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute)))?.Description, variant,
+                        StringComparison.OrdinalIgnoreCase));
+                if (field != null)
+                {
+                    value = field.GetValue(null);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The first attribute of type T on the member with this value; null when there is none.
+        /// </summary>
+        public static T GetFirstCustomAttribute<T>(this Enum value) where T : Attribute
+        {
+            return value.GetType().GetFields().Where(f => f.IsStatic && Equals(f.GetValue(null), value))
+                        .Select(f => (T)Attribute.GetCustomAttribute(f, typeof(T))).FirstOrDefault(a => a != null);
+        }
     }
 }

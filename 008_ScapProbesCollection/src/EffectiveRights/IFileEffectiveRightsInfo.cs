@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Scap.Bridge.Core;
 
 namespace Scap.Probes.Collection.EffectiveRights
 {

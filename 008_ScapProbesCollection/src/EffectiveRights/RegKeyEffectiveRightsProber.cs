@@ -31,7 +31,6 @@ namespace Scap.Probes.Collection.EffectiveRights
             {
                 // Delegate methods for creating RegKeyEffectiveRights item types.
                 CreateEmptyKeyItem = CreateEmptyKeyItem,
-                CreateItems = CreateItems,
                 CreateKeyItems = CreateKeyItems
             };
         }

@@ -15,6 +15,7 @@ using Scap.Bridge.Targets;
 using Scap.Bridge.Tunnels;
 using Scap.Probes.Collection.Processes;
 using Scap.Probes.Specific;
+using CompareOptions = Scap.Bridge.Oval.Comparers.CompareOptions;
 
 namespace Scap.Probes.Collection.Environments
 {

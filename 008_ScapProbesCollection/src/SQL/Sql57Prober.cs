@@ -98,31 +98,25 @@ namespace Scap.Probes.Collection.SQL
             item.Entities.Add(new EntityItemType { Name = "version", Value = version });
             item.Entities.Add(new EntityItemType { Name = "connection_string", Value = connectionString });
             item.Entities.Add(new EntityItemType { Name = "sql", Value = sql });
-            // All rows go into one record entity named result, and its fields repeat once per row,
-            // so duplicate field names must be allowed. For example, 3 rows of 2 columns give 6
-            // fields.
-            var rEntity = new EntityItemType
-            {
-                Name = "result", 
-                DataType = DatatypeEnumeration.Record
-            };
-            rEntity.Fields.AllowDuplicateName = true;
-
             if (queryResult.Count == 0)
             {
-                // The record is marked DoesNotExist instead of being left out, so the empty case
+                // One result record marked DoesNotExist stands in for the rows, so the empty case
                 // keeps the same entity layout.
-                rEntity.Status = StatusEnumeration.DoesNotExist;
+                item.Entities.Add(new EntityItemType { Name = "result", DataType = DatatypeEnumeration.Record, Status = StatusEnumeration.DoesNotExist });
             }
             else
             {
+                // Each row becomes its own result record, as sql57_item has one record per row
+                // (result is unbounded in the OVAL schema). For example, 3 rows of 2 columns give 3
+                // records of 2 fields.
                 foreach (var row in queryResult)
                 {
+                    var rEntity = new EntityItemType { Name = "result", DataType = DatatypeEnumeration.Record };
                     helper.GetFields(row).ForEach(rEntity.Fields.Add);
+                    item.Entities.Add(rEntity);
                 }
             }
 
-            item.Entities.Add(rEntity);
             items.Add(item);
 
             return items;

@@ -34,7 +34,8 @@ namespace RedCheck.Security.Legacy
     /// <summary>
     /// Like PrincipalPermission, but for RedCheck roles: Demand lets Thread.CurrentPrincipal through
     /// when the global resolver finds it in the group of one of the demanded roles, in that role's
-    /// source, and throws SecurityException otherwise. Unrestricted lets everyone through.
+    /// source, and throws SecurityException otherwise. Unrestricted lets everyone through. An
+    /// unauthenticated principal is always refused.
     /// </summary>
     [Serializable]
     public sealed class CustomPrincipalPermission : IPermission, IUnrestrictedPermission
@@ -75,7 +76,11 @@ namespace RedCheck.Security.Legacy
             var groups = UserRolesResolverFactory.GetResolver(UserRolesResolverConfig.Global).GetGroups(principal);
             foreach (var id in _ids)
             {
-                if (groups.Any(g => IsGroupOf(g, RoleGroups[id.Role], id.Source)))
+                // A principal whose groups cannot be listed (Mono's GenericPrincipal carries no role
+                // claims) is asked directly; its unqualified role names count as local groups.
+                if (groups.Any(g => IsGroupOf(g, RoleGroups[id.Role], id.Source))
+                    || (groups.Count == 0 && id.Source == UserGroupCheckedSourceType.Local
+                        && principal?.Identity?.IsAuthenticated == true && principal.IsInRole(RoleGroups[id.Role])))
                 {
                     Logger.Debug("Role {0} granted to \"{1}\".", id.Role, principal.Identity.Name);
                     return;

@@ -30,7 +30,7 @@ namespace Scap.Probes.Collection.Processes {
             NativeMethods.GetProcessDEPPolicy(handle, out flags, out permanent);
             // Only an exact Enabled flag value counts as on. The return status of
             // GetProcessDEPPolicy is ignored, so a failed call reports whatever the flags hold.
-            return flags == DepFlags.Enabled;
+            return flags == DepFlags.Enable;
         }
 
         internal static string GetProcessNameFromWmi(int pid) {
@@ -152,16 +152,16 @@ namespace Scap.Probes.Collection.Processes {
 
             //...and, finally, read the memory at that location.
             return System.Text.Encoding.Unicode.GetString(ReadMemory(unicodeString.Buffer, (int) unicodeString.Length, handle),
-                               startIndex: 0, count: (int) unicodeString.Length);
+                               index: 0, count: (int) unicodeString.Length);
         }
 
         private static int GetPebOffset(PebOffset offset) {
             switch (offset) {
                 case PebOffset.CommandLine:
                     return RtlUserProcessParameters.CommandLineOffset;
-                case PebOffset.CurrentDirectory:
+                case PebOffset.CurrentDirectoryPath:
                     return RtlUserProcessParameters.CurrentDirectoryOffset;
-                case PebOffset.DesktopInfo:
+                case PebOffset.DesktopName:
                     return RtlUserProcessParameters.DesktopInfoOffset;
                 case PebOffset.DllPath:
                     return RtlUserProcessParameters.DllPathOffset;
