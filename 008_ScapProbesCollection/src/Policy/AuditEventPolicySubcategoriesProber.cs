@@ -145,7 +145,7 @@ namespace Scap.Probes.Collection.Policy
                     Logger.Warn(e, message);
                     // The entity is still added so that every key in the dictionary appears in the
                     // item.
-                    item.Entities.Add(new EntityItemType(subcategory.Key, StatusEnumeration.not_collected));
+                    item.Entities.Add(new EntityItemType(subcategory.Key, Bridge.Oval.Model.StatusEnumeration.not_collected));
                 }
             }
 

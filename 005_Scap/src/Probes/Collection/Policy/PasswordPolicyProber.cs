@@ -39,10 +39,10 @@ namespace Scap.Probes.Collection.Policy
             // false, so an absent policy stays distinct from a disabled one.
             item.Entities.Add(passwordInfo.PasswordComplexity.HasValue ?
                               new EntityItemType("password_complexity", passwordInfo.PasswordComplexity.Value.ToOvalString(), Scap.Bridge.Oval.Model.DatatypeEnumeration.Boolean) :
-                              new EntityItemType("password_complexity", Scap.Bridge.Oval.Model.Sc.StatusEnumeration.DoesNotExist));
+                              new EntityItemType("password_complexity", Scap.Bridge.Oval.Model.StatusEnumeration.DoesNotExist));
             item.Entities.Add(passwordInfo.ReversibleEncryption.HasValue ?
                               new EntityItemType("reversible_encryption", passwordInfo.ReversibleEncryption.Value.ToOvalString(), Scap.Bridge.Oval.Model.DatatypeEnumeration.Boolean) :
-                              new EntityItemType("reversible_encryption", Scap.Bridge.Oval.Model.Sc.StatusEnumeration.DoesNotExist));
+                              new EntityItemType("reversible_encryption", Scap.Bridge.Oval.Model.StatusEnumeration.DoesNotExist));
             items.Add(item);
             return items;
         }

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Scap.Bridge.Oval.Model.Sc
+namespace Scap.Bridge.Oval.Model
 {
     public enum StatusEnumeration
     {
