@@ -1,3 +1,5 @@
+// Stand-in for the Windows PowerShell engine (System.Management.Automation) on Mono: the commands it
+// knows, each doing real work on this machine. Any other command raises CommandNotFoundException.
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,3 +1,5 @@
+// Stand-in for the Windows PowerShell engine (System.Management.Automation) on Mono: runspaces, the
+// initial session state and the session state proxy that CmdletProber uses.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -4,8 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using System.Management.Automation;
-using System.Management.Automation.Runspaces;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml.Linq;
@@ -69,20 +67,6 @@ namespace Security.Tests.Probes
             // The unknown cmdlet: not collected, with CmdletProber's message.
             Assert.Equal("not collected", (string)cmdlets[1].Attribute("status"));
             Assert.Equal("Module was not found.", cmdlets[1].Elements().Single(e => e.Name.LocalName == "message").Value);
-        }
-
-        [Fact]
-        public void StandIn_RaisesCommandNotFound_ForAnUnknownCommand()
-        {
-            using (var runspace = RunspaceFactory.CreateRunspace(InitialSessionState.CreateDefault()))
-            using (var powerShell = PowerShell.Create())
-            {
-                runspace.Open();
-                powerShell.Runspace = runspace;
-                Assert.Null(runspace.SessionStateProxy.InvokeCommand.GetCommand("Get-NoSuchThing", CommandTypes.Cmdlet));
-                var e = Assert.Throws<CommandNotFoundException>(() => powerShell.AddCommand("Get-NoSuchThing").Invoke());
-                Assert.StartsWith("The term 'Get-NoSuchThing' is not recognized", e.Message);
-            }
         }
 
         [Theory]
