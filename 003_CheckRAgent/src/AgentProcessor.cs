@@ -141,12 +141,11 @@ namespace Check.R.Agent
                     }
                 };
 
-                // An empty or null variable path falls back to the bare name
-                // "external-variables.xml". Unlike a given path, this one is not combined with
+                // An empty or null variable path falls back to "external-variables.xml" in
                 // RootDir.
                 if (string.IsNullOrEmpty(extrVarFilePath))
                 {
-                    evaluator.Load(absoluteDefPath, null, ValidationKind.Transform, "external-variables.xml", "oval-directives.xml");
+                    evaluator.Load(absoluteDefPath, null, ValidationKind.Transform, Path.Combine(RootDir, "external-variables.xml"), "oval-directives.xml");
                 }
                 else
                 {

@@ -34,7 +34,7 @@ namespace Check.R.Agent.Code
         /// Maps a console job ID to the event that Run waits on. Setting it early, through
         /// CancelFrom, ends the wait before the job completes.
         /// </summary>
-        private static ConcurrentDictionary<int, AutoResetEvent> _ares;
+        private static readonly ConcurrentDictionary<int, AutoResetEvent> _ares = new ConcurrentDictionary<int, AutoResetEvent>();
 
         private const string InvalidCommandUpper = "INVALID COMMAND";
 
@@ -107,13 +107,6 @@ namespace Check.R.Agent.Code
            CheckedSource = UserGroupCheckedSourceType.Local)]
         public XElement GetDataElements(string rqst)
         {
-            // The map is created lazily on the first data request. CancelFrom and Run both depend
-            // on this having happened.
-            if (_ares == null)
-            {
-                _ares = new ConcurrentDictionary<int, AutoResetEvent>();
-            }
-
             try
             {
                 var elm = ValidateGetDataElements(rqst);
@@ -411,7 +404,7 @@ namespace Check.R.Agent.Code
             var isCompleted = false;
             // If the ID is reused, the existing event is returned, and Reset clears any signal
             // left over from an earlier cancel.
-            var are = _ares.GetOrAdd(_jobId, new AutoResetEvent(false));
+            var are = _ares.GetOrAdd(_jobId, id => new AutoResetEvent(false));
             _ares[_jobId].Reset();
 
             var sTimeout = ConfigurationManager.AppSettings["threadTimeout"];
