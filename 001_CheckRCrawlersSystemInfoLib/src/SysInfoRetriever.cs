@@ -466,12 +466,13 @@ namespace Check.R.Crawlers.SystemInfoLib
 
                 // An empty or null condition selects every instance of the class.
                 var wmiQuery = string.IsNullOrEmpty(condition) ? new SelectQuery(className) : new SelectQuery(className, condition);
-                var searcher = scope != null ? new ManagementObjectSearcher(scope, wmiQuery) : new ManagementObjectSearcher(wmiQuery);
+                using var searcher = scope != null ? new ManagementObjectSearcher(scope, wmiQuery) : new ManagementObjectSearcher(wmiQuery);
 
                 // Items already wrapped before a failing one stay in the returned list.
                 try
                 {
-                    foreach (ManagementObject managementObject in searcher.Get())
+                    using var results = searcher.Get();
+                    foreach (ManagementObject managementObject in results)
                     {
                         var res = Activator.CreateInstance(typeName, managementObject);
                         retVal.Add((T)res);
@@ -2273,7 +2274,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             {
                 var retUserDictionary = GetProductsFromRegistryBranch(scope, Microsoft.Win32.RegistryHive.Users,
                     $@"\{subName}\SOFTWARE\\Microsoft\Windows\CurrentVersion\Uninstall",
-                    @"\SOFTWARE\\Microsoft\Installer\Products",
+                    $@"\{subName}\SOFTWARE\\Microsoft\Installer\Products",
                     Microsoft.Win32.RegistryView.Registry32);
 
                 // The keys are copied for the same reason as in the 64-bit merge above.
