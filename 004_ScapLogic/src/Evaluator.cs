@@ -633,14 +633,14 @@ namespace Scap.Logic
                     break;
 
                 case OperatorEnumeration.XOR:
-                    // For XOR, an odd count of True gives True and an even count, including zero,
-                    // gives False, while no Error, Unknown or NotEvaluated entries are present.
+                    // For XOR, an odd count of True gives True and an even count gives False, with
+                    // at least one True or False and no Error, Unknown or NotEvaluated entries.
                     // For example, three Trues and one False give True.
                     if (countTrue%2 != 0 && countFalse >= 0 && countError == 0 && countUnknown == 0 && countNotEvaluated == 0 && countNotApplicable >= 0)
                     {
                         result = ResultEnumeration.True;
                     }
-                    else if (countTrue%2 == 0 && countFalse >= 0 && countError == 0 && countUnknown == 0 && countNotEvaluated == 0 && countNotApplicable >= 0)
+                    else if (countTrue%2 == 0 && countTrue + countFalse >= 1 && countError == 0 && countUnknown == 0 && countNotEvaluated == 0 && countNotApplicable >= 0)
                     {
                         result = ResultEnumeration.False;
                     }

@@ -173,7 +173,7 @@ namespace Scap.Logic.Utils
                     {
                         returnResult = ResultEnumeration.True;
                     }
-                    else if (trueResultsCount % 2 == 0 && falseResultsCount >= 0 && unknownResultsCount == 0 &&
+                    else if (trueResultsCount % 2 == 0 && trueResultsCount + falseResultsCount >= 1 && unknownResultsCount == 0 &&
                              notEvaluatedResultCount == 0 && notApplicableResultCount >= 0 && errorResultCount == 0)
                     {
                         returnResult = ResultEnumeration.False;

@@ -122,6 +122,20 @@ namespace Security.Tests.Logic
         }
 
         /// <summary>
+        /// A state without entities gives Unknown under XOR as under AND.
+        /// </summary>
+        [Fact]
+        public void EmptyXorState_IsUnknown()
+        {
+            CollectOneValuePerItem(FlagEnumeration.Complete, "a");
+            var ste = new StateType { Id = "oval:t:ste:1", Name = "file_state", Operator = OperatorEnumeration.XOR };
+            _doc.States.Add(ste.Id, ste);
+            _stateRefs.Add(ste.Id);
+
+            Assert.Equal(ResultEnumeration.Unknown, Evaluate());
+        }
+
+        /// <summary>
         /// One item with several "value" entities (none for ""), against a state entity "a".
         /// </summary>
         [Theory]

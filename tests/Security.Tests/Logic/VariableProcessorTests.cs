@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Scap.Bridge.Oval.Model;
 using Scap.Bridge.Oval.Model.Base;
 using Scap.Bridge.Oval.Model.Sc;
+using Scap.Logic.Utils;
 using Scap.Logic.VarProcessor;
 using Xunit;
 
@@ -240,6 +242,21 @@ namespace Security.Tests.Logic
             external.PossibleRestrictions.Add(restriction);
 
             Assert.Equal(expected, ResolveExternal(external, given).Flag);
+        }
+
+        /// <summary>
+        /// Restriction results joined by XOR: none at all stay Unknown, only NotApplicable ones
+        /// give NotApplicable.
+        /// </summary>
+        [Theory]
+        [InlineData("", ResultEnumeration.Unknown)]
+        [InlineData("NotApplicable NotApplicable", ResultEnumeration.NotApplicable)]
+        public void Xor_WithoutTrueOrFalse(string results, ResultEnumeration expected)
+        {
+            var input = results.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(r => (ResultEnumeration)Enum.Parse(typeof(ResultEnumeration), r)).ToList();
+
+            Assert.Equal(expected, input.CombineResultsByOperator(OperatorEnumeration.XOR));
         }
 
         private VariableInfo Resolve(ComponentGroup component)
