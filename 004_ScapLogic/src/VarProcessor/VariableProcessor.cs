@@ -1021,7 +1021,8 @@ namespace Scap.Logic.VarProcessor
 				case "day_month_year":
 					return (val) => GetDateTime(val, DayMonthYearPatterns);
 				case "cim_datetime":
-					return ManagementDateTimeConverter.ToDateTime;
+					// The converter gives local time; UTC, as for the other formats and UtcNow.
+					return (val) => ManagementDateTimeConverter.ToDateTime(val).ToUniversalTime();
 				default:
 					throw new Exception("Unknown datetime format: " + format + ".");
 			}
