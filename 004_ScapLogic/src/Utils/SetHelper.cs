@@ -10,8 +10,9 @@ namespace Scap.Logic.Utils
     internal class SetHelper
     {
         /// <summary>
-        /// Keys are "first-second" flag names, so operand order matters: complement of complete by
-        /// doesnotexist gives doesnotexist, but doesnotexist by complete gives complete.
+        /// Keys are "first-second" flag names, "second-first" in the complement table, so operand
+        /// order matters: complete minus doesnotexist gives complete, but doesnotexist minus
+        /// complete gives doesnotexist.
         /// </summary>
         private readonly Dictionary<string, FlagEnumeration> _matrixComplementFlags;
         private readonly Dictionary<string, FlagEnumeration> _matrixIntersectionFlags;
