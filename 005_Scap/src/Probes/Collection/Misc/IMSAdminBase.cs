@@ -19,6 +19,7 @@ namespace Scap.Probes.Collection.Misc
 
         void DeleteChildKeys(IntPtr hMDHandle, [MarshalAs(UnmanagedType.LPWStr)] string pszMDPath);
 
+        [PreserveSig]
         int EnumKeys(IntPtr hMDHandle, [MarshalAs(UnmanagedType.LPWStr)] string pszMDPath,
                        StringBuilder pszMDName,
                        uint index);

@@ -75,7 +75,9 @@ namespace Scap.Probes.Collection.Processes
 				    {
 				        // The command line is read before the comparison, so only processes whose
 				        // command line matches pay for the costlier GetProcessInfo call.
-				        var commandLine = ProcessHelper.GetProcessCommandLine(Process.GetProcessById(id).Handle, id);
+				        string commandLine;
+				        using (var process = Process.GetProcessById(id))
+				            commandLine = ProcessHelper.GetProcessCommandLine(process.Handle, id);
 
 				        // Compare command line
 				        if (ComparerProvider.Instance[DatatypeEnumeration.String].Compare(
@@ -91,8 +93,7 @@ namespace Scap.Probes.Collection.Processes
 				            item.Entities.Add(new EntityItemType("pid", id.ToString(), DatatypeEnumeration.Int));
 				            item.Entities.Add(new EntityItemType("ppid", info.PPID.ToString(), DatatypeEnumeration.Int));
 				            item.Entities.Add(new EntityItemType("priority", info.Priority.ToString()));
-				            // image_path and current_dir are added or marked missing together
-				            // because both come from the same image path.
+				            // image_path and current_dir are added or marked missing together.
 				            if (!string.IsNullOrEmpty(info.ImagePath))
 				            {
 				                item.Entities.Add(new EntityItemType("image_path", info.ImagePath));
@@ -153,24 +154,24 @@ namespace Scap.Probes.Collection.Processes
         /// line check and this call. That throws, and the caller's per-pid catch handles it.
         /// </summary>
         private ProcessInfo GetProcessInfo(int id) {
-            var process = Process.GetProcessById(id);
+            using (var process = Process.GetProcessById(id)) {
+                var info = new ProcessInfo();
+                info.PPID = ProcessHelper.GetParentProcessID(process.Handle);
+                info.Priority = process.BasePriority;
 
-            var info = new ProcessInfo();
-            info.PPID = ProcessHelper.GetParentProcessID(process.Handle);
-            info.Priority = process.BasePriority;
-
-            var imagePath = ProcessHelper.GetProcessImagePath(process.Handle, id);
-		    if (imagePath != string.Empty) {
-		        // ImagePath holds only the file name and CurrentDir holds its folder. For
-		        // C:\Windows\notepad.exe that gives notepad.exe and C:\Windows.
-		        info.ImagePath = System.IO.Path.GetFileName(imagePath);
-                info.CurrentDir = System.IO.Path.GetDirectoryName(imagePath);
+                var imagePath = ProcessHelper.GetProcessImagePath(process.Handle, id);
+                if (imagePath != string.Empty) {
+                    // ImagePath holds only the file name, and CurrentDir holds the process's
+                    // current directory, read from its process parameters.
+                    info.ImagePath = System.IO.Path.GetFileName(imagePath);
+                    info.CurrentDir = ProcessHelper.GetProcessCurrentDir(process.Handle);
+                }
+                info.CreationTime = process.StartTime;
+                info.DEPEnabled = ProcessHelper.GetDEP(process.Handle);
+                info.PrimaryWindowText = process.MainWindowTitle;
+                info.Name = ProcessHelper.GetProcessNameFromWmi(id);
+                return info;
             }
-            info.CreationTime = process.StartTime;
-            info.DEPEnabled = ProcessHelper.GetDEP(process.Handle);
-            info.PrimaryWindowText = process.MainWindowTitle;
-            info.Name = ProcessHelper.GetProcessNameFromWmi(id);
-            return info;
         }
 	}
 }

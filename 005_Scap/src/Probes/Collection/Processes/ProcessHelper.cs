@@ -18,7 +18,7 @@ namespace Scap.Probes.Collection.Processes {
             var stat = NativeMethods.NtQueryInformationProcess(handle, 0, out pbi, Marshal.SizeOf(pbi), out retLen);
             if (stat != 0) //0 is STATUS_SUCCESS
             {
-                throw new Win32Exception(stat);
+                throw new Win32Exception(stat, string.Format("NtQueryInformationProcess failed with status 0x{0:X8}.", stat));
             } else {
                 return pbi.InheritedFromUniqueProcessId.ToInt32();
             }
@@ -28,9 +28,9 @@ namespace Scap.Probes.Collection.Processes {
             DepFlags flags;
             bool permanent;
             NativeMethods.GetProcessDEPPolicy(handle, out flags, out permanent);
-            // Only an exact Enabled flag value counts as on. The return status of
+            // The Enable bit counts as on, whatever other flags are set. The return status of
             // GetProcessDEPPolicy is ignored, so a failed call reports whatever the flags hold.
-            return flags == DepFlags.Enable;
+            return (flags & DepFlags.Enable) != 0;
         }
 
         internal static string GetProcessNameFromWmi(int pid) {
@@ -50,18 +50,17 @@ namespace Scap.Probes.Collection.Processes {
             }
 
             try {
-                var searcher = new ManagementObjectSearcher("ROOT\\CIMV2", "SELECT commandline FROM win32_process WHERE ProcessId = " + id.ToString());
+                using (var searcher = new ManagementObjectSearcher("ROOT\\CIMV2", "SELECT commandline FROM win32_process WHERE ProcessId = " + id.ToString()))
+                using (var processList = searcher.Get()) {
+                    var commandLine = string.Empty;
+                    // If several rows come back, the last row wins. If none come back, the result is
+                    // an empty string.
+                    foreach (ManagementObject obj in processList) {
+                        commandLine = obj["commandline"] != null ? obj["commandline"].ToString() : string.Empty;
+                    }
 
-                var processList = searcher.Get();
-
-                var commandLine = string.Empty;
-                // If several rows come back, the last row wins. If none come back, the result is
-                // an empty string.
-                foreach (ManagementObject obj in processList) {
-                    commandLine = obj["commandline"] != null ? obj["commandline"].ToString() : string.Empty;
+                    return commandLine;
                 }
-
-                return commandLine;
             } catch (Exception) {
                 return GetProcessCommandLine(handle);
             }
@@ -73,16 +72,15 @@ namespace Scap.Probes.Collection.Processes {
             }
 
             try {
-                var searcher = new ManagementObjectSearcher("ROOT\\CIMV2", "SELECT ExecutablePath FROM win32_process WHERE ProcessId = " + id.ToString());
+                using (var searcher = new ManagementObjectSearcher("ROOT\\CIMV2", "SELECT ExecutablePath FROM win32_process WHERE ProcessId = " + id.ToString()))
+                using (var processList = searcher.Get()) {
+                    var executablePath = string.Empty;
+                    foreach (ManagementObject obj in processList) {
+                        executablePath = obj["ExecutablePath"] != null ? obj["ExecutablePath"].ToString() : string.Empty;
+                    }
 
-                var processList = searcher.Get();
-
-                var executablePath = string.Empty;
-                foreach (ManagementObject obj in processList) {
-                    executablePath = obj["ExecutablePath"] != null ? obj["ExecutablePath"].ToString() : string.Empty;
+                    return executablePath;
                 }
-
-                return executablePath;
             } catch (Exception) {
                 return GetProcessImagePath(handle);
             }
@@ -94,7 +92,7 @@ namespace Scap.Probes.Collection.Processes {
             var stat = NativeMethods.NtQueryInformationProcess(handle, 0, out pbi, Marshal.SizeOf(typeof (PROCESS_BASIC_INFORMATION)), out retLen);
             if (stat != 0) //0 is STATUS_SUCCESS
             {
-                throw new Win32Exception(stat);
+                throw new Win32Exception(stat, string.Format("NtQueryInformationProcess failed with status 0x{0:X8}.", stat));
             }
 
             var commandLine = GetPebString(PebOffset.CommandLine, pbi.PebBaseAddress, handle);
@@ -110,11 +108,23 @@ namespace Scap.Probes.Collection.Processes {
             var stat = NativeMethods.NtQueryInformationProcess(handle, 0, out pbi, Marshal.SizeOf(typeof (PROCESS_BASIC_INFORMATION)), out retLen);
             if (stat != 0) //0 is STATUS_SUCCESS
             {
-                throw new Win32Exception(stat);
+                throw new Win32Exception(stat, string.Format("NtQueryInformationProcess failed with status 0x{0:X8}.", stat));
             }
 
             var commandLine = GetPebString(PebOffset.ImagePathName, pbi.PebBaseAddress, handle);
             return commandLine;
+        }
+
+        internal static string GetProcessCurrentDir(IntPtr handle) {
+            var pbi = new PROCESS_BASIC_INFORMATION();
+            int retLen;
+            var stat = NativeMethods.NtQueryInformationProcess(handle, 0, out pbi, Marshal.SizeOf(typeof (PROCESS_BASIC_INFORMATION)), out retLen);
+            if (stat != 0) //0 is STATUS_SUCCESS
+            {
+                throw new Win32Exception(stat, string.Format("NtQueryInformationProcess failed with status 0x{0:X8}.", stat));
+            }
+
+            return GetPebString(PebOffset.CurrentDirectoryPath, pbi.PebBaseAddress, handle);
         }
 
         private static bool Is32BitProcess(IntPtr handle) {
@@ -197,10 +207,9 @@ namespace Scap.Probes.Collection.Processes {
         private static int ReadMemory(IntPtr baseAddress, IntPtr buffer, int length, IntPtr handle) {
             IntPtr n;
             var result = NativeMethods.NtReadVirtualMemory(handle, baseAddress, buffer, new IntPtr(length), out n);
-            // Only positive NTSTATUS values throw here. Negative NTSTATUS error codes pass
-            // through, and the method returns the byte count that was reported.
-            if (result > 0) {
-                throw new Win32Exception(result);
+            // Any NTSTATUS other than STATUS_SUCCESS, a partial copy among them, throws.
+            if (result != 0) {
+                throw new Win32Exception(result, string.Format("NtReadVirtualMemory failed with status 0x{0:X8}.", result));
             }
             return n.ToInt32();
         }

@@ -38,17 +38,18 @@ namespace Scap.Probes.Collection.Processes
             }
 
             public IProcessInfo GetProcessInfo(int id) {
-                var process = System.Diagnostics.Process.GetProcessById(id);
-                // The name comes from WMI rather than from Process.ProcessName, and it keeps the
-                // file extension.
-                var info = new ProcessInfo {PID = process.Id, PPID = ProcessHelper.GetParentProcessID(process.Handle), Priority = process.BasePriority, Name = ProcessHelper.GetProcessNameFromWmi(id)};
-                var imagePath = ProcessHelper.GetProcessImagePath(process.Handle, id);
-                if (imagePath != string.Empty) {
-                    info.ImagePath = System.IO.Path.GetFileName(imagePath);
-                    info.CurrentDir = System.IO.Path.GetDirectoryName(imagePath);
-                }
+                using (var process = System.Diagnostics.Process.GetProcessById(id)) {
+                    // The name comes from WMI rather than from Process.ProcessName, and it keeps the
+                    // file extension.
+                    var info = new ProcessInfo {PID = process.Id, PPID = ProcessHelper.GetParentProcessID(process.Handle), Priority = process.BasePriority, Name = ProcessHelper.GetProcessNameFromWmi(id)};
+                    var imagePath = ProcessHelper.GetProcessImagePath(process.Handle, id);
+                    if (imagePath != string.Empty) {
+                        info.ImagePath = System.IO.Path.GetFileName(imagePath);
+                        info.CurrentDir = ProcessHelper.GetProcessCurrentDir(process.Handle);
+                    }
 
-                return info;
+                    return info;
+                }
             }
 
             /// <summary>
@@ -66,6 +67,8 @@ namespace Scap.Probes.Collection.Processes
                         p.Add(process.Id, ProcessHelper.GetProcessCommandLine(process.Handle, process.Id));
                     } catch (Exception ex) {
                         Logger.Debug(ex, string.Format("Can't obtain process command line for process with pid: \"{0}\".", process.Id));
+                    } finally {
+                        process.Dispose();
                     }
                 }
 
