@@ -2,10 +2,10 @@
 // Windows PowerShell is a host program that can't be had under Mono, and PowerShellStandard.Library on
 // NuGet holds reference assemblies only, which can't run. This assembly holds just the members
 // CmdletProber and its helper files call: runspace, InitialSessionState,
-// SessionStateProxy.InvokeCommand.GetCommand, PowerShell.AddCommand/AddParameter/Invoke, PSObject,
-// CommandInfo/CmdletInfo and error records. It runs no script. It knows the commands in Commands.cs,
-// each doing real work on this machine; any other command raises CommandNotFoundException, as
-// PowerShell does.
+// SessionStateProxy.InvokeCommand.GetCommand, PowerShell.AddCommand/AddParameter/Invoke/Commands.Clear,
+// PSObject, CommandInfo/CmdletInfo and error records. It runs no script. It knows the commands in
+// Commands.cs, each doing real work on this machine; any other command raises CommandNotFoundException,
+// as PowerShell does.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -30,6 +30,8 @@ namespace System.Management.Automation
         public Runspace Runspace { get; set; }
 
         public PSDataStreams Streams { get; } = new PSDataStreams();
+
+        public PSCommand Commands => new PSCommand(_commands);
 
         public static PowerShell Create()
         {
@@ -88,6 +90,24 @@ namespace System.Management.Automation
 
         public void Dispose()
         {
+        }
+    }
+
+    /// <summary>
+    /// The commands of a PowerShell object's pipeline.
+    /// </summary>
+    public sealed class PSCommand
+    {
+        private readonly IList _commands;
+
+        internal PSCommand(IList commands)
+        {
+            _commands = commands;
+        }
+
+        public void Clear()
+        {
+            _commands.Clear();
         }
     }
 

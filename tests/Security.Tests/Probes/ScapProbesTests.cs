@@ -51,7 +51,8 @@ namespace Security.Tests.Probes
             var evaluator = new DefinitionEvaluator(new Ns(_dir));
             evaluator.Load(defs, null, ValidationKind.None, null, null);
 
-            Assert.Equal(new[] { ResultEnumeration.True, ResultEnumeration.False, ResultEnumeration.True, ResultEnumeration.False, ResultEnumeration.Unknown },
+            // The last: a filename "not equal" to the only jar leaves that jar out.
+            Assert.Equal(new[] { ResultEnumeration.True, ResultEnumeration.False, ResultEnumeration.True, ResultEnumeration.False, ResultEnumeration.Unknown, ResultEnumeration.True },
                 evaluator.Evaluate().Values.ToArray());
             var items = evaluator.GetOvalScDocument(null).SchemaDocument.Descendants().Where(e => e.Name.LocalName.EndsWith("_item")).ToList();
 

@@ -170,7 +170,7 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 
 			/// <summary>
 			/// A command with no Module is taken to be a cmdlet from a snap-in. A function without
-			/// a module would fail this cast.
+			/// a module has neither, and gives null.
 			/// </summary>
 			public static AvailableModule From(CommandInfo commandInfo)
 			{
@@ -180,8 +180,8 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 				}
 				else
 				{
-					CmdletInfo cmdletInfo = (CmdletInfo)commandInfo;
-					return new AvailableModule(cmdletInfo.PSSnapIn.Name, cmdletInfo.PSSnapIn.Version.ToString());
+					CmdletInfo cmdletInfo = commandInfo as CmdletInfo;
+					return cmdletInfo != null ? new AvailableModule(cmdletInfo.PSSnapIn.Name, cmdletInfo.PSSnapIn.Version.ToString()) : null;
 				}
 			}
 
@@ -331,8 +331,8 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 					catch (Exception e)
 					{
 						// An exception during the call turns into one error item, so no partial
-						// objects are returned.
-						return ErrorResult(new[] { e.GetType().FullName + ": " + e.Message });
+						// objects are returned. Errors recorded while importing the module come first.
+						return ErrorResult(errorMessages.Concat(new[] { e.GetType().FullName + ": " + e.Message }));
 					}
 				}
 			}
@@ -386,11 +386,11 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 			if (commandInfo != null)
 			{
 				module = AvailableModule.From(commandInfo);
-				return module.IsSatisfiedBy(_stringComparer, _versionComparer, cmdletObject) ? module : null;
+				return module != null && module.IsSatisfiedBy(_stringComparer, _versionComparer, cmdletObject) ? module : null;
 			}
 			// Otherwise the first listed module that satisfies the object is imported. Import
 			// errors are recorded, but the module is still returned, so the caller goes on to
-			// invoke the command.
+			// invoke the command and reports them if that fails.
 			module = GetAvailableModulesForCommand(runspace, commandString, errorMessages)
 				.FirstOrDefault(p => p.IsSatisfiedBy(_stringComparer, _versionComparer, cmdletObject));
 			if (module == null)
@@ -416,11 +416,12 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 					result.AddRange(ParseModules(powerShell.Invoke()));
 
 					// The snap-in query is only tried when no module was found and the name was
-					// module-qualified. AddCommand appends to the same pipeline, and a PowerShell
-					// object's Error stream is not reset by a second Invoke, so errors from the
-					// first run are still there when the stream is read below.
+					// module-qualified. The first pipeline is cleared so that the query runs alone,
+					// but a PowerShell object's Error stream is not reset by a second Invoke, so
+					// errors from the first run are still there when the stream is read below.
 					if (!result.Any() && AvailableModule.TryGetModuleName(fullName, out string moduleName))
 					{
+						powerShell.Commands.Clear();
 						powerShell
 						.AddCommand("Get-PSSnapin").AddParameter("Name", moduleName).AddParameter("Registered")
 						.AddCommand("Select-Object").AddParameter("Property", new[] { "Name", "Version" });

@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using NLog;
 using Scap.Bridge.Extensions;
+using Scap.Bridge.Oval.Comparers;
 using Scap.Bridge.Oval.Model;
 using Scap.Bridge.Oval.Model.Base;
 using Scap.Bridge.Oval.Model.Sc;
@@ -95,20 +96,18 @@ namespace Scap.ProbesEx.Collection.JarFileContent
                               resolvedObj.Behaviors != null ? resolvedObj.Behaviors.MaxDepth.ToString() : "null");
 
       // Try get item from cache
-      var isKeyExists = _itemsCache.ContainsKey(key);
-
       // The cache is static and shared by every instance, and the key holds only the starting
       // point and max depth. Two objects that differ in other entities share one search result,
-      // and the filename filter below narrows it afterwards. isKeyExists is read before GetOrAdd,
-      // so on a race the factory may still run with the rebuilt object.
+      // and the filename filter below narrows it afterwards, so the search always runs with the
+      // rebuilt object.
       var result = _itemsCache.GetOrAdd(
         key,
         match => _searcher.Search(
-          isKeyExists ? resolvedObj : GetResolvedObjectForJarFile(resolvedObj, startingPoint),
+          GetResolvedObjectForJarFile(resolvedObj, startingPoint),
           ct));
 
       // The cached list holds every .jar under the starting point, so the requested filename is
-      // applied here on each call. Other filename operations return the unfiltered list.
+      // applied here on each call, with the string comparer for the other operations.
       if (pathEntity != null && fileNameEntity != null)
       {
         if (fileNameEntity.Operation == OperationEnumeration.Equals)
@@ -121,6 +120,11 @@ namespace Scap.ProbesEx.Collection.JarFileContent
           // of CollectItems.
           var regexPattern = new Regex(fileNameEntity.Value);
           result = result.Where(item => regexPattern.IsMatch(item.Entities.Element("filename").Value)).ToList();
+        }
+        else
+        {
+          result = result.Where(item => ComparerProvider.Instance[DatatypeEnumeration.String].Compare(
+            fileNameEntity.Operation, item.Entities.Element("filename").Value, fileNameEntity.Value)).ToList();
         }
       }
 
