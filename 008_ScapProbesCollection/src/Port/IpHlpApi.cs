@@ -13,6 +13,7 @@ namespace Scap.Probes.Collection.Port
         private const int AF_INET = 2; // IP_v4
         private const int AF_INET6 = 23; // IP_v6
         private const int NO_ERROR = 0;
+        private const int ERROR_INSUFFICIENT_BUFFER = 122;
 
         #region Externs
 
@@ -36,7 +37,8 @@ namespace Scap.Probes.Collection.Port
         /// <summary>
         /// Reads the IPv4 TCP table without owning processes, sorted. Each method makes two calls:
         /// the first call with a null buffer only reports the required size in AllocSize, and the
-        /// second call fills the buffer.
+        /// second call fills the buffer. If the table grew in between, the fill call reports the
+        /// new size and is repeated with a buffer of that size.
         /// </summary>
         public MIB_TCPROW[] GetTcpRow()
         {
@@ -51,9 +53,12 @@ namespace Scap.Probes.Collection.Port
             try
             {
                 uint NumEntries;
+                int ret;
 
                 // get the data to the buffer, but don't forget the check the returned value :)
-                if (GetTcpTable(buffer, ref AllocSize, true) == NO_ERROR)
+                while ((ret = GetTcpTable(buffer, ref AllocSize, true)) == ERROR_INSUFFICIENT_BUFFER)
+                    buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)AllocSize);
+                if (ret == NO_ERROR)
                 {
                     // get number of entries in the table.
                     var tMessage = (MIB_TCPTABLE) Marshal.PtrToStructure(buffer, typeof(MIB_TCPTABLE));
@@ -81,9 +86,9 @@ namespace Scap.Probes.Collection.Port
                 }
                 else { 
                     // The table call is declared with an int return and compared with NO_ERROR
-                    // (0). Any other code raises an exception, and the finally block still frees
-                    // the buffer.
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    // (0). Any other code raises an exception carrying it, and the finally block
+                    // still frees the buffer.
+                    throw new Win32Exception(ret);
                 }
             }
             finally
@@ -111,9 +116,12 @@ namespace Scap.Probes.Collection.Port
             try
             {
                 uint NumEntries;
+                uint ret;
 
                 // get the data to the buffer, but don't forget the check the returned value :)
-                if (GetExtendedTcpTable(buffer, ref AllocSize, true, AF_INET, TCP_TABLE_CLASS.TCP_TABLE_OWNER_PID_ALL, 0) == NO_ERROR)
+                while ((ret = GetExtendedTcpTable(buffer, ref AllocSize, true, AF_INET, TCP_TABLE_CLASS.TCP_TABLE_OWNER_PID_ALL, 0)) == ERROR_INSUFFICIENT_BUFFER)
+                    buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)AllocSize);
+                if (ret == NO_ERROR)
                 {
                     // get number of entries in the table.
                     var tMessage = (MIB_TCPTABLE_OWNER_PID)Marshal.PtrToStructure(buffer, typeof(MIB_TCPTABLE_OWNER_PID));
@@ -136,7 +144,7 @@ namespace Scap.Probes.Collection.Port
                     }
                 }
                 else
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    throw new Win32Exception((int)ret);
             }
             finally
             {
@@ -163,9 +171,12 @@ namespace Scap.Probes.Collection.Port
             try
             {
                 uint NumEntries;
+                int ret;
 
                 // get the data to the buffer, but don't forget the check the returned value :)
-                if (GetUdpTable(buffer, ref AllocSize, true) == NO_ERROR)
+                while ((ret = GetUdpTable(buffer, ref AllocSize, true)) == ERROR_INSUFFICIENT_BUFFER)
+                    buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)AllocSize);
+                if (ret == NO_ERROR)
                 {
                     // get number of entries in the table.
                     var tMessage = (MIB_UDPTABLE)Marshal.PtrToStructure(buffer, typeof(MIB_UDPTABLE));
@@ -188,7 +199,7 @@ namespace Scap.Probes.Collection.Port
                     }
                 }
                 else
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    throw new Win32Exception(ret);
             }
             finally
             {
@@ -214,9 +225,12 @@ namespace Scap.Probes.Collection.Port
             try
             {
                 uint NumEntries;
+                uint ret;
 
                 // get the data to the buffer, but don't forget the check the returned value :)
-                if (GetExtendedUdpTable(buffer, ref AllocSize, true, AF_INET, UDP_TABLE_CLASS.UDP_TABLE_OWNER_PID, 0) == NO_ERROR)
+                while ((ret = GetExtendedUdpTable(buffer, ref AllocSize, true, AF_INET, UDP_TABLE_CLASS.UDP_TABLE_OWNER_PID, 0)) == ERROR_INSUFFICIENT_BUFFER)
+                    buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)AllocSize);
+                if (ret == NO_ERROR)
                 {
                     // get number of entries in the table.
                     var tMessage = (MIB_UDPTABLE_OWNER_PID)Marshal.PtrToStructure(buffer, typeof(MIB_UDPTABLE_OWNER_PID));
@@ -239,7 +253,7 @@ namespace Scap.Probes.Collection.Port
                     }
                 }
                 else
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    throw new Win32Exception((int)ret);
             }
             finally
             {
@@ -266,9 +280,12 @@ namespace Scap.Probes.Collection.Port
             try
             {
                 uint NumEntries;
+                uint ret;
 
                 // get the data to the buffer, but don't forget the check the returned value :)
-                if (GetExtendedTcpTable(buffer, ref AllocSize, true, AF_INET6, TCP_TABLE_CLASS.TCP_TABLE_OWNER_PID_ALL, 0) == NO_ERROR)
+                while ((ret = GetExtendedTcpTable(buffer, ref AllocSize, true, AF_INET6, TCP_TABLE_CLASS.TCP_TABLE_OWNER_PID_ALL, 0)) == ERROR_INSUFFICIENT_BUFFER)
+                    buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)AllocSize);
+                if (ret == NO_ERROR)
                 {
                     // get number of entries in the table.
                     var tMessage = (MIB_TCP6TABLE_OWNER_PID)Marshal.PtrToStructure(buffer, typeof(MIB_TCP6TABLE_OWNER_PID));
@@ -294,7 +311,7 @@ namespace Scap.Probes.Collection.Port
                     }
                 }
                 else
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    throw new Win32Exception((int)ret);
             }
             finally
             {
@@ -320,9 +337,12 @@ namespace Scap.Probes.Collection.Port
             try
             {
                 uint NumEntries;
+                uint ret;
 
                 // get the data to the buffer, but don't forget the check the returned value :)
-                if (GetExtendedUdpTable(buffer, ref AllocSize, true, AF_INET6, UDP_TABLE_CLASS.UDP_TABLE_OWNER_PID, 0) == NO_ERROR)
+                while ((ret = GetExtendedUdpTable(buffer, ref AllocSize, true, AF_INET6, UDP_TABLE_CLASS.UDP_TABLE_OWNER_PID, 0)) == ERROR_INSUFFICIENT_BUFFER)
+                    buffer = Marshal.ReAllocHGlobal(buffer, (IntPtr)AllocSize);
+                if (ret == NO_ERROR)
                 {
                     // get number of entries in the table.
                     var tMessage = (MIB_UDP6TABLE_OWNER_PID)Marshal.PtrToStructure(buffer, typeof(MIB_UDP6TABLE_OWNER_PID));
@@ -345,7 +365,7 @@ namespace Scap.Probes.Collection.Port
                     }
                 }
                 else
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    throw new Win32Exception((int)ret);
             }
             finally
             {
@@ -368,10 +388,10 @@ namespace Scap.Probes.Collection.Port
                 // The buffer is freshly allocated, so there is no old structure to release;
                 // passing false skips that step.
                 Marshal.StructureToPtr(row, buffer, false);
-                // SetTcpEntry is not declared with SetLastError, so GetLastWin32Error may not
-                // reflect this call's failure.
-                if (SetTcpEntry(buffer) != NO_ERROR)
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                // SetTcpEntry returns its error code instead of setting the last error.
+                var ret = SetTcpEntry(buffer);
+                if (ret != NO_ERROR)
+                    throw new Win32Exception((int)ret);
             }
             finally
             {

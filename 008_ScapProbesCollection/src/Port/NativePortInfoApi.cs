@@ -43,6 +43,7 @@ namespace Scap.Probes.Collection.Port
         /// <summary>
         /// Holds the module information that follows the timestamp in the native row.
         /// </summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public ulong[] OwningModuleInfo;
     }
     #endregion
@@ -149,6 +150,8 @@ namespace Scap.Probes.Collection.Port
         public uint dwLocalPort;
         public uint dwOwningPid;
         public long liCreateTimestamp;
+        public int dwFlags;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public ulong[] OwningModuleInfo;
     }
     #endregion
@@ -357,9 +360,7 @@ namespace Scap.Probes.Collection.Port
         public uint dwOwningPid;
         public long liCreateTimestamp;
 
-        /// <summary>
-        /// Declared without a fixed-size marshalling attribute.
-        /// </summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public ulong[] OwningModuleInfo;
     }
 
@@ -373,8 +374,8 @@ namespace Scap.Probes.Collection.Port
 
         //
         // Summary:
-        //     Table of MIB_TCPROW_OWNER_MODULE objects.
-        public MIB_TCPROW_OWNER_MODULE table;
+        //     Table of MIB_TCP6ROW_OWNER_MODULE objects.
+        public MIB_TCP6ROW_OWNER_MODULE table;
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -429,7 +430,9 @@ namespace Scap.Probes.Collection.Port
 
         public uint dwOwningPid;
         public long liCreateTimestamp;
+        public int dwFlags;
 
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
         public ulong[] OwningModuleInfo;
     }
 

@@ -117,9 +117,8 @@ namespace Scap.Probes.Collection.Port
             {
                 var ports = info.Where(i => i.Protocol == protocolType && i.LocalAddress == ip && _intComparer.Compare(portData.Operation, i.LocalPort.ToString(CultureInfo.InvariantCulture), portData.Value)).Select(i => i.LocalPort).Distinct().ToList();
                
-                // When an address has no matching port, a does_not_exist item is added and the
-                // method returns at once. Items built for earlier addresses are kept, and later
-                // addresses are not examined.
+                // When an address has no matching port, a does_not_exist item is added for it and
+                // the next address is examined.
                 if (!ports.Any())
                 {
                     var item = new ItemType
@@ -132,7 +131,7 @@ namespace Scap.Probes.Collection.Port
                     item.Entities.Add(new EntityItemType("local_address", ip));
                     item.Entities.Add(new EntityItemType("local_port", StatusEnumeration.does_not_exist, DatatypeEnumeration.int_type));
                     items.Add(item);
-                    return items;
+                    continue;
                 }
 
                 foreach (var port in ports)

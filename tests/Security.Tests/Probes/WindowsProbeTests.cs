@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using Scap.Api;
 using Scap.Bridge.Oval.Model;
@@ -9,6 +12,7 @@ using Scap.Bridge.Oval.Model.Sc;
 using Scap.Bridge.Oval.Probe;
 using Scap.Bridge.Oval.Schema;
 using Scap.Probes.Collection.Files;
+using Scap.Probes.Collection.Port;
 using Security.Tests.Inventory;
 using Xunit;
 
@@ -94,6 +98,43 @@ namespace Security.Tests.Probes
             var listed = ProberProvider.GetStatistics().ToString();
             Assert.Equal(29, classes.Count);
             Assert.All(classes, c => Assert.Contains("(" + c + ";", listed));
+        }
+
+        /// <summary>
+        /// The rows come from iphlpapi, which is missing here, so they are handed to the item builder.
+        /// </summary>
+        [Fact]
+        public void Port_AnAddressWithoutTheRequestedPort_DoesNotHideLaterAddresses()
+        {
+            var obj = new ResolvedObject { Id = "oval:test:obj:1" };
+            obj.Entities.Add(new EntityType { Name = "local_address", Value = @"^10\.0\.0\.", Operation = OperationEnumeration.PatternMatch });
+            obj.Entities.Add(new EntityType { Name = "local_port", Value = "443", DataType = DatatypeEnumeration.Int });
+            var rows = new List<PortInfo>
+            {
+                new PortInfo(4, "10.0.0.1", 80, "", 0, ProtocolType.TCPv4),
+                new PortInfo(5, "10.0.0.2", 443, "", 0, ProtocolType.TCPv4)
+            };
+            var createItems = typeof(PortProber).GetMethod("CreateItems", BindingFlags.NonPublic | BindingFlags.Instance);
+            var items = (List<ItemType>)createItems.Invoke(new PortProber(), new object[] { obj, rows, SimpleProtocolType.TCP });
+
+            Assert.Equal(new[] { StatusEnumeration.DoesNotExist, StatusEnumeration.Exists }, items.Select(i => i.Status).ToArray());
+            Assert.Equal("10.0.0.2", items[1].Entities.Single(e => e.Name == "local_address").Value);
+        }
+
+        /// <summary>
+        /// The owner-module rows as Windows lays them out: 16 inline ULONGLONGs of module information,
+        /// and in the UDP rows an int of flags after the timestamp.
+        /// </summary>
+        [Fact]
+        public void Port_OwnerModuleRows_HaveTheNativeLayout()
+        {
+            Assert.Equal(160, Marshal.SizeOf(typeof(MIB_TCPROW_OWNER_MODULE)));
+            Assert.Equal(160, Marshal.SizeOf(typeof(MIB_UDPROW_OWNER_MODULE)));
+            Assert.Equal(192, Marshal.SizeOf(typeof(MIB_TCP6ROW_OWNER_MODULE)));
+            Assert.Equal(176, Marshal.SizeOf(typeof(MIB_UDP6ROW_OWNER_MODULE)));
+            Assert.Equal(32, (int)Marshal.OffsetOf(typeof(MIB_UDPROW_OWNER_MODULE), "OwningModuleInfo"));
+            Assert.Equal(48, (int)Marshal.OffsetOf(typeof(MIB_UDP6ROW_OWNER_MODULE), "OwningModuleInfo"));
+            Assert.Equal(8 + 192, Marshal.SizeOf(typeof(MIB_TCP6TABLE_OWNER_MODULE)));
         }
 
         private static string DataPath(string name, [CallerFilePath] string source = null)
