@@ -70,7 +70,9 @@ namespace Scap.Probes.Win32
 
             String domain;
             String accountName;
-            GetDomainAndNameFromSIDPtr(GetSidPtrFromString(sid), out domain, out accountName);
+            var sidPtr = GetSidPtrFromString(sid);
+            GetDomainAndNameFromSIDPtr(sidPtr, out domain, out accountName);
+            Marshal.FreeHGlobal(sidPtr);
 
             return accountName;
         }
@@ -112,17 +114,23 @@ namespace Scap.Probes.Win32
         /// </summary>
         public static bool IsSidExists(string sid)
         {
+            var sidPtr = IntPtr.Zero;
             try
             {
                 String domain;
                 String accountName;
-                GetDomainAndNameFromSIDPtr(GetSidPtrFromString(sid), out domain, out accountName);
+                sidPtr = GetSidPtrFromString(sid);
+                GetDomainAndNameFromSIDPtr(sidPtr, out domain, out accountName);
 
                 return !String.IsNullOrEmpty(domain) || !String.IsNullOrEmpty(accountName);
             }
             catch
             {
                 return false;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(sidPtr);
             }
         }
 
@@ -132,11 +140,13 @@ namespace Scap.Probes.Win32
         /// </summary>
         public static bool IsSidLocal(string sid)
         {
+            var sidPtr = IntPtr.Zero;
             try
             {
                 String domain;
                 String accountName;
-                GetDomainAndNameFromSIDPtr(GetSidPtrFromString(sid), out domain, out accountName);
+                sidPtr = GetSidPtrFromString(sid);
+                GetDomainAndNameFromSIDPtr(sidPtr, out domain, out accountName);
 
                 // BUILTIN and NT AUTHORITY are neither empty nor the machine name, so SIDs
                 // resolving there count as non-local.
@@ -145,6 +155,10 @@ namespace Scap.Probes.Win32
             catch
             {
                 return false;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(sidPtr);
             }
         }
 
@@ -159,7 +173,11 @@ namespace Scap.Probes.Win32
                 return ALL_SERVICE_FORMATTED_NAME;
             }
 
-            return GetFormattedName(GetSidPtrFromString(sid));
+            var sidPtr = GetSidPtrFromString(sid);
+            var name = GetFormattedName(sidPtr);
+            Marshal.FreeHGlobal(sidPtr);
+
+            return name;
         }
 
         public static string GetDomainFromName(string name)
@@ -184,6 +202,7 @@ namespace Scap.Probes.Win32
             String localDomain;
             String accountName;
             GetDomainAndNameFromSIDPtr(sidPtr, out localDomain, out accountName);
+            Marshal.FreeHGlobal(sidPtr);
 
             return localDomain;
         }
@@ -277,6 +296,8 @@ namespace Scap.Probes.Win32
                         result.Add(groupmi[i].groupname);
                     }
                 }
+
+                NativeMethods.NetApiBufferFree(lookupResult);
             }
 
             // Level 0 returns names only, laid out as consecutive LOCALGROUP_USERS_INFO_0 records.
@@ -314,12 +335,14 @@ namespace Scap.Probes.Win32
 
         /// <summary>
         /// Lists local user accounts as formatted names. Return 234 is handled as a partial page:
-        /// the entries read are kept, the buffer is freed and the call repeated. Return 0 ends the
-        /// loop, and any other code throws.
+        /// the entries read are kept, the buffer is freed and the call repeated from the resume
+        /// handle. Return 0 ends the loop, and any other code throws.
         /// </summary>
         public static List<String> FindAllUsers()
         {
             var result = new List<String>();
+            var resumeHandle = Marshal.AllocHGlobal(sizeof(int));
+            Marshal.WriteInt32(resumeHandle, 0);
 
             while (true)
             {
@@ -329,7 +352,7 @@ namespace Scap.Probes.Win32
 
                 // -1 as the preferred length lets the API allocate a buffer for all entries.
                 var returnType = NativeMethods.NetUserEnum(null, 0, 2, out lookupResult, -1, out entriesRead,
-                    out totalEntries, IntPtr.Zero);
+                    out totalEntries, resumeHandle);
 
                 switch (returnType)
                 {
@@ -352,9 +375,12 @@ namespace Scap.Probes.Win32
                             continue;
                         }
 
+                        Marshal.FreeHGlobal(resumeHandle);
                         return result;
 
-                    default: throw new Win32Exception(returnType);
+                    default:
+                        Marshal.FreeHGlobal(resumeHandle);
+                        throw new Win32Exception(returnType);
                 }
             }
         }
@@ -392,16 +418,21 @@ namespace Scap.Probes.Win32
                 }
             }
 
+            NativeMethods.NetApiBufferFree(lookupResult);
+
+            var resumeHandle = Marshal.AllocHGlobal(IntPtr.Size);
+            Marshal.WriteIntPtr(resumeHandle, IntPtr.Zero);
             while (true)
             {
                 var result2 = NativeMethods.NetGroupEnum(null, 0, out lookupResult, -1,
-                    out entriesRead, out totalEntries, IntPtr.Zero);
+                    out entriesRead, out totalEntries, resumeHandle);
 
-                // 234 is accepted here as a partial page and the call is repeated. Other codes
-                // throw.
+                // 234 is accepted here as a partial page and the call is repeated from the resume
+                // handle. Other codes throw.
                 if (result2 != 234 && result2 != 0)
                 {
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                    Marshal.FreeHGlobal(resumeHandle);
+                    throw new Win32Exception(result2);
                 }
 
                 var item2 = lookupResult;
@@ -418,6 +449,7 @@ namespace Scap.Probes.Win32
 
                 if (result2 == 234)
                 {
+                    NativeMethods.NetApiBufferFree(lookupResult);
                     continue;
                 }
 
@@ -426,6 +458,7 @@ namespace Scap.Probes.Win32
             }
 
             NativeMethods.NetApiBufferFree(lookupResult);
+            Marshal.FreeHGlobal(resumeHandle);
 
             return result;
         }
@@ -456,10 +489,12 @@ namespace Scap.Probes.Win32
                 out totalEntries,
                 IntPtr.Zero);
 
+            var user = lookupResult;
+
             for (int i = 0; i < totalEntries; i++)
             {
-                var userInfo = (USER_INFO_0)Marshal.PtrToStructure(lookupResult, typeof(USER_INFO_0));
-                lookupResult += Marshal.SizeOf(typeof(USER_INFO_0));
+                var userInfo = (USER_INFO_0)Marshal.PtrToStructure(user, typeof(USER_INFO_0));
+                user += Marshal.SizeOf(typeof(USER_INFO_0));
 
                 String name = GetFormattedName(userInfo.usri0_name);
                 String sid = GetSidByName(userInfo.usri0_name);
@@ -497,6 +532,8 @@ namespace Scap.Probes.Win32
                     }
                 }
             }
+
+            NativeMethods.NetApiBufferFree(lookupResult);
 
             // Level 1 entries carry the member SID and its SID usage. Usage 1, 2 and 5 are handled
             // below as user, group and well-known group. Other usage values add nothing.
@@ -811,6 +848,7 @@ namespace Scap.Probes.Win32
 
             IntPtr resourceManager = IntPtr.Zero; // Register with AuthZ
             IntPtr authContext = IntPtr.Zero; // AuthZ Context Info JIT handle
+            IntPtr securityDescriptor = IntPtr.Zero;
 
             try
             {
@@ -819,7 +857,6 @@ namespace Scap.Probes.Win32
                 IntPtr owner;
                 IntPtr dacl;
                 IntPtr keepIt;
-                IntPtr securityDescriptor;
                 // Only owner, group and DACL are requested, because the access check needs no
                 // SACL.
                 var error = NativeMethods.GetNamedSecurityInfo(objectName, objectType, SECURITY_INFORMATION.OWNER_SECURITY_INFORMATION | SECURITY_INFORMATION.GROUP_SECURITY_INFORMATION | SECURITY_INFORMATION.DACL_SECURITY_INFORMATION,
@@ -873,6 +910,9 @@ namespace Scap.Probes.Win32
                 {
                     Marshal.FreeHGlobal(reply.Error);
                 }
+                // Both come from LocalAlloc, which FreeHGlobal releases.
+                Marshal.FreeHGlobal(securityDescriptor);
+                Marshal.FreeHGlobal(inputSid);
                 // The context is freed before the resource manager it was created from.
                 if (authContext != IntPtr.Zero)
                 {
@@ -999,29 +1039,15 @@ namespace Scap.Probes.Win32
                     item += Marshal.SizeOf(typeof(EXPLICIT_ACCESS));
                 }
 
-                NativeMethods.NetApiBufferFree(entries);
+                Marshal.FreeHGlobal(entries);
             }
             finally
             {
+                // The owner, group, DACL and SACL pointers lie inside the descriptor, which comes
+                // from LocalAlloc; FreeHGlobal releases it and them.
                 if (ppSecurityDescriptor != IntPtr.Zero)
                 {
-                    NativeMethods.NetApiBufferFree(ppSecurityDescriptor);
-                }
-                if (ppsidOwner != IntPtr.Zero)
-                {
-                    NativeMethods.NetApiBufferFree(ppsidOwner);
-                }
-                if (ppsidGroup != IntPtr.Zero)
-                {
-                    NativeMethods.NetApiBufferFree(ppsidGroup);
-                }
-                if (ppDacl != IntPtr.Zero)
-                {
-                    NativeMethods.NetApiBufferFree(ppDacl);
-                }
-                if (ppSacl != IntPtr.Zero)
-                {
-                    NativeMethods.NetApiBufferFree(ppSacl);
+                    Marshal.FreeHGlobal(ppSecurityDescriptor);
                 }
             }
         }
@@ -1122,6 +1148,8 @@ namespace Scap.Probes.Win32
                     result.Add(sid);
                 }
             }
+
+            Marshal.FreeHGlobal(securityDescriptor);
 
             return result;
         }
@@ -1275,14 +1303,15 @@ namespace Scap.Probes.Win32
 
         /// <summary>
         /// Enables the named privilege on the current process token. Returns false if the token
-        /// cannot be opened, the name is unknown or the adjust call fails. The token handle is
-        /// closed on every path.
+        /// cannot be opened, the name is unknown, the adjust call fails or the token does not hold
+        /// the privilege. The token handle is closed on every path.
         /// </summary>
         public static bool EnablePrivilege(String privilege)
         {
             const UInt32 TOKEN_ADJUST_PRIVILEGES = 32;
             const UInt32 TOKEN_QUERY = 8;
             const UInt32 SE_PRIVILEGE_ENABLED = 2;
+            const int ERROR_NOT_ALL_ASSIGNED = 1300;
 
             IntPtr token;
             if (!NativeMethods.OpenProcessToken(Process.GetCurrentProcess().Handle, TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY, out token))
@@ -1306,7 +1335,8 @@ namespace Scap.Probes.Win32
                 return false;
             }
 
-            if (!NativeMethods.AdjustTokenPrivileges(token, false, ref tokenPrivileges, 0, IntPtr.Zero, IntPtr.Zero))
+            if (!NativeMethods.AdjustTokenPrivileges(token, false, ref tokenPrivileges, 0, IntPtr.Zero, IntPtr.Zero) ||
+                Marshal.GetLastWin32Error() == ERROR_NOT_ALL_ASSIGNED)
             {
                 NativeMethods.CloseHandle(token);
                 return false;
@@ -1331,6 +1361,7 @@ namespace Scap.Probes.Win32
 
             // Convert to Windows type
             var fullHostName = WindowsCommon.String2LSAUS(@"\\" + localName);
+            var privilegeName = WindowsCommon.String2LSAUS(privilege);
 
             var policyHandle = IntPtr.Zero;
             var enumFilesPtr = IntPtr.Zero;
@@ -1352,7 +1383,7 @@ namespace Scap.Probes.Win32
                 }
                 #endregion
 
-                uint resultNt = NativeMethods.LsaEnumerateAccountsWithUserRight(policyHandle, new LSA_UNICODE_STRING[1] { WindowsCommon.String2LSAUS(privilege) }, out enumFilesPtr, out entriesRead);
+                uint resultNt = NativeMethods.LsaEnumerateAccountsWithUserRight(policyHandle, new LSA_UNICODE_STRING[1] { privilegeName }, out enumFilesPtr, out entriesRead);
 
                 if (resultNt != 0)
                 {
@@ -1389,6 +1420,9 @@ namespace Scap.Probes.Win32
             }
             finally
             {
+                Marshal.FreeHGlobal(fullHostName.Buffer);
+                Marshal.FreeHGlobal(privilegeName.Buffer);
+
                 if (enumFilesPtr != IntPtr.Zero)
                 {
                     NativeMethods.LsaFreeMemory(enumFilesPtr);
@@ -1544,7 +1578,9 @@ namespace Scap.Probes.Win32
         {
             var sidPtr = Marshal.AllocHGlobal(sid.Length);
             Marshal.Copy(sid, 0, sidPtr, sid.Length);
-            return GetFormattedName(sidPtr);
+            var name = GetFormattedName(sidPtr);
+            Marshal.FreeHGlobal(sidPtr);
+            return name;
         }
 
         /// <summary>
