@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -237,7 +238,7 @@ namespace Scap.Probes.Collection.FileContent
             switch (_xpath.ReturnType)
             {
                 case XPathResultType.Number:
-                    result.Add(navigator.Evaluate(_xpath).ToString());
+                    result.Add(((double)navigator.Evaluate(_xpath)).ToString(CultureInfo.InvariantCulture));
                     break;
                 case XPathResultType.NodeSet:
                     XPathNodeIterator iterator = navigator.Select(_xpath);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -128,6 +129,19 @@ namespace Security.Tests.Probes
             var path = TempFile("a.xml", "<a><b x='1'/><b x='2'/></a>");
             var item = Assert.Single(Collect(Ind, "xmlfilecontent_object", Object(Entity("filepath", path), Entity("xpath", "/a/b/@x"))));
             Assert.Equal(new[] { "1", "2" }, item.Entities.Where(e => e.Name == "value_of").Select(e => e.Value));
+
+            // A number is written the same under a culture with a decimal comma.
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                item = Assert.Single(Collect(Ind, "xmlfilecontent_object", Object(Entity("filepath", path), Entity("xpath", "sum(/a/b/@x) div 4"))));
+                Assert.Equal("0.75", item.Entities.Element("value_of").Value);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
