@@ -134,7 +134,7 @@ namespace Scap.Probes.Collection.EffectiveRights
                            new EntityItemType("generic_read", ((mask & 0x120089) == 0x120089).ToOvalString(), DatatypeEnumeration.boolean),
                            new EntityItemType("generic_write", ((mask & 0x120116) == 0x120116).ToOvalString(), DatatypeEnumeration.boolean),
                            new EntityItemType("generic_execute", ((mask & 0x1200A0) == 0x1200A0).ToOvalString(), DatatypeEnumeration.boolean),
-                           new EntityItemType("generic_all", ((mask & 0x1) == 0x1).ToOvalString(), DatatypeEnumeration.boolean),
+                           new EntityItemType("generic_all", ((mask & 0x1F01FF) == 0x1F01FF).ToOvalString(), DatatypeEnumeration.boolean),
                            new EntityItemType("file_read_data", ((mask & 0x1) == 0x1).ToOvalString(), DatatypeEnumeration.boolean),
                            new EntityItemType("file_write_data", ((mask & 0x2) == 0x2).ToOvalString(), DatatypeEnumeration.boolean),
                            new EntityItemType("file_append_data", ((mask & 0x4) == 0x4).ToOvalString(), DatatypeEnumeration.boolean),

@@ -34,8 +34,8 @@ namespace Scap.Probes.Collection.EffectiveRights
                 GenRightEntity("key_enumerate_sub_keys", rights.KeyEnumerateSubKeys),
                 GenRightEntity("key_notify", rights.KeyNotify),
                 GenRightEntity("key_create_link", rights.KeyCreateLink),
-                GenRightEntity("key_wow64_64key", rights.KeyWow6432Key),
-                GenRightEntity("key_wow64_32key", rights.KeyWow6464Key),
+                GenRightEntity("key_wow64_64key", rights.KeyWow6464Key),
+                GenRightEntity("key_wow64_32key", rights.KeyWow6432Key),
                 GenRightEntity("key_wow64_res", rights.KeyWow64Res),
             };
         }
