@@ -184,8 +184,8 @@ namespace Scap.Probes.Collection.Files
                 DatatypeEnumeration.String));
             item.Entities.Add(GetDependedEntity(file, WellknownEntityName.Development_Class,
                 DatatypeEnumeration.String));
-            // These six come from version resources and share one try block: if any fails, all six
-            // are reported as Error, even those already added, and may then appear twice.
+            // These six come from version resources and share one try block: if any fails, those
+            // not yet added are reported as Error.
             try
             {
                 item.Entities.Add(GetDependedEntity(file, WellknownEntityName.Company,
@@ -203,12 +203,18 @@ namespace Scap.Probes.Collection.Files
             }
             catch
             {
-                item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Company, Status = StatusEnumeration.Error});
-                item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Internal_Name, Status = StatusEnumeration.Error});
-                item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Language, Status = StatusEnumeration.Error});
-                item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Original_Filename, Status = StatusEnumeration.Error});
-                item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Product_Name, Status = StatusEnumeration.Error});
-                item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Product_Version, Status = StatusEnumeration.Error});
+                if (item.Entities.Element(WellknownEntityName.Company) == null)
+                    item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Company, Status = StatusEnumeration.Error});
+                if (item.Entities.Element(WellknownEntityName.Internal_Name) == null)
+                    item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Internal_Name, Status = StatusEnumeration.Error});
+                if (item.Entities.Element(WellknownEntityName.Language) == null)
+                    item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Language, Status = StatusEnumeration.Error});
+                if (item.Entities.Element(WellknownEntityName.Original_Filename) == null)
+                    item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Original_Filename, Status = StatusEnumeration.Error});
+                if (item.Entities.Element(WellknownEntityName.Product_Name) == null)
+                    item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Product_Name, Status = StatusEnumeration.Error});
+                if (item.Entities.Element(WellknownEntityName.Product_Version) == null)
+                    item.Entities.Add(new EntityItemType {Name = WellknownEntityName.Product_Version, Status = StatusEnumeration.Error});
             }
 
             // Records which file-system view, 32- or 64-bit, the file was found through.

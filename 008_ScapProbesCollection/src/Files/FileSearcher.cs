@@ -230,6 +230,9 @@ namespace Scap.Probes.Collection.Files
 			if (firstBackslashIndex > 0)
 			{
 				var constPath = regexPath.Constant.Substring(0, firstBackslashIndex);
+				// A bare drive ("C:") names that drive's current folder, so its root keeps the backslash.
+				if (constPath.Length == 2 && constPath[1] == Path.VolumeSeparatorChar)
+					constPath += "\\";
 
 				// The constant prefix is used as a real path, so characters that are invalid in a
 				// path are rejected before any folder is opened.
@@ -284,9 +287,10 @@ namespace Scap.Probes.Collection.Files
 			{
 				if (Comparator.Compare(OperationEnumeration.PatternMatch, dir.FullName, regexPath.Pattern, new CompareOptions { IgnoreCase = true }))
 				{
-					items.AddRange(isNameNil ? CreateDirItem(dir.FullName, _windowsView) : ProcessFiles(dir, filename, fileOperation, ct));
-
-					if (_searchUpOrDownEnabled)
+					// The up or down search starts with this folder, so it is not processed twice.
+					if (!_searchUpOrDownEnabled)
+						items.AddRange(isNameNil ? CreateDirItem(dir.FullName, _windowsView) : ProcessFiles(dir, filename, fileOperation, ct));
+					else
 						items.AddRange(_searchUpOrDown(dir, filename, fileOperation, _maxDepth, isNameNil, ct));
 				}
 			}
@@ -553,9 +557,10 @@ namespace Scap.Probes.Collection.Files
 			{
 				uint headerSum;
 				uint checkSum;
-				// The return code of the native call is not checked, so a failure can still yield
-				// whatever checksum value was written out.
-				MapFileAndCheckSum(_file.FullName, out headerSum, out checkSum);
+				// Any code but CHECKSUM_SUCCESS (0) means the file could not be opened or mapped.
+				var status = MapFileAndCheckSum(_file.FullName, out headerSum, out checkSum);
+				if (status != 0)
+					throw new IOException("MapFileAndCheckSum failed with code " + status + " for \"" + _file.FullName + "\".");
 				return checkSum.ToString(CultureInfo.InvariantCulture);
 			}
 		}

@@ -101,12 +101,13 @@ namespace Scap.Probes.Collection.Files
                 return path;
 			}
 
-            // those folders are special - they should not be recursively redirected
+            // those folders and everything below them are special - they should not be recursively redirected
             // see http://msdn.microsoft.com/en-us/library/windows/desktop/aa384187.aspx
             var ignoredWindowsFolders = new System.Collections.Generic.HashSet<string>(
                 RedirectionIgnoredWindowsFolders.Select(i => Path.Combine(windowsDirectory, i)),
                 System.StringComparer.OrdinalIgnoreCase);
-            if (ignoredWindowsFolders.Contains(path))
+            if (ignoredWindowsFolders.Any(i => path.Equals(i, System.StringComparison.OrdinalIgnoreCase) ||
+                path.StartsWith(i + @"\", System.StringComparison.OrdinalIgnoreCase)))
             {
                 return path;
             }
