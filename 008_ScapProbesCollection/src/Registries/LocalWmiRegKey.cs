@@ -21,10 +21,12 @@ namespace Scap.Probes.Collection.Registries
         Dictionary<string, string[]> _globalSubKeysCache;
         Dictionary<string, RegistryValueKind> _valuesCache;
         readonly WindowsIdentity _currWinIdent = WindowsIdentity.GetCurrent();
+        readonly bool _ownsWmiClass;
 
         public LocalWmiRegKey(RegistryHive hive, RegistryView regView)
         {
             _regWmiClass = this.GetManagementClass(regView);
+            _ownsWmiClass = true;
 
             this.Name = GetHiveName(hive);
             this.View = regView;
@@ -433,9 +435,8 @@ namespace Scap.Probes.Collection.Registries
                 // "HKEY_LOCAL_MACHINE\\Software\" becomes "HKEY_LOCAL_MACHINE\Software".
                 if((isFirst || !((i != keyName.Length - 1 && keyName[i] == '\\' && keyName[i + 1] == '\\') || (i == keyName.Length - 1 && keyName[i] == '\\'))))
                 {
-                    // isFirst only clears once a backslash has been kept, so every character
-                    // before the first backslash is copied as is.
-                    if (isFirst && keyName[i] == '\\')
+                    // isFirst clears once the first character has been kept.
+                    if (isFirst)
                     {
                         isFirst = false;
                     }
@@ -517,6 +518,10 @@ namespace Scap.Probes.Collection.Registries
 
         public void Dispose()
         {
+            // Child keys share the root's management class, so only the root disposes it.
+            if (_ownsWmiClass)
+                _regWmiClass.Dispose();
+            _currWinIdent?.Dispose();
         }
     }
 }

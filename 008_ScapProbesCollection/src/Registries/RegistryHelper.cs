@@ -14,7 +14,7 @@ namespace Scap.Probes.Collection.Registries
 		private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
 		/// <summary>
-		/// Only Binary and DWord get non-string types; QWord and every other kind fall through to
+		/// Only Binary, DWord and QWord get non-string types; every other kind falls through to
 		/// string.
 		/// </summary>
 		public static DatatypeEnumeration RegistryTypeToOvalType(RegistryValueKind regType)
@@ -24,6 +24,7 @@ namespace Scap.Probes.Collection.Registries
 				case RegistryValueKind.Binary:
 					return DatatypeEnumeration.binary;
 				case RegistryValueKind.DWord:
+				case RegistryValueKind.QWord:
 					return DatatypeEnumeration.int64;
 				case RegistryValueKind.None:
 				case RegistryValueKind.String:

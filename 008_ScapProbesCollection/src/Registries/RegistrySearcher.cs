@@ -91,7 +91,7 @@ namespace Scap.Probes.Collection.Registries
 			{
 				// The hive is used as the root when the base key has no subpath; when a subpath
 				// was given but could not be opened, one empty-key item is returned.
-				var regRootKey = regHiveKey ?? regOpenKey;
+				var regRootKey = hiveKey.Item2 != null ? regHiveKey : regOpenKey;
 				if (regRootKey == null)
 				{
 					return new List<ItemType>
@@ -237,12 +237,13 @@ namespace Scap.Probes.Collection.Registries
 				try
 				{
 					// Children whose relative path does not start with the constant prefix are
-					// pruned. This check is case-sensitive, unlike the pattern match above.
+					// pruned, ignoring case like the pattern match above. Children of the root,
+					// whose relative name is empty, are compared by their own name.
 					if (!string.IsNullOrEmpty(regexPath.Constant))
 					{
-						var compareString = GetKeyName(key.Name) == key.Name ? subK : GetKeyName(key.Name) + @"\" + subK;
+						var compareString = GetKeyName(key.Name) == string.Empty ? subK : GetKeyName(key.Name) + @"\" + subK;
 
-						if (!compareString.StartsWith(regexPath.Constant))
+						if (!compareString.StartsWith(regexPath.Constant, StringComparison.OrdinalIgnoreCase))
 							continue;
 					}
 
