@@ -123,7 +123,8 @@ namespace Scap.Probes.Collection.Environments
                     {
                         // Reading the environment opens the process handle; a process that exited
                         // or is not accessible is skipped silently, with only a debug log entry.
-                        envVariables = ProcessEnvironmentHelper.GetEnvironmentVariables(Process.GetProcessById(int.Parse(pid)).Handle);
+                        using (var process = Process.GetProcessById(int.Parse(pid)))
+                            envVariables = ProcessEnvironmentHelper.GetEnvironmentVariables(process.Handle);
                     }
                     catch (Exception ex)
                     {

@@ -267,11 +267,12 @@ namespace Scap.Probes.Collection.Policy
         public static uint GetSystemAdvancedAuditPolicyValue(Guid guid)
         {
             Guid[] guids = new[] { guid };
+            IntPtr pGuids = guids.StructureArrayToPtr(typeof(Guid));
             IntPtr pAuditPolicy = IntPtr.Zero;
 
             try
             {
-                if (!NativeMethods.AuditQuerySystemPolicy(guids.StructureArrayToPtr(typeof(Guid)),
+                if (!NativeMethods.AuditQuerySystemPolicy(pGuids,
                     (uint)guids.Length, out pAuditPolicy))
                 {
                     throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -284,6 +285,7 @@ namespace Scap.Probes.Collection.Policy
             }
             finally
             {
+                Marshal.FreeHGlobal(pGuids);
                 if (!pAuditPolicy.Equals(IntPtr.Zero))
                 {
                     NativeMethods.AuditFree(pAuditPolicy);

@@ -44,7 +44,7 @@ namespace Scap.Probes.Collection.SQL
             // Only queries that start with SELECT or SHOW, in any case, and have at least one more
             // character are run. Anything else yields a single Error item and the database is
             // never contacted.
-            if (!Regex.IsMatch(sql, "^(SELECT|SHOW).+", RegexOptions.IgnoreCase))
+            if (!Regex.IsMatch(sql, "^(SELECT|SHOW).+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 var invalidQueryItem = new ItemType
                 {

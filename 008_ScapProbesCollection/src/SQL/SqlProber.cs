@@ -45,7 +45,7 @@ namespace Scap.Probes.Collection.SQL
 
             // The query must start with SELECT or SHOW, case-insensitively, followed by at least
             // one character. Otherwise one Error item is returned and no connection is made.
-            if (!Regex.IsMatch(sql, "^(SELECT|SHOW).+", RegexOptions.IgnoreCase))
+            if (!Regex.IsMatch(sql, "^(SELECT|SHOW).+", RegexOptions.IgnoreCase | RegexOptions.Singleline))
             {
                 var invalidQueryItem = new ItemType
                 {

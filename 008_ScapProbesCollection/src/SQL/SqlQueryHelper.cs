@@ -234,7 +234,7 @@ namespace Scap.Probes.Collection.SQL
                         break;
                     case TypeCode.Empty:
                     case TypeCode.DBNull:
-                        fields.Add(new ItemFieldType { Name = key, Value = "" });
+                        fields.Add(new ItemFieldType { Name = key.ToLower(), Value = "" });
                         continue;
                     default:
                         break;

@@ -86,7 +86,7 @@ namespace Scap.Probes.Collection.WMI
             // A null target means the local machine, so the namespace is used as the scope path
             // directly; a remote target gets a \\address\namespace path with its connection
             // options.
-            var searcher = new ManagementObjectSearcher(
+            using var searcher = new ManagementObjectSearcher(
                 isLocalTarget ? new ManagementScope(@namespace) : new ManagementScope(@"\\" + target.Address + @"\" + @namespace, conOpt),
                 new ObjectQuery(query));
 
@@ -117,9 +117,10 @@ namespace Scap.Probes.Collection.WMI
 
             // Get runs the query; connection or query failures surface as exceptions from here or
             // during enumeration and are not caught in this method.
-            ManagementObjectCollection items2 = searcher.Get();
+            using ManagementObjectCollection items2 = searcher.Get();
 
             foreach (ManagementObject searcher2 in items2)
+            using (searcher2)
             {
                 // Each returned object becomes one record entity whose fields are its properties,
                 // so several objects give several "result" records.

@@ -79,7 +79,7 @@ namespace Scap.Probes.Collection.WMI
 
             // A local target uses the namespace as the scope path; a remote one uses
             // \\address\namespace with privileges enabled.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(
                 isLocalTarget ? new ManagementScope(ns) : new ManagementScope(@"\\" + target.Address + @"\" + ns, conOpt),
                 new ObjectQuery(wql));
 
@@ -108,9 +108,10 @@ namespace Scap.Probes.Collection.WMI
 
             #endregion
 
-            ManagementObjectCollection collection = searcher.Get();
+            using ManagementObjectCollection collection = searcher.Get();
 
             foreach (ManagementObject searcher2 in collection)
+            using (searcher2)
             {
                 // All properties of each returned object are emitted, so system properties
                 // included in the result also appear as results. The query is expected to select

@@ -90,7 +90,7 @@ namespace System.Management
     /// A WMI object: an instance, an embedded object or a method's parameters (class
     /// "__PARAMETERS").
     /// </summary>
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         internal ManagementBaseObject(string className)
         {
@@ -108,6 +108,10 @@ namespace System.Management
         {
             get { return Properties[propertyName].Value; }
             set { Properties[propertyName].Value = value; }
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
