@@ -5,7 +5,7 @@ namespace Security.Tests.Resources
 {
     public class ResourcesTests
     {
-        /// <summary>A key from Resources.7 gives the text its doc comment states.</summary>
+        /// <summary>A key from the SyncMsg piece gives the text its doc comment states.</summary>
         [Fact]
         public void StatedKey_ReturnsItsText()
         {
