@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using Scap.Bridge.Extensions;
 using Scap.Probes.Win32;
-using IntPtr = System.IntPtr;
 
 namespace Scap.Probes.Collection.Processes {
     internal static class ProcessHelper {
@@ -111,8 +110,7 @@ namespace Scap.Probes.Collection.Processes {
                 throw new Win32Exception(stat, string.Format("NtQueryInformationProcess failed with status 0x{0:X8}.", stat));
             }
 
-            var commandLine = GetPebString(PebOffset.ImagePathName, pbi.PebBaseAddress, handle);
-            return commandLine;
+            return GetPebString(PebOffset.ImagePathName, pbi.PebBaseAddress, handle);
         }
 
         internal static string GetProcessCurrentDir(IntPtr handle) {
@@ -134,7 +132,7 @@ namespace Scap.Probes.Collection.Processes {
         }
 
         //to be used to add the Offset to the IntPtr, properly accounting for the fact that we don't know whether we're dealing with a 32-bit or 64-bit app
-        private static IntPtr IncrimentPtr(IntPtr ptr, int value) {
+        private static IntPtr IncrementPtr(IntPtr ptr, int value) {
             // Pointer arithmetic follows this process's pointer size. On a 32-bit host, ToInt32
             // throws if an address needs 64 bits.
             return IntPtr.Size == 4 ? new IntPtr(ptr.ToInt32() + value) : new IntPtr(ptr.ToInt64() + value);
@@ -145,24 +143,24 @@ namespace Scap.Probes.Collection.Processes {
             var processParametersPtr = stackalloc byte[IntPtr.Size];
             // This reads the ProcessParameters pointer stored in the target's PEB, using the
             // pointer width of this process.
-            ReadMemory(IncrimentPtr(pebBaseAddress, Peb.ProcessParametersOffset), processParametersPtr,
+            ReadMemory(IncrementPtr(pebBaseAddress, Peb.ProcessParametersOffset), processParametersPtr,
                        IntPtr.Size, handle);
 
-            var processHandle = *(IntPtr*) processParametersPtr;
+            var processParameters = *(IntPtr*) processParametersPtr;
 
             //...then, based on the "Offset" parameter calculate the offset of the structure to read...
-            var steamOffset = GetPebOffset(offset);
+            var stringOffset = GetPebOffset(offset);
 
             //...then grab that structure...
             UnicodeString unicodeString;
             // The UNICODE_STRING header supplies Length in bytes and a Buffer pointer inside the
             // target process.
-            ReadMemory(IncrimentPtr(processHandle, steamOffset), &unicodeString, Marshal.SizeOf(typeof (UnicodeString)),
+            ReadMemory(IncrementPtr(processParameters, stringOffset), &unicodeString, Marshal.SizeOf(typeof (UnicodeString)),
                        handle);
 
             //...and, finally, read the memory at that location.
-            return System.Text.Encoding.Unicode.GetString(ReadMemory(unicodeString.Buffer, (int) unicodeString.Length, handle),
-                               index: 0, count: (int) unicodeString.Length);
+            return System.Text.Encoding.Unicode.GetString(ReadMemory(unicodeString.Buffer, unicodeString.Length, handle),
+                               index: 0, count: unicodeString.Length);
         }
 
         private static int GetPebOffset(PebOffset offset) {
@@ -205,13 +203,13 @@ namespace Scap.Probes.Collection.Processes {
         }
 
         private static int ReadMemory(IntPtr baseAddress, IntPtr buffer, int length, IntPtr handle) {
-            IntPtr n;
-            var result = NativeMethods.NtReadVirtualMemory(handle, baseAddress, buffer, new IntPtr(length), out n);
+            IntPtr bytesRead;
+            var result = NativeMethods.NtReadVirtualMemory(handle, baseAddress, buffer, new IntPtr(length), out bytesRead);
             // Any NTSTATUS other than STATUS_SUCCESS, a partial copy among them, throws.
             if (result != 0) {
                 throw new Win32Exception(result, string.Format("NtReadVirtualMemory failed with status 0x{0:X8}.", result));
             }
-            return n.ToInt32();
+            return bytesRead.ToInt32();
         }
     }
 }
