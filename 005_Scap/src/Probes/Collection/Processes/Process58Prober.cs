@@ -11,7 +11,6 @@ using Scap.Bridge.Oval.Types;
 using Scap.Bridge.Targets;
 using Scap.Bridge.Tunnels;
 using Scap.Bridge.Oval.Model.Sc;
-using Scap.Probes.Collection.Processes;
 
 namespace Scap.Probes.Collection.Processes
 {
@@ -43,7 +42,7 @@ namespace Scap.Probes.Collection.Processes
 		{		    
 			try
 			{
-				var itemFinal = new List<ItemType>();
+				var items = new List<ItemType>();
 				var pidEnt = resolvedObj.Entities.Element("pid");
 				var commandLineEnt = resolvedObj.Entities.Element("command_line");
 		        var ids = new List<int>();
@@ -114,7 +113,7 @@ namespace Scap.Probes.Collection.Processes
 
 				            item.Entities.Add(new EntityItemType("name", info.Name));
 
-				            itemFinal.Add(item);
+				            items.Add(item);
 				        }
 				    }
 				    catch (Exception ex)
@@ -124,7 +123,7 @@ namespace Scap.Probes.Collection.Processes
 				    }
 				}
 
-				return itemFinal;
+				return items;
 			}
 			catch (Exception ex)
 			{

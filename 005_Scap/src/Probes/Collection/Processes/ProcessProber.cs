@@ -16,8 +16,8 @@ using Scap.Probes.Win32;
 namespace Scap.Probes.Collection.Processes
 {
     /// <summary>
-    /// Processes57 Prober.
-    /// Collects processes reqested by OVAL definition
+    /// Process prober.
+    /// Collects processes requested by OVAL definition
     /// </summary>
     // ReSharper disable once InconsistentNaming
     // ReSharper disable once ClassNeverInstantiated.Global
@@ -57,14 +57,14 @@ namespace Scap.Probes.Collection.Processes
             /// exit, are left out of the map and so are never reported.
             /// </summary>
             public Dictionary<int, string> GetAllProcessCommandLines() {
-                var p = new Dictionary<int, string>();
+                var commandLines = new Dictionary<int, string>();
                 var processList = System.Diagnostics.Process.GetProcesses();
 
                 foreach (var process in processList) {
                     try {
                         // Dictionary.Add throws on a duplicate pid. The catch would log that case
                         // and keep the first entry.
-                        p.Add(process.Id, ProcessHelper.GetProcessCommandLine(process.Handle, process.Id));
+                        commandLines.Add(process.Id, ProcessHelper.GetProcessCommandLine(process.Handle, process.Id));
                     } catch (Exception ex) {
                         Logger.Debug(ex, string.Format("Can't obtain process command line for process with pid: \"{0}\".", process.Id));
                     } finally {
@@ -72,7 +72,7 @@ namespace Scap.Probes.Collection.Processes
                     }
                 }
 
-                return p;
+                return commandLines;
             }
         }
 
@@ -105,27 +105,27 @@ namespace Scap.Probes.Collection.Processes
         protected override List<ItemType> CollectItems(ScapTarget scapTarget, ResolvedObject resolvedObj,
                                                        TunnelType? specificTunnel, CancellationToken ct)
         {
-            IProcProviderInfo pprovider;
+            IProcProviderInfo provider;
             // A target that is not null means a remote scan. The provider type is loaded from the
             // target's remoting assembly and constructed with the target as its single argument.
             if (scapTarget != null)
             {
-                var comparerType = scapTarget.RemotingAssembly.GetFirstTypeByInterface(typeof(IProcProviderInfo));
-                pprovider = (IProcProviderInfo)Activator.CreateInstance(comparerType,
+                var providerType = scapTarget.RemotingAssembly.GetFirstTypeByInterface(typeof(IProcProviderInfo));
+                provider = (IProcProviderInfo)Activator.CreateInstance(providerType,
                     scapTarget);
             }
             else
             {
-                pprovider = new LocalProcProviderInfo();
+                provider = new LocalProcProviderInfo();
             }
 
-            var itemFinal = new List<ItemType>();
+            var items = new List<ItemType>();
             var commandLineEnt = resolvedObj.Entities.Element("command_line");
             // Every process's command line is fetched up front. Filtering then happens only by
             // command line, with no pid criterion.
-            var commandLinesForProccesses = pprovider.GetAllProcessCommandLines();
+            var commandLines = provider.GetAllProcessCommandLines();
 
-            foreach (var pidToCommandLineEntry in commandLinesForProccesses)
+            foreach (var pidToCommandLineEntry in commandLines)
             {
                 if (ComparerProvider.Instance[DatatypeEnumeration.String].Compare(
                     commandLineEnt.Operation, pidToCommandLineEntry.Value,
@@ -133,7 +133,7 @@ namespace Scap.Probes.Collection.Processes
                 {
                     try
                     {
-                        var info = pprovider.GetProcessInfo(pidToCommandLineEntry.Key);
+                        var info = provider.GetProcessInfo(pidToCommandLineEntry.Key);
 
                         var item = new ItemType { Name = ItemName, Namespace = ItemNamespace };
                         // Unlike the process58 probe, a missing command line, image path or
@@ -153,7 +153,7 @@ namespace Scap.Probes.Collection.Processes
                         }
                         item.Entities.Add(new EntityItemType("name", info.Name));
 
-                        itemFinal.Add(item);
+                        items.Add(item);
                     }
                     catch (Exception ex)
                     {
@@ -163,7 +163,7 @@ namespace Scap.Probes.Collection.Processes
                 }
             }
 
-            return itemFinal;
+            return items;
         }
     }
 }
