@@ -50,15 +50,15 @@ namespace Scap.Probes.Collection.Policy
 		protected override List<ItemType> CollectItems(ScapTarget target, ResolvedObject resolvedObj,
 													   TunnelType? specificTunnel, CancellationToken ct)
 		{
-			var itemFinal = new List<ItemType>();
+			var items = new List<ItemType>();
 
             ILockoutInfo lockoutInfo;
 		    // A target that is not null uses the remote ILockoutInfo implementation, constructed
 		    // with the target. A null target reads the local machine through NetApi.
 		    if (target != null)
 		    {
-                var comparerType = target.RemotingAssembly.GetFirstTypeByInterface(typeof (ILockoutInfo));
-                lockoutInfo = (ILockoutInfo)Activator.CreateInstance(comparerType, target);
+                var lockoutInfoType = target.RemotingAssembly.GetFirstTypeByInterface(typeof (ILockoutInfo));
+                lockoutInfo = (ILockoutInfo)Activator.CreateInstance(lockoutInfoType, target);
             }
 		    else
 		    {
@@ -72,8 +72,8 @@ namespace Scap.Probes.Collection.Policy
 		    item.Entities.Add(new EntityItemType("lockout_duration", lockoutInfo.LockoutDuration.ToString(CultureInfo.InvariantCulture), DatatypeEnumeration.Int));
 		    item.Entities.Add(new EntityItemType("lockout_observation_window", lockoutInfo.LockoutObservationWindow.ToString(CultureInfo.InvariantCulture), DatatypeEnumeration.Int));
 		    item.Entities.Add(new EntityItemType("lockout_threshold", lockoutInfo.LockoutThreshold.ToString(CultureInfo.InvariantCulture), DatatypeEnumeration.Int));
-			itemFinal.Add(item);
-			return itemFinal;
+			items.Add(item);
+			return items;
 		}
 
 	    private LockoutInfo GetLockoutInfo()
@@ -82,10 +82,10 @@ namespace Scap.Probes.Collection.Policy
 			IntPtr infoPtr;
 
 			// A null server name queries the local computer. Level 0 carries force_logoff.
-			var s = NativeMethods.NetUserModalsGet(null, 0, out infoPtr);
+			var status = NativeMethods.NetUserModalsGet(null, 0, out infoPtr);
 			USER_MODALS_INFO_0 info0;
 			
-			if (s == 0)
+			if (status == 0)
 			{
 				info0 = (USER_MODALS_INFO_0)Marshal.PtrToStructure(infoPtr, typeof(USER_MODALS_INFO_0));
 				// The level 0 buffer is freed right after copying, because infoPtr is reused for
@@ -94,21 +94,21 @@ namespace Scap.Probes.Collection.Policy
 			}
 			else
 			{
-				throw new System.ComponentModel.Win32Exception(s);
+				throw new System.ComponentModel.Win32Exception(status);
 			}
 
 			info.ForceLogoff = info0.usrmod0_force_logoff;
 
 			// Level 3 carries the lockout duration, the observation window and the threshold.
-			s = NativeMethods.NetUserModalsGet(null, 3, out infoPtr);
+			status = NativeMethods.NetUserModalsGet(null, 3, out infoPtr);
 			USER_MODALS_INFO_3 info3;
-			if (s == 0)
+			if (status == 0)
 			{
 				info3 = (USER_MODALS_INFO_3)Marshal.PtrToStructure(infoPtr, typeof(USER_MODALS_INFO_3));
 			}
 			else
 			{
-				throw new System.ComponentModel.Win32Exception(s);
+				throw new System.ComponentModel.Win32Exception(status);
 			}
 
             info.LockoutDuration = info3.usrmod3_lockout_duration;

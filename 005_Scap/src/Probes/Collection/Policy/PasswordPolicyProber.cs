@@ -50,14 +50,14 @@ namespace Scap.Probes.Collection.Policy
         private PasswordInfo GetPasswordInfo()
         {
             var info = new PasswordInfo();
-            IntPtr pInit;
+            IntPtr infoPtr;
             USER_MODALS_INFO_0 userModals;
             // A null server name queries the local machine at level 0, which returns password ages
             // in seconds, not days.
-            var result = NativeMethods.NetUserModalsGet(null, 0, out pInit);
+            var result = NativeMethods.NetUserModalsGet(null, 0, out infoPtr);
             if (result == 0)
             {
-                userModals = (USER_MODALS_INFO_0)Marshal.PtrToStructure(pInit, typeof(USER_MODALS_INFO_0));
+                userModals = (USER_MODALS_INFO_0)Marshal.PtrToStructure(infoPtr, typeof(USER_MODALS_INFO_0));
             }
             else
             {
@@ -69,7 +69,7 @@ namespace Scap.Probes.Collection.Policy
             // The buffer is released only after the structure has been copied out by
             // PtrToStructure; freeing it first would leave the marshaller reading released memory.
             // If NetUserModalsGet fails, the throw above skips this line.
-            NativeMethods.NetApiBufferFree(pInit);
+            NativeMethods.NetApiBufferFree(infoPtr);
             info.MaxPasswordAge = userModals.usrmod0_max_passwd_age;
             info.MinPasswordAge = userModals.usrmod0_min_passwd_age;
             info.MinPasswordLength = userModals.usrmod0_min_passwd_len;
