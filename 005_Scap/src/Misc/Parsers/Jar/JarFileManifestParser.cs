@@ -14,7 +14,7 @@ namespace Scap.Misc.Parsers.Jar
         /// <summary>
         /// The main attributes; names are matched ignoring case, as the JAR specification says.
         /// </summary>
-        public IDictionary<string, string> Interpretate(string manifestText)
+        public IDictionary<string, string> Interpret(string manifestText)
         {
             var attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             string name = null;

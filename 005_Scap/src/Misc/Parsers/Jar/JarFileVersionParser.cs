@@ -15,7 +15,7 @@ namespace Scap.Misc.Parsers.Jar
         /// part that starts with a digit: "log4j-1.2-api-2.17.1.jar" gives 2.17.1, "guava-31.1-jre.jar"
         /// 31.1, "spring-core-5.3.20.RELEASE.jar" 5.3.20. Null when no part starts with a digit.
         /// </summary>
-        public string Interpretate(string fileName)
+        public string Interpret(string fileName)
         {
             var name = fileName.EndsWith(".jar", System.StringComparison.OrdinalIgnoreCase) ? fileName.Substring(0, fileName.Length - 4) : fileName;
             var versions = name.Split('-').Skip(1).Select(p => Leading.Match(p).Value).Where(v => v.Length > 0).ToList();

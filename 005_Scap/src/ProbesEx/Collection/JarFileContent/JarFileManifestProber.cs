@@ -26,7 +26,7 @@ namespace Scap.ProbesEx.Collection.JarFileContent
 {
   internal class JarFileManifestProber : WinProber
   {
-    private readonly JarFileVersionParser _parser = new JarFileVersionParser();
+    private readonly JarFileVersionParser _jarFileVersionParser = new JarFileVersionParser();
     private readonly JarFileManifestParser _jarFileManifestParser = new JarFileManifestParser();
     private readonly FileSearcher _searcher;
 
@@ -102,7 +102,7 @@ namespace Scap.ProbesEx.Collection.JarFileContent
       // rebuilt object.
       var result = _itemsCache.GetOrAdd(
         key,
-        match => _searcher.Search(
+        cacheKey => _searcher.Search(
           GetResolvedObjectForJarFile(resolvedObj, startingPoint),
           ct));
 
@@ -145,11 +145,11 @@ namespace Scap.ProbesEx.Collection.JarFileContent
         return resolvedObj;
       }
 
-      BehaviorsType beh = null;
+      BehaviorsType behaviors = null;
 
       if (resolvedObj.Behaviors != null)
       {
-        beh = new BehaviorsType
+        behaviors = new BehaviorsType
         {
           MaxDepth = resolvedObj.Behaviors.MaxDepth,
           RecurseDirection = resolvedObj.Behaviors.RecurseDirection,
@@ -160,10 +160,10 @@ namespace Scap.ProbesEx.Collection.JarFileContent
 
       // Reads the path entity without a null check; only reached when filepath is absent, so a
       // path entity must exist.
-      var resolvedObjTmp = new ResolvedObject
+      return new ResolvedObject
       {
         Id = resolvedObj.Id,
-        Behaviors = beh,
+        Behaviors = behaviors,
         Entities =
         {
           new EntityType
@@ -181,8 +181,6 @@ namespace Scap.ProbesEx.Collection.JarFileContent
           }
         }
       };
-
-      return resolvedObjTmp;
     }
 
     private List<ItemType> CreateFileItems(IFileInfo file, WindowsViewEnumeration windowsView)
@@ -190,7 +188,7 @@ namespace Scap.ProbesEx.Collection.JarFileContent
       // The version comes from the file name alone, not from the archive contents.
       var jarFile = new JarFile(file.FullName, file.DirectoryName, file.Name)
       {
-        Version = _parser.Interpretate(file.Name)
+        Version = _jarFileVersionParser.Interpret(file.Name)
       };
 
       // A file that cannot be opened or is not a valid archive still yields an item, with only the
@@ -201,7 +199,7 @@ namespace Scap.ProbesEx.Collection.JarFileContent
 
         if (contents != null)
         {
-          jarFile.Manifest = _jarFileManifestParser.Interpretate(contents);
+          jarFile.Manifest = _jarFileManifestParser.Interpret(contents);
         }
       }
       catch (Exception err)
@@ -224,11 +222,11 @@ namespace Scap.ProbesEx.Collection.JarFileContent
     /// </summary>
     private string GetStartingPoint(EntityType filePath, EntityType path, EntityType fileName)
     {
-      var sPoint = string.Empty;
+      var startingPoint = string.Empty;
 
       if (filePath != null)
       {
-        sPoint = filePath.Value;
+        startingPoint = filePath.Value;
       }
 
       if (path != null && fileName != null)
@@ -236,11 +234,11 @@ namespace Scap.ProbesEx.Collection.JarFileContent
         if (path.Operation == OperationEnumeration.Equals ||
             path.Operation == OperationEnumeration.PatternMatch)
         {
-          sPoint = path.Value;
+          startingPoint = path.Value;
         }
       }
 
-      return sPoint;
+      return startingPoint;
     }
 
     private string GetManifest(string filePath)
