@@ -84,7 +84,7 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 				// parameters and select may be absent, and then they become empty dictionaries.
 				// Each field name becomes a key, so two fields with the same name make
 				// ToDictionary throw.
-				Parameters = resolvedObject.Entities.Element(PARAMETRS_STRING)?.Fields?
+				Parameters = resolvedObject.Entities.Element(PARAMETERS_STRING)?.Fields?
 					.ToDictionary(p => p.Name, p => (EntitySimpleBaseType)p) ?? new Dictionary<string, EntitySimpleBaseType>(0);
 
 				Select = resolvedObject.Entities.Element(SELECT_STRING)?.Fields?
@@ -105,7 +105,7 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 			public EntityCmdletVerbType Verb { get; }
 			[DescriptionAttribute(NOUN_STRING)]
 			public EntitySimpleBaseType Noun { get; }
-			[DescriptionAttribute(PARAMETRS_STRING)]
+			[DescriptionAttribute(PARAMETERS_STRING)]
 			public IDictionary<string, EntitySimpleBaseType> Parameters { get; }
 			[DescriptionAttribute(SELECT_STRING)]
 			public IDictionary<string, EntitySimpleBaseType> Select { get; }
@@ -119,9 +119,9 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 			/// <summary>
 			/// The implicit conversion back hands out the wrapped object itself, not a copy.
 			/// </summary>
-			public static implicit operator ResolvedObject(CmdletObject cmdletObjectEx)
+			public static implicit operator ResolvedObject(CmdletObject cmdletObject)
 			{
-				return cmdletObjectEx.ResolvedObject;
+				return cmdletObject.ResolvedObject;
 			}
 
 			public static explicit operator CmdletObject(ResolvedObject resolvedObject)
@@ -136,19 +136,19 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 		{
 			#region Public Constructors
 
-			public AvailableModule(string nameModule, Guid guidModule, string versionModule)
+			public AvailableModule(string name, Guid guid, string version)
 			{
-				Name = nameModule;
-				Guid = guidModule;
-				Version = versionModule;
+				Name = name;
+				Guid = guid;
+				Version = version;
 				Type = ModuleType.Module;
 			}
 
-			public AvailableModule(string nameModule, string versionModule)
+			public AvailableModule(string name, string version)
 			{
-				Name = nameModule;
+				Name = name;
 				Guid = Guid.Empty;
-				Version = versionModule;
+				Version = version;
 				Type = ModuleType.SnapIn;
 			}
 
@@ -260,7 +260,7 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 		public const string VERB_STRING = "verb";
 		public const string NOUN_STRING = "noun";
 
-		public const string PARAMETRS_STRING = "parameters";
+		public const string PARAMETERS_STRING = "parameters";
 		public const string SELECT_STRING = "select";
 
 		public const string VALUE_STRING = "value";
@@ -514,7 +514,7 @@ namespace Scap.ProbesEx.Collection.Cmdlet
 			item.Entities.Add(new EntityItemType(MODULE_VERSION_STRING, module.Version, DatatypeEnumeration.Version));
 			item.Entities.Add(new EntityItemType(VERB_STRING, cmdletObject.Verb.Value));
 			item.Entities.Add(new EntityItemType(NOUN_STRING, cmdletObject.Noun.Value));
-			item.Entities.Add(cmdletObject.Parameters.ToItemRecord(PARAMETRS_STRING));
+			item.Entities.Add(cmdletObject.Parameters.ToItemRecord(PARAMETERS_STRING));
 			item.Entities.Add(cmdletObject.Select.ToItemRecord(SELECT_STRING));
 			foreach (var psObject in psObjects)
 			{
