@@ -35,10 +35,9 @@ namespace Scap.Api
         public event EventHandler<OvalStatusEventArgs> OvalStatusChanged;
         private void OnOvalStatusChanged(OvalStatusEventArgs e)
         {
-            // Copied to a local first, so a handler removed on another thread between the null
+            // The ?. reads the event once, so a handler removed on another thread between the null
             // check and the call cannot cause a null reference.
-            var handler = OvalStatusChanged;
-            handler?.Invoke(this, e);
+            OvalStatusChanged?.Invoke(this, e);
         }
 
         /// <summary>
@@ -113,8 +112,7 @@ namespace Scap.Api
         public string[] GetDefinitionIds()
         {
             // Throws if no Load has run, because Document is still null.
-            var ids = Document.Definitions.Keys.ToArray();
-            return ids;
+            return Document.Definitions.Keys.ToArray();
         }
 
         /// <summary>
