@@ -97,8 +97,7 @@ namespace Scap.Api
             CreateOutputDirIfNothing(Path.GetDirectoryName(path));
             if (toHtml)
             {
-                var content = XmlTransformer.TransformToHtmlString(SchemaDocument);
-                File.WriteAllText(path, content);
+                File.WriteAllText(path, XmlTransformer.TransformToHtmlString(SchemaDocument));
             }
             else
             {
@@ -107,7 +106,7 @@ namespace Scap.Api
         }
 
         /// <summary>
-        /// Saves data to working dirrectory.
+        /// Saves data to working directory.
         /// </summary>
         /// <returns>Saved file path.</returns>
         public string Save(bool toHtml = false)
@@ -126,9 +125,8 @@ namespace Scap.Api
             // XML is written.
             if (_isOvalResultsScheme.Value && toHtml)
             {
-                var content = XmlTransformer.TransformToHtmlString(SchemaDocument);
                 filePath = Path.Combine(SaveDirectory, string.IsNullOrEmpty(FileNamePrefix) ? "results.html" : FileNamePrefix + "-results.html");
-                File.WriteAllText(filePath, content);
+                File.WriteAllText(filePath, XmlTransformer.TransformToHtmlString(SchemaDocument));
             }
             else
             {
