@@ -50,7 +50,7 @@ namespace Scap.Bridge.Oval.Results
                 new XAttribute(XNamespace.Xmlns + "oval", Ns.OvalCommon),
                 new XAttribute(XNamespace.Xmlns + "oval-res", Res),
                 About.Instance.GetGenerator(Res),
-                WriteDirectives(Res + "directives", directives.Directives, new XAttribute("include_source_definitions", includeSource ? "true" : "false")),
+                WriteDirectives(Res + "directives", directives.Directives, new XAttribute("include_source_definitions", includeSource.ToOvalString())),
                 directives.ClassDirectives.Select(c => WriteDirectives(Res + "class_directives", c.Value, new XAttribute("class", c.Key))),
                 includeSource ? new XElement(document.Source) : null,
                 new XElement(Res + "results", system));
@@ -87,7 +87,7 @@ namespace Scap.Bridge.Oval.Results
         private static XElement WriteDirectives(XName name, Dictionary<ResultEnumeration, DirectiveType> directives, XAttribute attribute)
         {
             return new XElement(name, attribute, OvalDirectives.Results.Select(r => new XElement(Res + DirectiveName(r),
-                new XAttribute("reported", directives[r].Reported ? "true" : "false"),
+                new XAttribute("reported", directives[r].Reported.ToOvalString()),
                 new XAttribute("content", directives[r].Content.GetNameOrDescription()))));
         }
 
