@@ -103,7 +103,7 @@ namespace Scap.Bridge.Oval.Comparers
 
         protected override bool Apply(OperationEnumeration op, string actual, string expected, CompareOptions options)
         {
-            Func<string, string, int> compare = IsDpkg(options) ? (Func<string, string, int>)VersionAlgorithms.DpkgVerRevCmp : VersionAlgorithms.RpmVerCmp;
+            Func<string, string, int> compare = IsDpkg(options) ? VersionAlgorithms.DpkgVerRevCmp : VersionAlgorithms.RpmVerCmp;
             string[] left = Split(actual), right = Split(expected);
             var cmp = VersionAlgorithms.CompareDigits(left[0], right[0]);
             if (cmp == 0)
