@@ -74,7 +74,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         private const uint STYPE_IPC_TEMPORARY = 0x80000003;
 
         // See: https://docs.microsoft.com/en-us/windows/desktop/CIMWin32Prov/class-formats
-        private static readonly Dictionary<PhysicalMemory.FormFactorValues, string> FormaFactorNames = new Dictionary<PhysicalMemory.FormFactorValues, string>()
+        private static readonly Dictionary<PhysicalMemory.FormFactorValues, string> FormFactorNames = new Dictionary<PhysicalMemory.FormFactorValues, string>()
         {
             { PhysicalMemory.FormFactorValues.BGA, "BGA" },
             { PhysicalMemory.FormFactorValues.DIMM, "DIMM" },
@@ -108,7 +108,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// Lookups throw KeyNotFoundException for values not listed, and callers catch that per
         /// field. NULL_ENUM_VALUE maps to "", so nothing is written for it.
         /// </summary>
-        private static readonly Dictionary<CDROMDrive.AvailabilityValues, string> AvailabilityValues = new Dictionary<CDROMDrive.AvailabilityValues, string>()
+        private static readonly Dictionary<CDROMDrive.AvailabilityValues, string> AvailabilityNames = new Dictionary<CDROMDrive.AvailabilityValues, string>()
         {
             { CDROMDrive.AvailabilityValues.NULL_ENUM_VALUE, "" },
             { CDROMDrive.AvailabilityValues.Not_Applicable, "Not applicable" },
@@ -135,7 +135,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         };
 
         /// <summary>
-        /// Same rules as AvailabilityValues: unlisted roles throw, and NULL_ENUM_VALUE writes
+        /// Same rules as AvailabilityNames: unlisted roles throw, and NULL_ENUM_VALUE writes
         /// nothing.
         /// </summary>
         private static readonly Dictionary<DomainRoleValues, string> DomainRoles = new Dictionary<DomainRoleValues, string>()
@@ -233,7 +233,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 if (hardware["LogicalDrives"] != null)
                     AddLogicalDrives(xmlDoc, environment, scope);
                 if (hardware["USBDevices"] != null)
-                    AddUSbDevices(xmlDoc, environment, scope);
+                    AddUsbDevices(xmlDoc, environment, scope);
             }
 
             var software = _profiles["Software"];
@@ -890,7 +890,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["Availability"] != null)
-                            AddElement("Availability", AvailabilityValues[cdRomDrv.Availability], doc, pdd);
+                            AddElement("Availability", AvailabilityNames[cdRomDrv.Availability], doc, pdd);
                     }
                     catch (Exception e)
                     {
@@ -1077,7 +1077,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["MemorySlots"]["MemorySlot"]["FormFactor"] != null)
-                            AddElement("FormFactor", FormaFactorNames[physicalRam.FormFactor], doc, memory);
+                            AddElement("FormFactor", FormFactorNames[physicalRam.FormFactor], doc, memory);
                     }
                     catch (Exception e)
                     {
@@ -1912,7 +1912,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// USBSTOR value found by GetActiveUsbNames contains its name. StdRegProv is called without
         /// hDefKey, so HKEY_LOCAL_MACHINE is read.
         /// </summary>
-        private void AddUSbDevices(XmlDocument doc, XmlElement rootEl, ManagementScope scope = null)
+        private void AddUsbDevices(XmlDocument doc, XmlElement rootEl, ManagementScope scope = null)
         {
             Logger.Info("Adding UsbDevices...");
             OnGettingSysInfo(new SysInfoEventArgs("USBDevices", 0));
@@ -2197,7 +2197,7 @@ namespace Check.R.Crawlers.SystemInfoLib
 
         /// <summary>
         /// Collects the string values under services\Disk\Enum that start with "USBSTOR".
-        /// Exceptions are not caught here; AddUSbDevices catches them.
+        /// Exceptions are not caught here; AddUsbDevices catches them.
         /// </summary>
         private static List<string> GetActiveUsbNames(ManagementScope scope)
         {
@@ -2629,7 +2629,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// set and ToString throws. The catch then logs at Error level and returns "", so callers
         /// cannot tell a missing value from a failed read.
         /// </summary>
-        private static string GetRegValue(ManagementScope scope, string subKeyName, string valeName)
+        private static string GetRegValue(ManagementScope scope, string subKeyName, string valueName)
         {
             ManagementClass hive;
             if (scope != null)
@@ -2645,7 +2645,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             {
                 ManagementBaseObject inputArgs = hive.GetMethodParameters("GetStringValue");
                 inputArgs["sSubKeyName"] = subKeyName;
-                inputArgs["sValueName"] = valeName;
+                inputArgs["sValueName"] = valueName;
                 ManagementBaseObject outputParams = hive.InvokeMethod("GetStringValue", inputArgs, null);
 
                 return outputParams["sValue"].ToString();
