@@ -514,14 +514,13 @@ namespace Check.R.Crawlers.SystemInfoLib
 
                 foreach (var adapter in adapters)
                 {
-                    var adapter1 = adapter;
-                    var configuration = adapterConfigurations[adapter1.Caption];
+                    var configuration = adapterConfigurations[adapter.Caption];
 
                     // Only adapters whose NetConnectionStatus is not 0 get an element. The id
                     // joins DeviceID and MAC, e.g. "7 / 00:11:22:33:44:55".
-                    if (adapter1.NetConnectionStatus != 0)
+                    if (adapter.NetConnectionStatus != 0)
                     {
-                        var id = adapter1.DeviceID + " / " + adapter1.MACAddress;
+                        var id = adapter.DeviceID + " / " + adapter.MACAddress;
                         XmlElement netInfoEl = doc.CreateElement("Adapter");
                         netInfoEl.SetAttribute("id", id);
                         netInfoEl.SetAttribute("title", adapter.Name);
@@ -530,11 +529,11 @@ namespace Check.R.Crawlers.SystemInfoLib
                         // Adapter, IpAddress, Gateway or DnsServer level in the profile therefore
                         // ends the whole section rather than one field.
                         if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["Name"] != null)
-                            AddElement("Name", adapter1.Name, doc, netInfoEl);
+                            AddElement("Name", adapter.Name, doc, netInfoEl);
                         if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["Manufacturer"] != null)
-                            AddElement("Manufacturer", adapter1.Manufacturer, doc, netInfoEl);
+                            AddElement("Manufacturer", adapter.Manufacturer, doc, netInfoEl);
                         if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["MAC"] != null)
-                            AddElement("MAC", adapter1.MACAddress, doc, netInfoEl);
+                            AddElement("MAC", adapter.MACAddress, doc, netInfoEl);
                         if (configuration.IPAddress != null)
                         {
                             if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["IpAddresses"] != null)
@@ -543,14 +542,14 @@ namespace Check.R.Crawlers.SystemInfoLib
                                 var i = 0;
                                 foreach (var ipAddress in configuration.IPAddress)
                                 {
-                                    XmlElement ipAddress1 = doc.CreateElement("IpAddress");
-                                    ipAddress1.SetAttribute("id", id + " / IpAddresses / " + ipAddress);
-                                    ipAddress1.SetAttribute("title", ipAddress);
+                                    XmlElement ipAddressEl = doc.CreateElement("IpAddress");
+                                    ipAddressEl.SetAttribute("id", id + " / IpAddresses / " + ipAddress);
+                                    ipAddressEl.SetAttribute("title", ipAddress);
                                     if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["IpAddresses"]["IpAddress"]["IP"] != null)
-                                        AddElement("IP", ipAddress, doc, ipAddress1);
+                                        AddElement("IP", ipAddress, doc, ipAddressEl);
                                     if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["IpAddresses"]["IpAddress"]["Subnet"] != null)
-                                        AddElement("Subnet", configuration.IPSubnet[i], doc, ipAddress1);
-                                    ipAddresses.AppendChild(ipAddress1);
+                                        AddElement("Subnet", configuration.IPSubnet[i], doc, ipAddressEl);
+                                    ipAddresses.AppendChild(ipAddressEl);
                                     ++i;
                                 }
                                 netInfoEl.AppendChild(ipAddresses);
@@ -1271,84 +1270,84 @@ namespace Check.R.Crawlers.SystemInfoLib
                     el.SetAttribute("Error", "1");
                     return;
                 }
-                foreach (var user1 in LocalUsers)
+                foreach (var account in LocalUsers)
                 {
                     XmlElement user = doc.CreateElement("User");
-                    user.SetAttribute("id", user1.SID);
-                    user.SetAttribute("title", user1.Name);
+                    user.SetAttribute("id", account.SID);
+                    user.SetAttribute("title", account.Name);
 
                     el.AppendChild(user);
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Name"] != null)
-                            AddElement("Name", user1.Name, doc, user);
+                            AddElement("Name", account.Name, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Name: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Name: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Description"] != null)
-                            AddElement("Description", user1.Description, doc, user);
+                            AddElement("Description", account.Description, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Description: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Description: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["SID"] != null)
-                            AddElement("SID", user1.SID, doc, user);
+                            AddElement("SID", account.SID, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User SID: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User SID: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Status"] != null)
-                            AddElement("Status", user1.Status, doc, user);
+                            AddElement("Status", account.Status, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Status: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Status: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["IsPassExpired"] != null)
-                            AddElement("IsPassExpired", user1.PasswordExpires.ToString(), doc, user);
+                            AddElement("IsPassExpired", account.PasswordExpires.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User IsPassExpired: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User IsPassExpired: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["IsPassRequired"] != null)
-                            AddElement("IsPassRequired", user1.PasswordRequired.ToString(), doc, user);
+                            AddElement("IsPassRequired", account.PasswordRequired.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User IsPassRequierd: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User IsPassRequierd: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["IsAllowedToChangePass"] != null)
-                            AddElement("IsAllowedToChangePass", user1.PasswordChangeable.ToString(), doc, user);
+                            AddElement("IsAllowedToChangePass", account.PasswordChangeable.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User IsAllowedToChangePass: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User IsAllowedToChangePass: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Disabled"] != null)
-                            AddElement("Disabled", user1.Disabled.ToString(), doc, user);
+                            AddElement("Disabled", account.Disabled.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Disabled: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Disabled: {account.SID}");
                     }
                 }
             }
@@ -1799,23 +1798,23 @@ namespace Check.R.Crawlers.SystemInfoLib
         {
             Logger.Info("Adding ServiceParams...");
             OnGettingSysInfo(new SysInfoEventArgs("Services", 0));
-            XmlElement iServices = doc.CreateElement("Services");
+            XmlElement servicesEl = doc.CreateElement("Services");
             try
             {
                 var services = GetData<ROOT.CIMV2.Win32.Service>(scope);
                 if (services.Count == 0)
-                    iServices.SetAttribute("Error", "2");
-                rootEl.AppendChild(iServices);
+                    servicesEl.SetAttribute("Error", "2");
+                rootEl.AppendChild(servicesEl);
                 foreach (var service in services)
                 {
-                    XmlElement service1 = doc.CreateElement("Service");
-                    service1.SetAttribute("id", "Services / " + service.Name);
-                    service1.SetAttribute("title", service.DisplayName);
-                    iServices.AppendChild(service1);
+                    XmlElement serviceEl = doc.CreateElement("Service");
+                    serviceEl.SetAttribute("id", "Services / " + service.Name);
+                    serviceEl.SetAttribute("title", service.DisplayName);
+                    servicesEl.AppendChild(serviceEl);
                     try
                     {
                         // Name is written for every service, whatever the profile says.
-                        AddElement("Name", service.Name, doc, service1);
+                        AddElement("Name", service.Name, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1824,7 +1823,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["DisplayName"] != null)
-                            AddElement("DisplayName", service.DisplayName, doc, service1);
+                            AddElement("DisplayName", service.DisplayName, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1833,7 +1832,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["Description"] != null)
-                            AddElement("Description", service.Description, doc, service1);
+                            AddElement("Description", service.Description, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1842,7 +1841,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["Path"] != null)
-                            AddElement("Path", service.PathName, doc, service1);
+                            AddElement("Path", service.PathName, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1851,7 +1850,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["StartType"] != null)
-                            AddElement("StartType", service.StartMode, doc, service1);
+                            AddElement("StartType", service.StartMode, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1860,7 +1859,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["ServiceType"] != null)
-                            AddElement("ServiceType", service.ServiceType, doc, service1);
+                            AddElement("ServiceType", service.ServiceType, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1869,7 +1868,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["State"] != null)
-                            AddElement("State", service.State, doc, service1);
+                            AddElement("State", service.State, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1891,7 +1890,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                             var securityDescriptor = new ROOT.CIMV2.Win32.SecurityDescriptor(descriptor);
                             var account = (string)securityDescriptor.Owner["Name"];
                             if (!string.IsNullOrEmpty(account))
-                                AddElement("Account", account, doc, service1);
+                                AddElement("Account", account, doc, serviceEl);
                         }
                     }
                     catch (Exception e)
@@ -1975,15 +1974,15 @@ namespace Check.R.Crawlers.SystemInfoLib
                             if (!devIsUsb)
                                 continue;
 
-                            XmlElement el1 = doc.CreateElement("USBDevice");
-                            el1.SetAttribute("id", "USBDevices / " + devName);
-                            el1.SetAttribute("title", devName);
+                            XmlElement deviceEl = doc.CreateElement("USBDevice");
+                            deviceEl.SetAttribute("id", "USBDevices / " + devName);
+                            deviceEl.SetAttribute("title", devName);
 
                             var curSubKey = key + "\\" + devName;
 
                             try
                             {
-                                AddElement("Id", devName, doc, el1);
+                                AddElement("Id", devName, doc, deviceEl);
                             }
                             catch (Exception e)
                             {
@@ -1992,7 +1991,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                             try
                             {
                                 if (_profiles["Hardware"]["USBDevices"]["USBDevice"]["Name"] != null)
-                                    AddElement("Name", GetRegValue(scope, curSubKey, "FriendlyName"), doc, el1);
+                                    AddElement("Name", GetRegValue(scope, curSubKey, "FriendlyName"), doc, deviceEl);
                             }
                             catch (Exception e)
                             {
@@ -2001,7 +2000,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                             try
                             {
                                 if (_profiles["Hardware"]["USBDevices"]["USBDevice"]["Type"] != null)
-                                    AddElement("Type", GetRegValue(scope, curSubKey, "Class"), doc, el1);
+                                    AddElement("Type", GetRegValue(scope, curSubKey, "Class"), doc, deviceEl);
                             }
                             catch (Exception e)
                             {
@@ -2010,7 +2009,7 @@ namespace Check.R.Crawlers.SystemInfoLib
 
                             // A device element is appended only after its fields are filled, and
                             // only for matched instances.
-                            el.AppendChild(el1);
+                            el.AppendChild(deviceEl);
                         }
                     }
                 }
