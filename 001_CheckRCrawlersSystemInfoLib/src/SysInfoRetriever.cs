@@ -189,18 +189,18 @@ namespace Check.R.Crawlers.SystemInfoLib
             root.SetAttribute("id", Guid.NewGuid().ToString());
             xmlDoc.AppendChild(root);
 
-            var node = xJob["settings"];
+            var settings = xJob["settings"];
 
             Logger.Info("Getting profiles...");
             _profiles = null;
-            if (node != null && node["inventory_profiles"] != null)
+            if (settings != null && settings["inventory_profiles"] != null)
             {
                 // The profile is copied into its own document, so later lookups do not depend on
                 // xJob. A chained lookup such as _profiles["Hardware"]["BIOS"]["UUID"] returns
                 // null when the last name is missing. It throws NullReferenceException when a
                 // middle one is missing; most Add methods catch that per field.
                 var xmlDocument = new XmlDocument();
-                xmlDocument.LoadXml(node["inventory_profiles"].OuterXml);
+                xmlDocument.LoadXml(settings["inventory_profiles"].OuterXml);
                 _profiles = xmlDocument["inventory_profiles"];
             }
             if (_profiles == null)
@@ -211,29 +211,29 @@ namespace Check.R.Crawlers.SystemInfoLib
             var hardware = _profiles["Hardware"];
             if (hardware != null)
             {
-                XmlElement environment = xmlDoc.CreateElement("Hardware");
-                root.AppendChild(environment);
+                XmlElement hardwareEl = xmlDoc.CreateElement("Hardware");
+                root.AppendChild(hardwareEl);
 
                 if (hardware["CPUs"] != null)
-                    AddCpuParams(xmlDoc, environment, scope);
+                    AddCpuParams(xmlDoc, hardwareEl, scope);
                 if (hardware["MotherBoard"] != null)
-                    AddMotherBoard(xmlDoc, environment, scope);
+                    AddMotherBoard(xmlDoc, hardwareEl, scope);
                 if (hardware["BIOS"] != null)
-                    AddBiosInfo(xmlDoc, environment, scope);
+                    AddBiosInfo(xmlDoc, hardwareEl, scope);
                 if (hardware["MemorySlots"] != null)
-                    AddPhysicalMemory(xmlDoc, environment, scope);
+                    AddPhysicalMemory(xmlDoc, hardwareEl, scope);
                 if (hardware["VideoControllers"] != null)
-                    AddVideoControllers(xmlDoc, environment, scope);
+                    AddVideoControllers(xmlDoc, hardwareEl, scope);
                 if (hardware["NetworkAdapters"] != null)
-                    AddNetworkAdapters(xmlDoc, environment, scope);
+                    AddNetworkAdapters(xmlDoc, hardwareEl, scope);
                 if (hardware["PhysicalDrives"] != null)
-                    AddPhysicalDrives(xmlDoc, environment, scope);
+                    AddPhysicalDrives(xmlDoc, hardwareEl, scope);
                 if (hardware["CdRomDrives"] != null)
-                    AddCdRomDrives(xmlDoc, environment, scope);
+                    AddCdRomDrives(xmlDoc, hardwareEl, scope);
                 if (hardware["LogicalDrives"] != null)
-                    AddLogicalDrives(xmlDoc, environment, scope);
+                    AddLogicalDrives(xmlDoc, hardwareEl, scope);
                 if (hardware["USBDevices"] != null)
-                    AddUsbDevices(xmlDoc, environment, scope);
+                    AddUsbDevices(xmlDoc, hardwareEl, scope);
             }
 
             var software = _profiles["Software"];
@@ -440,15 +440,15 @@ namespace Check.R.Crawlers.SystemInfoLib
         private static List<T> GetData<T>(ManagementScope scope = null, string condition = null)
         {
             var retVal = new List<T>();
-            var typeName = typeof(T);
+            var type = typeof(T);
 
             try
             {
                 // Get the WMI classname from the hard-coded declaration
-                var classNameField = typeName.GetField("CreatedClassName", BindingFlags.Static | BindingFlags.NonPublic);
+                var classNameField = type.GetField("CreatedClassName", BindingFlags.Static | BindingFlags.NonPublic);
                 if (classNameField == null)
                 {
-                    Logger.Error($"WMI query building: unable to get field \"CreatedClassName\" from type \"{typeName}\"");
+                    Logger.Error($"WMI query building: unable to get field \"CreatedClassName\" from type \"{type}\"");
                     return retVal;
                 }
 
@@ -460,7 +460,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 }
                 catch (Exception eNameGet)
                 {
-                    Logger.Error(eNameGet, $"WMI query building: failed to get WMI class name for type \"{typeName}\"");
+                    Logger.Error(eNameGet, $"WMI query building: failed to get WMI class name for type \"{type}\"");
                     return retVal;
                 }
 
@@ -474,7 +474,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     using var results = searcher.Get();
                     foreach (ManagementObject managementObject in results)
                     {
-                        var res = Activator.CreateInstance(typeName, managementObject);
+                        var res = Activator.CreateInstance(type, managementObject);
                         retVal.Add((T)res);
                     }
                 }
@@ -485,7 +485,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             }
             catch (Exception e)
             {
-                Logger.Error(e, $"An error occurred while getting data for a type \"{typeName}\"");
+                Logger.Error(e, $"An error occurred while getting data for a type \"{type}\"");
             }
 
             return retVal;
@@ -622,19 +622,19 @@ namespace Check.R.Crawlers.SystemInfoLib
             OnGettingSysInfo(new SysInfoEventArgs("BIOS", 0));
             try
             {
-                var bios = GetData<ROOT.CIMV2.Win32.BIOS>(scope);
+                var biosList = GetData<ROOT.CIMV2.Win32.BIOS>(scope);
                 XmlElement biosEl = doc.CreateElement("BIOS");
                 // The element is appended even when no BIOS instance is returned. In that case the
                 // [0] below throws, and the outer catch leaves BIOS holding only Error=2. Each
                 // field below has its own try, so one failing field does not drop the others.
-                if (bios.Count == 0)
+                if (biosList.Count == 0)
                     biosEl.SetAttribute("Error", "2");
                 rootEl.AppendChild(biosEl);
-                var computerSystemProduct = bios[0];
+                var bios = biosList[0];
                 try
                 {
                     if (_profiles["Hardware"]["BIOS"]["Caption"] != null)
-                        AddElement("Caption", computerSystemProduct.Caption, doc, biosEl);
+                        AddElement("Caption", bios.Caption, doc, biosEl);
                 }
                 catch (Exception e)
                 {
@@ -643,7 +643,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Hardware"]["BIOS"]["Manufacturer"] != null)
-                        AddElement("Manufacturer", computerSystemProduct.Manufacturer, doc, biosEl);
+                        AddElement("Manufacturer", bios.Manufacturer, doc, biosEl);
                 }
                 catch (Exception e)
                 {
@@ -684,13 +684,13 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("MotherBoard");
             try
             {
-                var motherBoard = GetData<ROOT.CIMV2.Win32.BaseBoard>(scope);
+                var baseBoards = GetData<ROOT.CIMV2.Win32.BaseBoard>(scope);
                 // With no BaseBoard instance the [0] below throws, and MotherBoard keeps only
                 // Error=2.
-                if (motherBoard.Count == 0)
+                if (baseBoards.Count == 0)
                     el.SetAttribute("Error", "2");
                 rootEl.AppendChild(el);
-                var baseBoard = motherBoard[0];
+                var baseBoard = baseBoards[0];
                 try
                 {
                     if (_profiles["Hardware"]["MotherBoard"]["Name"] != null)
@@ -723,24 +723,24 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("LogicalDrives");
             try
             {
-                var logicalDisk = GetData<ROOT.CIMV2.Win32.LogicalDisk>(scope);
+                var logicalDisks = GetData<ROOT.CIMV2.Win32.LogicalDisk>(scope);
                 // Empty lists in this section get Error=1. BIOS, MotherBoard, OS, CPUs,
                 // VideoControllers, MemorySlots and Services use 2, and ServerFeatures and
                 // QuickFixEngineering use 3 when an exception is caught. The value is part of the
                 // report format for each section.
-                if (logicalDisk.Count == 0)
+                if (logicalDisks.Count == 0)
                     el.SetAttribute("Error", "1");
                 rootEl.AppendChild(el);
-                foreach (var ld in logicalDisk)
+                foreach (var ld in logicalDisks)
                 {
-                    XmlElement ID = doc.CreateElement("Drive");
-                    ID.SetAttribute("id", "LogicalDrives / " + ld.Name);
-                    ID.SetAttribute("title", ld.Name);
-                    el.AppendChild(ID);
+                    XmlElement drive = doc.CreateElement("Drive");
+                    drive.SetAttribute("id", "LogicalDrives / " + ld.Name);
+                    drive.SetAttribute("title", ld.Name);
+                    el.AppendChild(drive);
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["Name"] != null)
-                            AddElement("Name", ld.Name, doc, ID);
+                            AddElement("Name", ld.Name, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -749,7 +749,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["Description"] != null)
-                            AddElement("Description", ld.Description, doc, ID);
+                            AddElement("Description", ld.Description, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -758,7 +758,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["FileSystem"] != null)
-                            AddElement("FileSystem", ld.FileSystem, doc, ID);
+                            AddElement("FileSystem", ld.FileSystem, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -767,7 +767,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["SerialNumber"] != null)
-                            AddElement("SerialNumber", ld.VolumeSerialNumber, doc, ID);
+                            AddElement("SerialNumber", ld.VolumeSerialNumber, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -867,20 +867,20 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("CdRomDrives");
             try
             {
-                var cdRomDrive = GetData<ROOT.CIMV2.Win32.CDROMDrive>(scope);
-                if (cdRomDrive.Count == 0)
+                var cdRomDrives = GetData<ROOT.CIMV2.Win32.CDROMDrive>(scope);
+                if (cdRomDrives.Count == 0)
                     el.SetAttribute("Error", "1");
                 rootEl.AppendChild(el);
-                foreach (var cdRomDrv in cdRomDrive)
+                foreach (var cdRomDrv in cdRomDrives)
                 {
-                    XmlElement pdd = doc.CreateElement("CdRomDrive");
-                    pdd.SetAttribute("id", cdRomDrv.PNPDeviceID);
-                    pdd.SetAttribute("title", cdRomDrv.Name);
-                    el.AppendChild(pdd);
+                    XmlElement drive = doc.CreateElement("CdRomDrive");
+                    drive.SetAttribute("id", cdRomDrv.PNPDeviceID);
+                    drive.SetAttribute("title", cdRomDrv.Name);
+                    el.AppendChild(drive);
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["Caption"] != null)
-                            AddElement("Caption", cdRomDrv.Caption, doc, pdd);
+                            AddElement("Caption", cdRomDrv.Caption, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -889,7 +889,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["Availability"] != null)
-                            AddElement("Availability", AvailabilityNames[cdRomDrv.Availability], doc, pdd);
+                            AddElement("Availability", AvailabilityNames[cdRomDrv.Availability], doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -898,7 +898,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["MediaType"] != null)
-                            AddElement("MediaType", cdRomDrv.MediaType, doc, pdd);
+                            AddElement("MediaType", cdRomDrv.MediaType, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -907,7 +907,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["PNPDeviceID"] != null)
-                            AddElement("PNPDeviceID", cdRomDrv.PNPDeviceID, doc, pdd);
+                            AddElement("PNPDeviceID", cdRomDrv.PNPDeviceID, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -1370,15 +1370,15 @@ namespace Check.R.Crawlers.SystemInfoLib
                 rootEl.AppendChild(el);
                 foreach (var env in environment)
                 {
-                    XmlElement var = doc.CreateElement("EnvVariable");
+                    XmlElement envVariable = doc.CreateElement("EnvVariable");
                     // id is built from Description, while title uses Name.
-                    var.SetAttribute("id", "EnvVariables / " + env.Description);
-                    var.SetAttribute("title", env.Name);
-                    el.AppendChild(var);
+                    envVariable.SetAttribute("id", "EnvVariables / " + env.Description);
+                    envVariable.SetAttribute("title", env.Name);
+                    el.AppendChild(envVariable);
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["Name"] != null)
-                            AddElement("Name", env.Name, doc, var);
+                            AddElement("Name", env.Name, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1387,7 +1387,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["Value"] != null)
-                            AddElement("Value", env.VariableValue, doc, var);
+                            AddElement("Value", env.VariableValue, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1396,7 +1396,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["UserName"] != null)
-                            AddElement("UserName", env.UserName, doc, var);
+                            AddElement("UserName", env.UserName, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1405,7 +1405,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["Description"] != null)
-                            AddElement("Description", env.Description, doc, var);
+                            AddElement("Description", env.Description, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1561,11 +1561,11 @@ namespace Check.R.Crawlers.SystemInfoLib
                     oSparamsEl.SetAttribute("Error", "2");
                 // With no OperatingSystem0 instance this throws, and the outer catch skips every
                 // OS field, the domain fields included.
-                var oSparams = operatingSystems[0];
+                var operatingSystem = operatingSystems[0];
                 try
                 {
                     if (_profiles["Software"]["OS"]["Name"] != null)
-                        AddElement("Name", oSparams.Caption, doc, oSparamsEl);
+                        AddElement("Name", operatingSystem.Caption, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1574,7 +1574,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["ServicePack"] != null)
-                        AddElement("ServicePack", $"{oSparams.ServicePackMajorVersion}.{oSparams.ServicePackMinorVersion}", doc, oSparamsEl);
+                        AddElement("ServicePack", $"{operatingSystem.ServicePackMajorVersion}.{operatingSystem.ServicePackMinorVersion}", doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1583,7 +1583,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Manufacturer"] != null)
-                        AddElement("Manufacturer", oSparams.Manufacturer, doc, oSparamsEl);
+                        AddElement("Manufacturer", operatingSystem.Manufacturer, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1592,7 +1592,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Version"] != null)
-                        AddElement("Version", oSparams.Version, doc, oSparamsEl);
+                        AddElement("Version", operatingSystem.Version, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1601,7 +1601,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Architecture"] != null)
-                        AddElement("Architecture", oSparams.OSArchitecture, doc, oSparamsEl);
+                        AddElement("Architecture", operatingSystem.OSArchitecture, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1610,7 +1610,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["ProductType"] != null)
-                        AddElement("ProductType", oSparams.ProductType.ToString(), doc, oSparamsEl);
+                        AddElement("ProductType", operatingSystem.ProductType.ToString(), doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1619,7 +1619,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["EncryptionLevel"] != null)
-                        AddElement("EncryptionLevel", oSparams.EncryptionLevel.ToString(), doc, oSparamsEl);
+                        AddElement("EncryptionLevel", operatingSystem.EncryptionLevel.ToString(), doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1628,7 +1628,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["SystemDirectory"] != null)
-                        AddElement("SystemDirectory", oSparams.SystemDirectory, doc, oSparamsEl);
+                        AddElement("SystemDirectory", operatingSystem.SystemDirectory, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1637,7 +1637,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["SystemDrive"] != null)
-                        AddElement("SystemDrive", oSparams.SystemDrive, doc, oSparamsEl);
+                        AddElement("SystemDrive", operatingSystem.SystemDrive, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1646,7 +1646,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["CountryCode"] != null)
-                        AddElement("CountryCode", oSparams.CountryCode, doc, oSparamsEl);
+                        AddElement("CountryCode", operatingSystem.CountryCode, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1670,7 +1670,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Organization"] != null)
-                        AddElement("Organization", oSparams.Organization, doc, oSparamsEl);
+                        AddElement("Organization", operatingSystem.Organization, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1679,7 +1679,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["InstallDate"] != null)
-                        AddElement("InstallDate", oSparams.InstallDate.ToString(), doc, oSparamsEl);
+                        AddElement("InstallDate", operatingSystem.InstallDate.ToString(), doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1688,12 +1688,12 @@ namespace Check.R.Crawlers.SystemInfoLib
                 // ComputerSystem is read outside the per-field tries. An empty result throws at
                 // [0], and the outer catch drops the three domain fields after the OS fields above
                 // are already written.
-                var test = GetData<ROOT.CIMV2.Win32.ComputerSystem>(scope);
-                var computerSystemp = test[0];
+                var computerSystems = GetData<ROOT.CIMV2.Win32.ComputerSystem>(scope);
+                var computerSystem = computerSystems[0];
                 try
                 {
                     if (_profiles["Software"]["OS"]["PartOfDomain"] != null)
-                        AddElement("PartOfDomain", computerSystemp.PartOfDomain.ToString(), doc, oSparamsEl);
+                        AddElement("PartOfDomain", computerSystem.PartOfDomain.ToString(), doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1702,7 +1702,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["DomainWorkGroup"] != null)
-                        AddElement("DomainWorkGroup", computerSystemp.Domain, doc, oSparamsEl);
+                        AddElement("DomainWorkGroup", computerSystem.Domain, doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1711,7 +1711,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["DomainRole"] != null)
-                        AddElement("DomainRole", DomainRoles[computerSystemp.DomainRole], doc, oSparamsEl);
+                        AddElement("DomainRole", DomainRoles[computerSystem.DomainRole], doc, oSparamsEl);
                 }
                 catch (Exception e)
                 {
@@ -1918,21 +1918,21 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("USBDevices");
             rootEl.AppendChild(el);
 
-            ManagementClass hive;
+            ManagementClass provider;
             if (scope != null)
             {
-                hive = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
             }
             else
             {
-                hive = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
             }
 
             try
             {
-                ManagementBaseObject inputArgs = hive.GetMethodParameters("EnumKey");
+                ManagementBaseObject inputArgs = provider.GetMethodParameters("EnumKey");
                 inputArgs["sSubKeyName"] = @"SYSTEM\\CurrentControlSet\Enum\USBSTOR";
-                ManagementBaseObject outputParams = hive.InvokeMethod("EnumKey", inputArgs, null);
+                ManagementBaseObject outputParams = provider.InvokeMethod("EnumKey", inputArgs, null);
 
                 var usbNames = GetActiveUsbNames(scope);
 
@@ -1953,7 +1953,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                         // inputArgs is reused for every EnumKey call, so sSubKeyName is
                         // overwritten before each one.
                         inputArgs["sSubKeyName"] = key;
-                        var nameParams = hive.InvokeMethod("EnumKey", inputArgs, null);
+                        var nameParams = provider.InvokeMethod("EnumKey", inputArgs, null);
                         if (nameParams == null)
                             continue;
 
@@ -2033,16 +2033,16 @@ namespace Check.R.Crawlers.SystemInfoLib
             Logger.Info("Adding ServerFeaturesParams...");
             OnGettingSysInfo(new SysInfoEventArgs("ServerFeatures", 0));
 
-            XmlElement feature = doc.CreateElement("ServerFeatures");
+            XmlElement topEl = doc.CreateElement("ServerFeatures");
             try
             {
-                rootEl.AppendChild(feature);
+                rootEl.AppendChild(topEl);
                 // id, title and parentId come straight from each ServerFeature. Error=1 means none
                 // were returned, and Error=3 means something in this try threw.
                 var serverFeatures = GetData<ServerFeature>(scope);
                 if (serverFeatures.Count == 0)
                 {
-                    feature.SetAttribute("Error", "1");
+                    topEl.SetAttribute("Error", "1");
                     return;
                 }
                 foreach (var serverFeature in serverFeatures)
@@ -2051,7 +2051,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     srvFeature.SetAttribute("id", serverFeature.Id);
                     srvFeature.SetAttribute("title", serverFeature.Name);
                     srvFeature.SetAttribute("parentId", serverFeature.ParentId);
-                    feature.AppendChild(srvFeature);
+                    topEl.AppendChild(srvFeature);
 
                     AddElement("Name", serverFeature.Name, doc, srvFeature);
                 }
@@ -2059,7 +2059,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             catch (Exception e)
             {
                 Logger.Error(e, "An error occured while getting the Server Features information.");
-                feature.SetAttribute("Error", "3");
+                topEl.SetAttribute("Error", "3");
             }
         }
 
@@ -2074,13 +2074,13 @@ namespace Check.R.Crawlers.SystemInfoLib
                 rootEl.AppendChild(topEl);
                 // Error=1 means no QuickFixEngineering entries were returned, and Error=3 means
                 // something in this try threw. Each update's id and title are its HotFixId.
-                var data = GetData<QuickFixEngineering>(scope);
-                if (data.Count == 0)
+                var updates = GetData<QuickFixEngineering>(scope);
+                if (updates.Count == 0)
                 {
                     topEl.SetAttribute("Error", "1");
                     return;
                 }
-                foreach (var qfe in data)
+                foreach (var qfe in updates)
                 {
                     var element = doc.CreateElement("Update");
                     element.SetAttribute("id", qfe.HotFixId);
@@ -2202,32 +2202,32 @@ namespace Check.R.Crawlers.SystemInfoLib
         {
             var retVal = new List<string>();
 
-            ManagementClass hive;
+            ManagementClass provider;
             if (scope != null)
             {
-                hive = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
             }
             else
             {
-                hive = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
             }
 
-            ManagementBaseObject inputArgs = hive.GetMethodParameters("EnumValues");
+            ManagementBaseObject inputArgs = provider.GetMethodParameters("EnumValues");
             inputArgs["sSubKeyName"] = @"SYSTEM\\CurrentControlSet\services\Disk\Enum";
-            ManagementBaseObject outputParams = hive.InvokeMethod("EnumValues", inputArgs, null);
+            ManagementBaseObject outputParams = provider.InvokeMethod("EnumValues", inputArgs, null);
 
             if (outputParams != null)
             {
-                string[] keyNames = (string[])outputParams["sNames"];
+                string[] valueNames = (string[])outputParams["sNames"];
                 int[] types = (int[])outputParams["Types"];
 
-                // keyNames and types are parallel arrays from EnumValues. Type 1 is REG_SZ, the
+                // valueNames and types are parallel arrays from EnumValues. Type 1 is REG_SZ, the
                 // only type GetStringValue reads.
                 for (int i = 0; i < types.Length; i++)
                 {
                     if (types[i] == 1)
                     {
-                        var name = GetRegValue(scope, @"SYSTEM\\CurrentControlSet\services\Disk\Enum", keyNames[i]);
+                        var name = GetRegValue(scope, @"SYSTEM\\CurrentControlSet\services\Disk\Enum", valueNames[i]);
                         if (name.StartsWith("USBSTOR"))
                             retVal.Add(name);
                     }
@@ -2378,16 +2378,16 @@ namespace Check.R.Crawlers.SystemInfoLib
                         // underscore and dash, such as ".DEFAULT", fails the match. The product is
                         // then skipped entirely rather than listed without a user.
                         var regex = new Regex("^\\\\([\\w-]+)\\\\", RegexOptions.IgnoreCase);
-                        var userSidRegEx = regex.Match(registryBranch);
-                        if (!userSidRegEx.Groups[1].Success)
+                        var userSidMatch = regex.Match(registryBranch);
+                        if (!userSidMatch.Groups[1].Success)
                         {
                             continue;
                         }
 
-                        var userArray = LocalUsers.FirstOrDefault(x => x.SID == userSidRegEx.Groups[1].Value);
-                        if (userArray != null)
+                        var user = LocalUsers.FirstOrDefault(x => x.SID == userSidMatch.Groups[1].Value);
+                        if (user != null)
                         {
-                            product.User = userArray.Name;
+                            product.User = user.Name;
                         }
                     }
                     // The order of these tests decides the bucket when several hold. First come
@@ -2432,16 +2432,16 @@ namespace Check.R.Crawlers.SystemInfoLib
                         if (product.WindowsInstaller == "1")
                         {
                             var regex = new Regex(@"^\{([\w-]+)\}$", RegexOptions.IgnoreCase);
-                            var uninstKeyNameRegEx = regex.Match(subKeyName);
+                            var uninstKeyNameMatch = regex.Match(subKeyName);
 
-                            if (!uninstKeyNameRegEx.Groups[1].Success)
+                            if (!uninstKeyNameMatch.Groups[1].Success)
                             {
                                 continue;
                             }
 
                             // Example: key "{12345678-ABCD-EF01-2345-6789ABCDEF01}" opens msi
                             // subkey "87654321DCBA10FE32547698BADCFE10".
-                            var winInstKeyName = ConvertUKeyNameToWIKeyName(uninstKeyNameRegEx.Groups[1].Value);
+                            var winInstKeyName = ConvertUKeyNameToWIKeyName(uninstKeyNameMatch.Groups[1].Value);
                             var msiKey = msiReg.OpenSubKey(winInstKeyName);
 
                             // Trying to get a caption from the subkey opened
@@ -2539,10 +2539,10 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// Maps Win32_Share Type to text. The second four values are the first four plus
         /// 0x80000000, e.g. 0x80000001 gives "Print Queue Admin". Unlisted values give "".
         /// </summary>
-        private static string GetShareTypeString(uint p)
+        private static string GetShareTypeString(uint shareType)
         {
             // See https://docs.microsoft.com/en-us/windows/desktop/CIMWin32Prov/win32-share
-            switch (p)
+            switch (shareType)
             {
                 case STYPE_DISKTREE:
                     return "Disk Drive";
@@ -2630,22 +2630,22 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// </summary>
         private static string GetRegValue(ManagementScope scope, string subKeyName, string valueName)
         {
-            ManagementClass hive;
+            ManagementClass provider;
             if (scope != null)
             {
-                hive = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
             }
             else
             {
-                hive = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
             }
 
             try
             {
-                ManagementBaseObject inputArgs = hive.GetMethodParameters("GetStringValue");
+                ManagementBaseObject inputArgs = provider.GetMethodParameters("GetStringValue");
                 inputArgs["sSubKeyName"] = subKeyName;
                 inputArgs["sValueName"] = valueName;
-                ManagementBaseObject outputParams = hive.InvokeMethod("GetStringValue", inputArgs, null);
+                ManagementBaseObject outputParams = provider.InvokeMethod("GetStringValue", inputArgs, null);
 
                 return outputParams["sValue"].ToString();
             }
