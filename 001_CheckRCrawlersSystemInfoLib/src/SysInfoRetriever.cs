@@ -424,7 +424,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, $"An error occured while getting the OS type.");
+                Logger.Error(ex, "An error occured while getting the OS type.");
             }
 
             return retVal;
@@ -455,8 +455,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 string className;
                 try
                 {
-                    var classNameValue = classNameField.GetValue(null);
-                    className = classNameValue.ToString();
+                    className = classNameField.GetValue(null).ToString();
                 }
                 catch (Exception eNameGet)
                 {
@@ -474,8 +473,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     using var results = searcher.Get();
                     foreach (ManagementObject managementObject in results)
                     {
-                        var res = Activator.CreateInstance(type, managementObject);
-                        retVal.Add((T)res);
+                        retVal.Add((T)Activator.CreateInstance(type, managementObject));
                     }
                 }
                 catch (Exception eQuery)
@@ -662,7 +660,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                         if (!string.IsNullOrEmpty(uuid) && !allOfZero.Match(uuid).Success
                                                         && !fPattern.Match(uuid).Success)
                         {
-                            AddElement("UUID", csProducts.First().Uuid, doc, biosEl);
+                            AddElement("UUID", uuid, doc, biosEl);
                         }
                     }
                 }
@@ -1556,16 +1554,15 @@ namespace Check.R.Crawlers.SystemInfoLib
                 var operatingSystems = GetData<ROOT.CIMV2.Win32.OperatingSystem0>(scope);
                 // This method creates no element of its own. OS fields, and Error=2 on an empty
                 // result, go directly on the element passed in.
-                XmlElement oSparamsEl = rootEl;
                 if (operatingSystems.Count == 0)
-                    oSparamsEl.SetAttribute("Error", "2");
+                    rootEl.SetAttribute("Error", "2");
                 // With no OperatingSystem0 instance this throws, and the outer catch skips every
                 // OS field, the domain fields included.
                 var operatingSystem = operatingSystems[0];
                 try
                 {
                     if (_profiles["Software"]["OS"]["Name"] != null)
-                        AddElement("Name", operatingSystem.Caption, doc, oSparamsEl);
+                        AddElement("Name", operatingSystem.Caption, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1574,7 +1571,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["ServicePack"] != null)
-                        AddElement("ServicePack", $"{operatingSystem.ServicePackMajorVersion}.{operatingSystem.ServicePackMinorVersion}", doc, oSparamsEl);
+                        AddElement("ServicePack", $"{operatingSystem.ServicePackMajorVersion}.{operatingSystem.ServicePackMinorVersion}", doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1583,7 +1580,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Manufacturer"] != null)
-                        AddElement("Manufacturer", operatingSystem.Manufacturer, doc, oSparamsEl);
+                        AddElement("Manufacturer", operatingSystem.Manufacturer, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1592,7 +1589,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Version"] != null)
-                        AddElement("Version", operatingSystem.Version, doc, oSparamsEl);
+                        AddElement("Version", operatingSystem.Version, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1601,7 +1598,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Architecture"] != null)
-                        AddElement("Architecture", operatingSystem.OSArchitecture, doc, oSparamsEl);
+                        AddElement("Architecture", operatingSystem.OSArchitecture, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1610,7 +1607,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["ProductType"] != null)
-                        AddElement("ProductType", operatingSystem.ProductType.ToString(), doc, oSparamsEl);
+                        AddElement("ProductType", operatingSystem.ProductType.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1619,7 +1616,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["EncryptionLevel"] != null)
-                        AddElement("EncryptionLevel", operatingSystem.EncryptionLevel.ToString(), doc, oSparamsEl);
+                        AddElement("EncryptionLevel", operatingSystem.EncryptionLevel.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1628,7 +1625,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["SystemDirectory"] != null)
-                        AddElement("SystemDirectory", operatingSystem.SystemDirectory, doc, oSparamsEl);
+                        AddElement("SystemDirectory", operatingSystem.SystemDirectory, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1637,7 +1634,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["SystemDrive"] != null)
-                        AddElement("SystemDrive", operatingSystem.SystemDrive, doc, oSparamsEl);
+                        AddElement("SystemDrive", operatingSystem.SystemDrive, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1646,7 +1643,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["CountryCode"] != null)
-                        AddElement("CountryCode", operatingSystem.CountryCode, doc, oSparamsEl);
+                        AddElement("CountryCode", operatingSystem.CountryCode, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1661,7 +1658,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     if (ieVersion.Length == 0)
                         ieVersion = GetRegValue(scope, @"SOFTWARE\Microsoft\Internet Explorer", "Version");
                     if (ieVersion.Length != 0 && _profiles["Software"]["OS"]["IEVersion"] != null)
-                        AddElement("IEVersion", ieVersion, doc, oSparamsEl);
+                        AddElement("IEVersion", ieVersion, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1670,7 +1667,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Organization"] != null)
-                        AddElement("Organization", operatingSystem.Organization, doc, oSparamsEl);
+                        AddElement("Organization", operatingSystem.Organization, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1679,7 +1676,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["InstallDate"] != null)
-                        AddElement("InstallDate", operatingSystem.InstallDate.ToString(), doc, oSparamsEl);
+                        AddElement("InstallDate", operatingSystem.InstallDate.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1693,7 +1690,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["PartOfDomain"] != null)
-                        AddElement("PartOfDomain", computerSystem.PartOfDomain.ToString(), doc, oSparamsEl);
+                        AddElement("PartOfDomain", computerSystem.PartOfDomain.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1702,7 +1699,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["DomainWorkGroup"] != null)
-                        AddElement("DomainWorkGroup", computerSystem.Domain, doc, oSparamsEl);
+                        AddElement("DomainWorkGroup", computerSystem.Domain, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1711,7 +1708,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["DomainRole"] != null)
-                        AddElement("DomainRole", DomainRoles[computerSystem.DomainRole], doc, oSparamsEl);
+                        AddElement("DomainRole", DomainRoles[computerSystem.DomainRole], doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -2268,8 +2265,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             // into the machine-wide lists. A product present both for the machine and for a user
             // is kept once, as the machine copy, because Union keeps the first list's entry.
             var reg = new Check.R.Crawlers.SystemInfoLib.Registry.WmiRegKey(scope, Microsoft.Win32.RegistryHive.Users, @"\", Microsoft.Win32.RegistryView.Registry32);
-            var subNames = reg.GetSubKeyNames();
-            foreach (var subName in subNames)
+            foreach (var subName in reg.GetSubKeyNames())
             {
                 var retUserDictionary = GetProductsFromRegistryBranch(scope, Microsoft.Win32.RegistryHive.Users,
                     $@"\{subName}\SOFTWARE\\Microsoft\Windows\CurrentVersion\Uninstall",
