@@ -2222,7 +2222,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 // only type GetStringValue reads.
                 for (int i = 0; i < types.Length; i++)
                 {
-                    if (types[i] == 1)
+                    if (types[i] == (int)Microsoft.Win32.RegistryValueKind.String)
                     {
                         var name = GetRegValue(scope, @"SYSTEM\\CurrentControlSet\services\Disk\Enum", valueNames[i]);
                         if (name.StartsWith("USBSTOR"))
