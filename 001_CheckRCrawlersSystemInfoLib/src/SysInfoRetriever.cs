@@ -1419,11 +1419,11 @@ namespace Check.R.Crawlers.SystemInfoLib
 
         /// <summary>
         /// Writes one category of registry products. categoryName must be one of the seven keys
-        /// built in GetProductsFromRegistryBranch and becomes the element name. subprofiles is the
+        /// built in GetProductsFromRegistryBranch and becomes the element name. productProfile is the
         /// profile node whose name and children shape each product element.
         /// </summary>
         private void AddProductParams(XmlDocument doc, XmlElement rootEl, string categoryName,
-                                      XmlElement subprofiles, ManagementScope scope = null)
+                                      XmlElement productProfile, ManagementScope scope = null)
         {
             Logger.Info("Adding ProductParams {0}...", categoryName);
             // ParamName is the category name, so progress notices name each update list
@@ -1456,9 +1456,9 @@ namespace Check.R.Crawlers.SystemInfoLib
                     // Each product element is named after the profile child passed in (Update,
                     // Package, Hotfix, ServicePack or Product), and that node's children decide
                     // which fields are written. If the profile category has no such child,
-                    // subprofiles is null. The first product then ends the category at the outer
+                    // productProfile is null. The first product then ends the category at the outer
                     // catch.
-                    XmlElement prd = doc.CreateElement(subprofiles.Name);
+                    XmlElement prd = doc.CreateElement(productProfile.Name);
                     prd.SetAttribute("id", $"{categoryName} / {product.IdentifyingNumber}");
                     prd.SetAttribute("title", string.IsNullOrEmpty(product.Caption)
                         ? product.IdentifyingNumber
@@ -1466,7 +1466,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     topEl.AppendChild(prd);
                     try
                     {
-                        if (subprofiles["Name"] != null)
+                        if (productProfile["Name"] != null)
                             AddElement("Name", product.Caption, doc, prd);
                     }
                     catch (Exception e)
@@ -1475,7 +1475,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["ReleaseType"] != null)
+                        if (productProfile["ReleaseType"] != null)
                             AddElement("ReleaseType", product.ReleaseType, doc, prd);
                     }
                     catch (Exception e)
@@ -1484,7 +1484,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["Version"] != null)
+                        if (productProfile["Version"] != null)
                             AddElement("Version", product.Version, doc, prd);
                     }
                     catch (Exception e)
@@ -1493,7 +1493,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["Path"] != null)
+                        if (productProfile["Path"] != null)
                             AddElement("Path", product.InstallLocation, doc, prd);
                     }
                     catch (Exception e)
@@ -1502,7 +1502,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["InstallDate"] != null)
+                        if (productProfile["InstallDate"] != null)
                             AddElement("InstallDate", product.InstallDate, doc, prd);
                     }
                     catch (Exception e)
@@ -1511,7 +1511,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["Publisher"] != null)
+                        if (productProfile["Publisher"] != null)
                             AddElement("Publisher", product.Vendor, doc, prd);
                     }
                     catch (Exception e)
@@ -1520,7 +1520,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["IdentifyingNumber"] != null)
+                        if (productProfile["IdentifyingNumber"] != null)
                             AddElement("IdentifyingNumber", product.IdentifyingNumber, doc, prd);
                     }
                     catch (Exception e)
@@ -1529,7 +1529,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["User"] != null)
+                        if (productProfile["User"] != null)
                             AddElement("User", product.User, doc, prd);
                     }
                     catch (Exception e)
