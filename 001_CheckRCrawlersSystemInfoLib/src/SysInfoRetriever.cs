@@ -74,7 +74,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         private const uint STYPE_IPC_TEMPORARY = 0x80000003;
 
         // See: https://docs.microsoft.com/en-us/windows/desktop/CIMWin32Prov/class-formats
-        private static readonly Dictionary<PhysicalMemory.FormFactorValues, string> FormaFactorNames = new Dictionary<PhysicalMemory.FormFactorValues, string>()
+        private static readonly Dictionary<PhysicalMemory.FormFactorValues, string> FormFactorNames = new Dictionary<PhysicalMemory.FormFactorValues, string>()
         {
             { PhysicalMemory.FormFactorValues.BGA, "BGA" },
             { PhysicalMemory.FormFactorValues.DIMM, "DIMM" },
@@ -108,7 +108,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// Lookups throw KeyNotFoundException for values not listed, and callers catch that per
         /// field. NULL_ENUM_VALUE maps to "", so nothing is written for it.
         /// </summary>
-        private static readonly Dictionary<CDROMDrive.AvailabilityValues, string> AvailabilityValues = new Dictionary<CDROMDrive.AvailabilityValues, string>()
+        private static readonly Dictionary<CDROMDrive.AvailabilityValues, string> AvailabilityNames = new Dictionary<CDROMDrive.AvailabilityValues, string>()
         {
             { CDROMDrive.AvailabilityValues.NULL_ENUM_VALUE, "" },
             { CDROMDrive.AvailabilityValues.Not_Applicable, "Not applicable" },
@@ -135,7 +135,7 @@ namespace Check.R.Crawlers.SystemInfoLib
         };
 
         /// <summary>
-        /// Same rules as AvailabilityValues: unlisted roles throw, and NULL_ENUM_VALUE writes
+        /// Same rules as AvailabilityNames: unlisted roles throw, and NULL_ENUM_VALUE writes
         /// nothing.
         /// </summary>
         private static readonly Dictionary<DomainRoleValues, string> DomainRoles = new Dictionary<DomainRoleValues, string>()
@@ -189,18 +189,18 @@ namespace Check.R.Crawlers.SystemInfoLib
             root.SetAttribute("id", Guid.NewGuid().ToString());
             xmlDoc.AppendChild(root);
 
-            var node = xJob["settings"];
+            var settings = xJob["settings"];
 
             Logger.Info("Getting profiles...");
             _profiles = null;
-            if (node != null && node["inventory_profiles"] != null)
+            if (settings != null && settings["inventory_profiles"] != null)
             {
                 // The profile is copied into its own document, so later lookups do not depend on
                 // xJob. A chained lookup such as _profiles["Hardware"]["BIOS"]["UUID"] returns
                 // null when the last name is missing. It throws NullReferenceException when a
                 // middle one is missing; most Add methods catch that per field.
                 var xmlDocument = new XmlDocument();
-                xmlDocument.LoadXml(node["inventory_profiles"].OuterXml);
+                xmlDocument.LoadXml(settings["inventory_profiles"].OuterXml);
                 _profiles = xmlDocument["inventory_profiles"];
             }
             if (_profiles == null)
@@ -211,29 +211,29 @@ namespace Check.R.Crawlers.SystemInfoLib
             var hardware = _profiles["Hardware"];
             if (hardware != null)
             {
-                XmlElement environment = xmlDoc.CreateElement("Hardware");
-                root.AppendChild(environment);
+                XmlElement hardwareEl = xmlDoc.CreateElement("Hardware");
+                root.AppendChild(hardwareEl);
 
                 if (hardware["CPUs"] != null)
-                    AddCpuParams(xmlDoc, environment, scope);
+                    AddCpuParams(xmlDoc, hardwareEl, scope);
                 if (hardware["MotherBoard"] != null)
-                    AddMotherBoard(xmlDoc, environment, scope);
+                    AddMotherBoard(xmlDoc, hardwareEl, scope);
                 if (hardware["BIOS"] != null)
-                    AddBiosInfo(xmlDoc, environment, scope);
+                    AddBiosInfo(xmlDoc, hardwareEl, scope);
                 if (hardware["MemorySlots"] != null)
-                    AddPhysicalMemory(xmlDoc, environment, scope);
+                    AddPhysicalMemory(xmlDoc, hardwareEl, scope);
                 if (hardware["VideoControllers"] != null)
-                    AddVideoControllers(xmlDoc, environment, scope);
+                    AddVideoControllers(xmlDoc, hardwareEl, scope);
                 if (hardware["NetworkAdapters"] != null)
-                    AddNetworkAdapters(xmlDoc, environment, scope);
+                    AddNetworkAdapters(xmlDoc, hardwareEl, scope);
                 if (hardware["PhysicalDrives"] != null)
-                    AddPhysicalDrives(xmlDoc, environment, scope);
+                    AddPhysicalDrives(xmlDoc, hardwareEl, scope);
                 if (hardware["CdRomDrives"] != null)
-                    AddCdRomDrives(xmlDoc, environment, scope);
+                    AddCdRomDrives(xmlDoc, hardwareEl, scope);
                 if (hardware["LogicalDrives"] != null)
-                    AddLogicalDrives(xmlDoc, environment, scope);
+                    AddLogicalDrives(xmlDoc, hardwareEl, scope);
                 if (hardware["USBDevices"] != null)
-                    AddUSbDevices(xmlDoc, environment, scope);
+                    AddUsbDevices(xmlDoc, hardwareEl, scope);
             }
 
             var software = _profiles["Software"];
@@ -424,7 +424,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, $"An error occured while getting the OS type.");
+                Logger.Error(ex, "An error occured while getting the OS type.");
             }
 
             return retVal;
@@ -440,27 +440,26 @@ namespace Check.R.Crawlers.SystemInfoLib
         private static List<T> GetData<T>(ManagementScope scope = null, string condition = null)
         {
             var retVal = new List<T>();
-            var typeName = typeof(T);
+            var type = typeof(T);
 
             try
             {
                 // Get the WMI classname from the hard-coded declaration
-                var classNameField = typeName.GetField("CreatedClassName", BindingFlags.Static | BindingFlags.NonPublic);
+                var classNameField = type.GetField("CreatedClassName", BindingFlags.Static | BindingFlags.NonPublic);
                 if (classNameField == null)
                 {
-                    Logger.Error($"WMI query building: unable to get field \"CreatedClassName\" from type \"{typeName}\"");
+                    Logger.Error($"WMI query building: unable to get field \"CreatedClassName\" from type \"{type}\"");
                     return retVal;
                 }
 
                 string className;
                 try
                 {
-                    var classNameValue = classNameField.GetValue(null);
-                    className = classNameValue.ToString();
+                    className = classNameField.GetValue(null).ToString();
                 }
                 catch (Exception eNameGet)
                 {
-                    Logger.Error(eNameGet, $"WMI query building: failed to get WMI class name for type \"{typeName}\"");
+                    Logger.Error(eNameGet, $"WMI query building: failed to get WMI class name for type \"{type}\"");
                     return retVal;
                 }
 
@@ -474,8 +473,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     using var results = searcher.Get();
                     foreach (ManagementObject managementObject in results)
                     {
-                        var res = Activator.CreateInstance(typeName, managementObject);
-                        retVal.Add((T)res);
+                        retVal.Add((T)Activator.CreateInstance(type, managementObject));
                     }
                 }
                 catch (Exception eQuery)
@@ -485,7 +483,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             }
             catch (Exception e)
             {
-                Logger.Error(e, $"An error occurred while getting data for a type \"{typeName}\"");
+                Logger.Error(e, $"An error occurred while getting data for a type \"{type}\"");
             }
 
             return retVal;
@@ -514,14 +512,13 @@ namespace Check.R.Crawlers.SystemInfoLib
 
                 foreach (var adapter in adapters)
                 {
-                    var adapter1 = adapter;
-                    var configuration = adapterConfigurations[adapter1.Caption];
+                    var configuration = adapterConfigurations[adapter.Caption];
 
                     // Only adapters whose NetConnectionStatus is not 0 get an element. The id
                     // joins DeviceID and MAC, e.g. "7 / 00:11:22:33:44:55".
-                    if (adapter1.NetConnectionStatus != 0)
+                    if (adapter.NetConnectionStatus != 0)
                     {
-                        var id = adapter1.DeviceID + " / " + adapter1.MACAddress;
+                        var id = adapter.DeviceID + " / " + adapter.MACAddress;
                         XmlElement netInfoEl = doc.CreateElement("Adapter");
                         netInfoEl.SetAttribute("id", id);
                         netInfoEl.SetAttribute("title", adapter.Name);
@@ -530,11 +527,11 @@ namespace Check.R.Crawlers.SystemInfoLib
                         // Adapter, IpAddress, Gateway or DnsServer level in the profile therefore
                         // ends the whole section rather than one field.
                         if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["Name"] != null)
-                            AddElement("Name", adapter1.Name, doc, netInfoEl);
+                            AddElement("Name", adapter.Name, doc, netInfoEl);
                         if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["Manufacturer"] != null)
-                            AddElement("Manufacturer", adapter1.Manufacturer, doc, netInfoEl);
+                            AddElement("Manufacturer", adapter.Manufacturer, doc, netInfoEl);
                         if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["MAC"] != null)
-                            AddElement("MAC", adapter1.MACAddress, doc, netInfoEl);
+                            AddElement("MAC", adapter.MACAddress, doc, netInfoEl);
                         if (configuration.IPAddress != null)
                         {
                             if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["IpAddresses"] != null)
@@ -543,14 +540,14 @@ namespace Check.R.Crawlers.SystemInfoLib
                                 var i = 0;
                                 foreach (var ipAddress in configuration.IPAddress)
                                 {
-                                    XmlElement ipAddress1 = doc.CreateElement("IpAddress");
-                                    ipAddress1.SetAttribute("id", id + " / IpAddresses / " + ipAddress);
-                                    ipAddress1.SetAttribute("title", ipAddress);
+                                    XmlElement ipAddressEl = doc.CreateElement("IpAddress");
+                                    ipAddressEl.SetAttribute("id", id + " / IpAddresses / " + ipAddress);
+                                    ipAddressEl.SetAttribute("title", ipAddress);
                                     if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["IpAddresses"]["IpAddress"]["IP"] != null)
-                                        AddElement("IP", ipAddress, doc, ipAddress1);
+                                        AddElement("IP", ipAddress, doc, ipAddressEl);
                                     if (_profiles["Hardware"]["NetworkAdapters"]["Adapter"]["IpAddresses"]["IpAddress"]["Subnet"] != null)
-                                        AddElement("Subnet", configuration.IPSubnet[i], doc, ipAddress1);
-                                    ipAddresses.AppendChild(ipAddress1);
+                                        AddElement("Subnet", configuration.IPSubnet[i], doc, ipAddressEl);
+                                    ipAddresses.AppendChild(ipAddressEl);
                                     ++i;
                                 }
                                 netInfoEl.AppendChild(ipAddresses);
@@ -623,19 +620,19 @@ namespace Check.R.Crawlers.SystemInfoLib
             OnGettingSysInfo(new SysInfoEventArgs("BIOS", 0));
             try
             {
-                var bios = GetData<ROOT.CIMV2.Win32.BIOS>(scope);
+                var biosList = GetData<ROOT.CIMV2.Win32.BIOS>(scope);
                 XmlElement biosEl = doc.CreateElement("BIOS");
                 // The element is appended even when no BIOS instance is returned. In that case the
                 // [0] below throws, and the outer catch leaves BIOS holding only Error=2. Each
                 // field below has its own try, so one failing field does not drop the others.
-                if (bios.Count == 0)
+                if (biosList.Count == 0)
                     biosEl.SetAttribute("Error", "2");
                 rootEl.AppendChild(biosEl);
-                var computerSystemProduct = bios[0];
+                var bios = biosList[0];
                 try
                 {
                     if (_profiles["Hardware"]["BIOS"]["Caption"] != null)
-                        AddElement("Caption", computerSystemProduct.Caption, doc, biosEl);
+                        AddElement("Caption", bios.Caption, doc, biosEl);
                 }
                 catch (Exception e)
                 {
@@ -644,7 +641,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Hardware"]["BIOS"]["Manufacturer"] != null)
-                        AddElement("Manufacturer", computerSystemProduct.Manufacturer, doc, biosEl);
+                        AddElement("Manufacturer", bios.Manufacturer, doc, biosEl);
                 }
                 catch (Exception e)
                 {
@@ -663,7 +660,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                         if (!string.IsNullOrEmpty(uuid) && !allOfZero.Match(uuid).Success
                                                         && !fPattern.Match(uuid).Success)
                         {
-                            AddElement("UUID", csProducts.First().Uuid, doc, biosEl);
+                            AddElement("UUID", uuid, doc, biosEl);
                         }
                     }
                 }
@@ -685,13 +682,13 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("MotherBoard");
             try
             {
-                var motherBoard = GetData<ROOT.CIMV2.Win32.BaseBoard>(scope);
+                var baseBoards = GetData<ROOT.CIMV2.Win32.BaseBoard>(scope);
                 // With no BaseBoard instance the [0] below throws, and MotherBoard keeps only
                 // Error=2.
-                if (motherBoard.Count == 0)
+                if (baseBoards.Count == 0)
                     el.SetAttribute("Error", "2");
                 rootEl.AppendChild(el);
-                var baseBoard = motherBoard[0];
+                var baseBoard = baseBoards[0];
                 try
                 {
                     if (_profiles["Hardware"]["MotherBoard"]["Name"] != null)
@@ -724,24 +721,24 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("LogicalDrives");
             try
             {
-                var logicalDisk = GetData<ROOT.CIMV2.Win32.LogicalDisk>(scope);
+                var logicalDisks = GetData<ROOT.CIMV2.Win32.LogicalDisk>(scope);
                 // Empty lists in this section get Error=1. BIOS, MotherBoard, OS, CPUs,
                 // VideoControllers, MemorySlots and Services use 2, and ServerFeatures and
                 // QuickFixEngineering use 3 when an exception is caught. The value is part of the
                 // report format for each section.
-                if (logicalDisk.Count == 0)
+                if (logicalDisks.Count == 0)
                     el.SetAttribute("Error", "1");
                 rootEl.AppendChild(el);
-                foreach (var ld in logicalDisk)
+                foreach (var ld in logicalDisks)
                 {
-                    XmlElement ID = doc.CreateElement("Drive");
-                    ID.SetAttribute("id", "LogicalDrives / " + ld.Name);
-                    ID.SetAttribute("title", ld.Name);
-                    el.AppendChild(ID);
+                    XmlElement drive = doc.CreateElement("Drive");
+                    drive.SetAttribute("id", "LogicalDrives / " + ld.Name);
+                    drive.SetAttribute("title", ld.Name);
+                    el.AppendChild(drive);
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["Name"] != null)
-                            AddElement("Name", ld.Name, doc, ID);
+                            AddElement("Name", ld.Name, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -750,7 +747,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["Description"] != null)
-                            AddElement("Description", ld.Description, doc, ID);
+                            AddElement("Description", ld.Description, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -759,7 +756,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["FileSystem"] != null)
-                            AddElement("FileSystem", ld.FileSystem, doc, ID);
+                            AddElement("FileSystem", ld.FileSystem, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -768,7 +765,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["LogicalDrives"]["Drive"]["SerialNumber"] != null)
-                            AddElement("SerialNumber", ld.VolumeSerialNumber, doc, ID);
+                            AddElement("SerialNumber", ld.VolumeSerialNumber, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -868,20 +865,20 @@ namespace Check.R.Crawlers.SystemInfoLib
             XmlElement el = doc.CreateElement("CdRomDrives");
             try
             {
-                var cdRomDrive = GetData<ROOT.CIMV2.Win32.CDROMDrive>(scope);
-                if (cdRomDrive.Count == 0)
+                var cdRomDrives = GetData<ROOT.CIMV2.Win32.CDROMDrive>(scope);
+                if (cdRomDrives.Count == 0)
                     el.SetAttribute("Error", "1");
                 rootEl.AppendChild(el);
-                foreach (var cdRomDrv in cdRomDrive)
+                foreach (var cdRomDrv in cdRomDrives)
                 {
-                    XmlElement pdd = doc.CreateElement("CdRomDrive");
-                    pdd.SetAttribute("id", cdRomDrv.PNPDeviceID);
-                    pdd.SetAttribute("title", cdRomDrv.Name);
-                    el.AppendChild(pdd);
+                    XmlElement drive = doc.CreateElement("CdRomDrive");
+                    drive.SetAttribute("id", cdRomDrv.PNPDeviceID);
+                    drive.SetAttribute("title", cdRomDrv.Name);
+                    el.AppendChild(drive);
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["Caption"] != null)
-                            AddElement("Caption", cdRomDrv.Caption, doc, pdd);
+                            AddElement("Caption", cdRomDrv.Caption, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -890,7 +887,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["Availability"] != null)
-                            AddElement("Availability", AvailabilityValues[cdRomDrv.Availability], doc, pdd);
+                            AddElement("Availability", AvailabilityNames[cdRomDrv.Availability], doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -899,7 +896,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["MediaType"] != null)
-                            AddElement("MediaType", cdRomDrv.MediaType, doc, pdd);
+                            AddElement("MediaType", cdRomDrv.MediaType, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -908,7 +905,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["CdRomDrives"]["CdRomDrive"]["PNPDeviceID"] != null)
-                            AddElement("PNPDeviceID", cdRomDrv.PNPDeviceID, doc, pdd);
+                            AddElement("PNPDeviceID", cdRomDrv.PNPDeviceID, doc, drive);
                     }
                     catch (Exception e)
                     {
@@ -1077,7 +1074,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Hardware"]["MemorySlots"]["MemorySlot"]["FormFactor"] != null)
-                            AddElement("FormFactor", FormaFactorNames[physicalRam.FormFactor], doc, memory);
+                            AddElement("FormFactor", FormFactorNames[physicalRam.FormFactor], doc, memory);
                     }
                     catch (Exception e)
                     {
@@ -1271,84 +1268,84 @@ namespace Check.R.Crawlers.SystemInfoLib
                     el.SetAttribute("Error", "1");
                     return;
                 }
-                foreach (var user1 in LocalUsers)
+                foreach (var account in LocalUsers)
                 {
                     XmlElement user = doc.CreateElement("User");
-                    user.SetAttribute("id", user1.SID);
-                    user.SetAttribute("title", user1.Name);
+                    user.SetAttribute("id", account.SID);
+                    user.SetAttribute("title", account.Name);
 
                     el.AppendChild(user);
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Name"] != null)
-                            AddElement("Name", user1.Name, doc, user);
+                            AddElement("Name", account.Name, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Name: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Name: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Description"] != null)
-                            AddElement("Description", user1.Description, doc, user);
+                            AddElement("Description", account.Description, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Description: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Description: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["SID"] != null)
-                            AddElement("SID", user1.SID, doc, user);
+                            AddElement("SID", account.SID, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User SID: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User SID: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Status"] != null)
-                            AddElement("Status", user1.Status, doc, user);
+                            AddElement("Status", account.Status, doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Status: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Status: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["IsPassExpired"] != null)
-                            AddElement("IsPassExpired", user1.PasswordExpires.ToString(), doc, user);
+                            AddElement("IsPassExpired", account.PasswordExpires.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User IsPassExpired: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User IsPassExpired: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["IsPassRequired"] != null)
-                            AddElement("IsPassRequired", user1.PasswordRequired.ToString(), doc, user);
+                            AddElement("IsPassRequired", account.PasswordRequired.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User IsPassRequierd: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User IsPassRequierd: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["IsAllowedToChangePass"] != null)
-                            AddElement("IsAllowedToChangePass", user1.PasswordChangeable.ToString(), doc, user);
+                            AddElement("IsAllowedToChangePass", account.PasswordChangeable.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User IsAllowedToChangePass: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User IsAllowedToChangePass: {account.SID}");
                     }
                     try
                     {
                         if (_profiles["Software"]["OS"]["LocalUsers"]["User"]["Disabled"] != null)
-                            AddElement("Disabled", user1.Disabled.ToString(), doc, user);
+                            AddElement("Disabled", account.Disabled.ToString(), doc, user);
                     }
                     catch (Exception e)
                     {
-                        Logger.Error(e, $"An error occured while adding User Disabled: {user1.SID}");
+                        Logger.Error(e, $"An error occured while adding User Disabled: {account.SID}");
                     }
                 }
             }
@@ -1371,15 +1368,15 @@ namespace Check.R.Crawlers.SystemInfoLib
                 rootEl.AppendChild(el);
                 foreach (var env in environment)
                 {
-                    XmlElement var = doc.CreateElement("EnvVariable");
+                    XmlElement envVariable = doc.CreateElement("EnvVariable");
                     // id is built from Description, while title uses Name.
-                    var.SetAttribute("id", "EnvVariables / " + env.Description);
-                    var.SetAttribute("title", env.Name);
-                    el.AppendChild(var);
+                    envVariable.SetAttribute("id", "EnvVariables / " + env.Description);
+                    envVariable.SetAttribute("title", env.Name);
+                    el.AppendChild(envVariable);
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["Name"] != null)
-                            AddElement("Name", env.Name, doc, var);
+                            AddElement("Name", env.Name, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1388,7 +1385,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["Value"] != null)
-                            AddElement("Value", env.VariableValue, doc, var);
+                            AddElement("Value", env.VariableValue, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1397,7 +1394,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["UserName"] != null)
-                            AddElement("UserName", env.UserName, doc, var);
+                            AddElement("UserName", env.UserName, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1406,7 +1403,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["EnvVariables"]["EnvVariable"]["Description"] != null)
-                            AddElement("Description", env.Description, doc, var);
+                            AddElement("Description", env.Description, doc, envVariable);
                     }
                     catch (Exception e)
                     {
@@ -1422,11 +1419,11 @@ namespace Check.R.Crawlers.SystemInfoLib
 
         /// <summary>
         /// Writes one category of registry products. categoryName must be one of the seven keys
-        /// built in GetProductsFromRegistryBranch and becomes the element name. subprofiles is the
+        /// built in GetProductsFromRegistryBranch and becomes the element name. productProfile is the
         /// profile node whose name and children shape each product element.
         /// </summary>
         private void AddProductParams(XmlDocument doc, XmlElement rootEl, string categoryName,
-                                      XmlElement subprofiles, ManagementScope scope = null)
+                                      XmlElement productProfile, ManagementScope scope = null)
         {
             Logger.Info("Adding ProductParams {0}...", categoryName);
             // ParamName is the category name, so progress notices name each update list
@@ -1459,9 +1456,9 @@ namespace Check.R.Crawlers.SystemInfoLib
                     // Each product element is named after the profile child passed in (Update,
                     // Package, Hotfix, ServicePack or Product), and that node's children decide
                     // which fields are written. If the profile category has no such child,
-                    // subprofiles is null. The first product then ends the category at the outer
+                    // productProfile is null. The first product then ends the category at the outer
                     // catch.
-                    XmlElement prd = doc.CreateElement(subprofiles.Name);
+                    XmlElement prd = doc.CreateElement(productProfile.Name);
                     prd.SetAttribute("id", $"{categoryName} / {product.IdentifyingNumber}");
                     prd.SetAttribute("title", string.IsNullOrEmpty(product.Caption)
                         ? product.IdentifyingNumber
@@ -1469,7 +1466,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     topEl.AppendChild(prd);
                     try
                     {
-                        if (subprofiles["Name"] != null)
+                        if (productProfile["Name"] != null)
                             AddElement("Name", product.Caption, doc, prd);
                     }
                     catch (Exception e)
@@ -1478,7 +1475,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["ReleaseType"] != null)
+                        if (productProfile["ReleaseType"] != null)
                             AddElement("ReleaseType", product.ReleaseType, doc, prd);
                     }
                     catch (Exception e)
@@ -1487,7 +1484,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["Version"] != null)
+                        if (productProfile["Version"] != null)
                             AddElement("Version", product.Version, doc, prd);
                     }
                     catch (Exception e)
@@ -1496,7 +1493,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["Path"] != null)
+                        if (productProfile["Path"] != null)
                             AddElement("Path", product.InstallLocation, doc, prd);
                     }
                     catch (Exception e)
@@ -1505,7 +1502,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["InstallDate"] != null)
+                        if (productProfile["InstallDate"] != null)
                             AddElement("InstallDate", product.InstallDate, doc, prd);
                     }
                     catch (Exception e)
@@ -1514,7 +1511,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["Publisher"] != null)
+                        if (productProfile["Publisher"] != null)
                             AddElement("Publisher", product.Vendor, doc, prd);
                     }
                     catch (Exception e)
@@ -1523,7 +1520,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["IdentifyingNumber"] != null)
+                        if (productProfile["IdentifyingNumber"] != null)
                             AddElement("IdentifyingNumber", product.IdentifyingNumber, doc, prd);
                     }
                     catch (Exception e)
@@ -1532,7 +1529,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     }
                     try
                     {
-                        if (subprofiles["User"] != null)
+                        if (productProfile["User"] != null)
                             AddElement("User", product.User, doc, prd);
                     }
                     catch (Exception e)
@@ -1557,16 +1554,15 @@ namespace Check.R.Crawlers.SystemInfoLib
                 var operatingSystems = GetData<ROOT.CIMV2.Win32.OperatingSystem0>(scope);
                 // This method creates no element of its own. OS fields, and Error=2 on an empty
                 // result, go directly on the element passed in.
-                XmlElement oSparamsEl = rootEl;
                 if (operatingSystems.Count == 0)
-                    oSparamsEl.SetAttribute("Error", "2");
+                    rootEl.SetAttribute("Error", "2");
                 // With no OperatingSystem0 instance this throws, and the outer catch skips every
                 // OS field, the domain fields included.
-                var oSparams = operatingSystems[0];
+                var operatingSystem = operatingSystems[0];
                 try
                 {
                     if (_profiles["Software"]["OS"]["Name"] != null)
-                        AddElement("Name", oSparams.Caption, doc, oSparamsEl);
+                        AddElement("Name", operatingSystem.Caption, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1575,7 +1571,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["ServicePack"] != null)
-                        AddElement("ServicePack", $"{oSparams.ServicePackMajorVersion}.{oSparams.ServicePackMinorVersion}", doc, oSparamsEl);
+                        AddElement("ServicePack", $"{operatingSystem.ServicePackMajorVersion}.{operatingSystem.ServicePackMinorVersion}", doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1584,7 +1580,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Manufacturer"] != null)
-                        AddElement("Manufacturer", oSparams.Manufacturer, doc, oSparamsEl);
+                        AddElement("Manufacturer", operatingSystem.Manufacturer, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1593,7 +1589,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Version"] != null)
-                        AddElement("Version", oSparams.Version, doc, oSparamsEl);
+                        AddElement("Version", operatingSystem.Version, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1602,7 +1598,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Architecture"] != null)
-                        AddElement("Architecture", oSparams.OSArchitecture, doc, oSparamsEl);
+                        AddElement("Architecture", operatingSystem.OSArchitecture, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1611,7 +1607,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["ProductType"] != null)
-                        AddElement("ProductType", oSparams.ProductType.ToString(), doc, oSparamsEl);
+                        AddElement("ProductType", operatingSystem.ProductType.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1620,7 +1616,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["EncryptionLevel"] != null)
-                        AddElement("EncryptionLevel", oSparams.EncryptionLevel.ToString(), doc, oSparamsEl);
+                        AddElement("EncryptionLevel", operatingSystem.EncryptionLevel.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1629,7 +1625,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["SystemDirectory"] != null)
-                        AddElement("SystemDirectory", oSparams.SystemDirectory, doc, oSparamsEl);
+                        AddElement("SystemDirectory", operatingSystem.SystemDirectory, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1638,7 +1634,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["SystemDrive"] != null)
-                        AddElement("SystemDrive", oSparams.SystemDrive, doc, oSparamsEl);
+                        AddElement("SystemDrive", operatingSystem.SystemDrive, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1647,7 +1643,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["CountryCode"] != null)
-                        AddElement("CountryCode", oSparams.CountryCode, doc, oSparamsEl);
+                        AddElement("CountryCode", operatingSystem.CountryCode, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1662,7 +1658,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     if (ieVersion.Length == 0)
                         ieVersion = GetRegValue(scope, @"SOFTWARE\Microsoft\Internet Explorer", "Version");
                     if (ieVersion.Length != 0 && _profiles["Software"]["OS"]["IEVersion"] != null)
-                        AddElement("IEVersion", ieVersion, doc, oSparamsEl);
+                        AddElement("IEVersion", ieVersion, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1671,7 +1667,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["Organization"] != null)
-                        AddElement("Organization", oSparams.Organization, doc, oSparamsEl);
+                        AddElement("Organization", operatingSystem.Organization, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1680,7 +1676,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["InstallDate"] != null)
-                        AddElement("InstallDate", oSparams.InstallDate.ToString(), doc, oSparamsEl);
+                        AddElement("InstallDate", operatingSystem.InstallDate.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1689,12 +1685,12 @@ namespace Check.R.Crawlers.SystemInfoLib
                 // ComputerSystem is read outside the per-field tries. An empty result throws at
                 // [0], and the outer catch drops the three domain fields after the OS fields above
                 // are already written.
-                var test = GetData<ROOT.CIMV2.Win32.ComputerSystem>(scope);
-                var computerSystemp = test[0];
+                var computerSystems = GetData<ROOT.CIMV2.Win32.ComputerSystem>(scope);
+                var computerSystem = computerSystems[0];
                 try
                 {
                     if (_profiles["Software"]["OS"]["PartOfDomain"] != null)
-                        AddElement("PartOfDomain", computerSystemp.PartOfDomain.ToString(), doc, oSparamsEl);
+                        AddElement("PartOfDomain", computerSystem.PartOfDomain.ToString(), doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1703,7 +1699,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["DomainWorkGroup"] != null)
-                        AddElement("DomainWorkGroup", computerSystemp.Domain, doc, oSparamsEl);
+                        AddElement("DomainWorkGroup", computerSystem.Domain, doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1712,7 +1708,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                 try
                 {
                     if (_profiles["Software"]["OS"]["DomainRole"] != null)
-                        AddElement("DomainRole", DomainRoles[computerSystemp.DomainRole], doc, oSparamsEl);
+                        AddElement("DomainRole", DomainRoles[computerSystem.DomainRole], doc, rootEl);
                 }
                 catch (Exception e)
                 {
@@ -1799,23 +1795,23 @@ namespace Check.R.Crawlers.SystemInfoLib
         {
             Logger.Info("Adding ServiceParams...");
             OnGettingSysInfo(new SysInfoEventArgs("Services", 0));
-            XmlElement iServices = doc.CreateElement("Services");
+            XmlElement servicesEl = doc.CreateElement("Services");
             try
             {
                 var services = GetData<ROOT.CIMV2.Win32.Service>(scope);
                 if (services.Count == 0)
-                    iServices.SetAttribute("Error", "2");
-                rootEl.AppendChild(iServices);
+                    servicesEl.SetAttribute("Error", "2");
+                rootEl.AppendChild(servicesEl);
                 foreach (var service in services)
                 {
-                    XmlElement service1 = doc.CreateElement("Service");
-                    service1.SetAttribute("id", "Services / " + service.Name);
-                    service1.SetAttribute("title", service.DisplayName);
-                    iServices.AppendChild(service1);
+                    XmlElement serviceEl = doc.CreateElement("Service");
+                    serviceEl.SetAttribute("id", "Services / " + service.Name);
+                    serviceEl.SetAttribute("title", service.DisplayName);
+                    servicesEl.AppendChild(serviceEl);
                     try
                     {
                         // Name is written for every service, whatever the profile says.
-                        AddElement("Name", service.Name, doc, service1);
+                        AddElement("Name", service.Name, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1824,7 +1820,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["DisplayName"] != null)
-                            AddElement("DisplayName", service.DisplayName, doc, service1);
+                            AddElement("DisplayName", service.DisplayName, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1833,7 +1829,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["Description"] != null)
-                            AddElement("Description", service.Description, doc, service1);
+                            AddElement("Description", service.Description, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1842,7 +1838,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["Path"] != null)
-                            AddElement("Path", service.PathName, doc, service1);
+                            AddElement("Path", service.PathName, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1851,7 +1847,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["StartType"] != null)
-                            AddElement("StartType", service.StartMode, doc, service1);
+                            AddElement("StartType", service.StartMode, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1860,7 +1856,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["ServiceType"] != null)
-                            AddElement("ServiceType", service.ServiceType, doc, service1);
+                            AddElement("ServiceType", service.ServiceType, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1869,7 +1865,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     try
                     {
                         if (_profiles["Software"]["OS"]["Services"]["Service"]["State"] != null)
-                            AddElement("State", service.State, doc, service1);
+                            AddElement("State", service.State, doc, serviceEl);
                     }
                     catch (Exception e)
                     {
@@ -1891,7 +1887,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                             var securityDescriptor = new ROOT.CIMV2.Win32.SecurityDescriptor(descriptor);
                             var account = (string)securityDescriptor.Owner["Name"];
                             if (!string.IsNullOrEmpty(account))
-                                AddElement("Account", account, doc, service1);
+                                AddElement("Account", account, doc, serviceEl);
                         }
                     }
                     catch (Exception e)
@@ -1912,28 +1908,28 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// USBSTOR value found by GetActiveUsbNames contains its name. StdRegProv is called without
         /// hDefKey, so HKEY_LOCAL_MACHINE is read.
         /// </summary>
-        private void AddUSbDevices(XmlDocument doc, XmlElement rootEl, ManagementScope scope = null)
+        private void AddUsbDevices(XmlDocument doc, XmlElement rootEl, ManagementScope scope = null)
         {
             Logger.Info("Adding UsbDevices...");
             OnGettingSysInfo(new SysInfoEventArgs("USBDevices", 0));
             XmlElement el = doc.CreateElement("USBDevices");
             rootEl.AppendChild(el);
 
-            ManagementClass hive;
+            ManagementClass provider;
             if (scope != null)
             {
-                hive = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
             }
             else
             {
-                hive = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
             }
 
             try
             {
-                ManagementBaseObject inputArgs = hive.GetMethodParameters("EnumKey");
+                ManagementBaseObject inputArgs = provider.GetMethodParameters("EnumKey");
                 inputArgs["sSubKeyName"] = @"SYSTEM\\CurrentControlSet\Enum\USBSTOR";
-                ManagementBaseObject outputParams = hive.InvokeMethod("EnumKey", inputArgs, null);
+                ManagementBaseObject outputParams = provider.InvokeMethod("EnumKey", inputArgs, null);
 
                 var usbNames = GetActiveUsbNames(scope);
 
@@ -1954,7 +1950,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                         // inputArgs is reused for every EnumKey call, so sSubKeyName is
                         // overwritten before each one.
                         inputArgs["sSubKeyName"] = key;
-                        var nameParams = hive.InvokeMethod("EnumKey", inputArgs, null);
+                        var nameParams = provider.InvokeMethod("EnumKey", inputArgs, null);
                         if (nameParams == null)
                             continue;
 
@@ -1975,15 +1971,15 @@ namespace Check.R.Crawlers.SystemInfoLib
                             if (!devIsUsb)
                                 continue;
 
-                            XmlElement el1 = doc.CreateElement("USBDevice");
-                            el1.SetAttribute("id", "USBDevices / " + devName);
-                            el1.SetAttribute("title", devName);
+                            XmlElement deviceEl = doc.CreateElement("USBDevice");
+                            deviceEl.SetAttribute("id", "USBDevices / " + devName);
+                            deviceEl.SetAttribute("title", devName);
 
                             var curSubKey = key + "\\" + devName;
 
                             try
                             {
-                                AddElement("Id", devName, doc, el1);
+                                AddElement("Id", devName, doc, deviceEl);
                             }
                             catch (Exception e)
                             {
@@ -1992,7 +1988,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                             try
                             {
                                 if (_profiles["Hardware"]["USBDevices"]["USBDevice"]["Name"] != null)
-                                    AddElement("Name", GetRegValue(scope, curSubKey, "FriendlyName"), doc, el1);
+                                    AddElement("Name", GetRegValue(scope, curSubKey, "FriendlyName"), doc, deviceEl);
                             }
                             catch (Exception e)
                             {
@@ -2001,7 +1997,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                             try
                             {
                                 if (_profiles["Hardware"]["USBDevices"]["USBDevice"]["Type"] != null)
-                                    AddElement("Type", GetRegValue(scope, curSubKey, "Class"), doc, el1);
+                                    AddElement("Type", GetRegValue(scope, curSubKey, "Class"), doc, deviceEl);
                             }
                             catch (Exception e)
                             {
@@ -2010,7 +2006,7 @@ namespace Check.R.Crawlers.SystemInfoLib
 
                             // A device element is appended only after its fields are filled, and
                             // only for matched instances.
-                            el.AppendChild(el1);
+                            el.AppendChild(deviceEl);
                         }
                     }
                 }
@@ -2034,16 +2030,16 @@ namespace Check.R.Crawlers.SystemInfoLib
             Logger.Info("Adding ServerFeaturesParams...");
             OnGettingSysInfo(new SysInfoEventArgs("ServerFeatures", 0));
 
-            XmlElement feature = doc.CreateElement("ServerFeatures");
+            XmlElement topEl = doc.CreateElement("ServerFeatures");
             try
             {
-                rootEl.AppendChild(feature);
+                rootEl.AppendChild(topEl);
                 // id, title and parentId come straight from each ServerFeature. Error=1 means none
                 // were returned, and Error=3 means something in this try threw.
                 var serverFeatures = GetData<ServerFeature>(scope);
                 if (serverFeatures.Count == 0)
                 {
-                    feature.SetAttribute("Error", "1");
+                    topEl.SetAttribute("Error", "1");
                     return;
                 }
                 foreach (var serverFeature in serverFeatures)
@@ -2052,7 +2048,7 @@ namespace Check.R.Crawlers.SystemInfoLib
                     srvFeature.SetAttribute("id", serverFeature.Id);
                     srvFeature.SetAttribute("title", serverFeature.Name);
                     srvFeature.SetAttribute("parentId", serverFeature.ParentId);
-                    feature.AppendChild(srvFeature);
+                    topEl.AppendChild(srvFeature);
 
                     AddElement("Name", serverFeature.Name, doc, srvFeature);
                 }
@@ -2060,7 +2056,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             catch (Exception e)
             {
                 Logger.Error(e, "An error occured while getting the Server Features information.");
-                feature.SetAttribute("Error", "3");
+                topEl.SetAttribute("Error", "3");
             }
         }
 
@@ -2075,13 +2071,13 @@ namespace Check.R.Crawlers.SystemInfoLib
                 rootEl.AppendChild(topEl);
                 // Error=1 means no QuickFixEngineering entries were returned, and Error=3 means
                 // something in this try threw. Each update's id and title are its HotFixId.
-                var data = GetData<QuickFixEngineering>(scope);
-                if (data.Count == 0)
+                var updates = GetData<QuickFixEngineering>(scope);
+                if (updates.Count == 0)
                 {
                     topEl.SetAttribute("Error", "1");
                     return;
                 }
-                foreach (var qfe in data)
+                foreach (var qfe in updates)
                 {
                     var element = doc.CreateElement("Update");
                     element.SetAttribute("id", qfe.HotFixId);
@@ -2197,38 +2193,38 @@ namespace Check.R.Crawlers.SystemInfoLib
 
         /// <summary>
         /// Collects the string values under services\Disk\Enum that start with "USBSTOR".
-        /// Exceptions are not caught here; AddUSbDevices catches them.
+        /// Exceptions are not caught here; AddUsbDevices catches them.
         /// </summary>
         private static List<string> GetActiveUsbNames(ManagementScope scope)
         {
             var retVal = new List<string>();
 
-            ManagementClass hive;
+            ManagementClass provider;
             if (scope != null)
             {
-                hive = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
             }
             else
             {
-                hive = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
             }
 
-            ManagementBaseObject inputArgs = hive.GetMethodParameters("EnumValues");
+            ManagementBaseObject inputArgs = provider.GetMethodParameters("EnumValues");
             inputArgs["sSubKeyName"] = @"SYSTEM\\CurrentControlSet\services\Disk\Enum";
-            ManagementBaseObject outputParams = hive.InvokeMethod("EnumValues", inputArgs, null);
+            ManagementBaseObject outputParams = provider.InvokeMethod("EnumValues", inputArgs, null);
 
             if (outputParams != null)
             {
-                string[] keyNames = (string[])outputParams["sNames"];
+                string[] valueNames = (string[])outputParams["sNames"];
                 int[] types = (int[])outputParams["Types"];
 
-                // keyNames and types are parallel arrays from EnumValues. Type 1 is REG_SZ, the
+                // valueNames and types are parallel arrays from EnumValues. Type 1 is REG_SZ, the
                 // only type GetStringValue reads.
                 for (int i = 0; i < types.Length; i++)
                 {
-                    if (types[i] == 1)
+                    if (types[i] == (int)Microsoft.Win32.RegistryValueKind.String)
                     {
-                        var name = GetRegValue(scope, @"SYSTEM\\CurrentControlSet\services\Disk\Enum", keyNames[i]);
+                        var name = GetRegValue(scope, @"SYSTEM\\CurrentControlSet\services\Disk\Enum", valueNames[i]);
                         if (name.StartsWith("USBSTOR"))
                             retVal.Add(name);
                     }
@@ -2269,8 +2265,7 @@ namespace Check.R.Crawlers.SystemInfoLib
             // into the machine-wide lists. A product present both for the machine and for a user
             // is kept once, as the machine copy, because Union keeps the first list's entry.
             var reg = new Check.R.Crawlers.SystemInfoLib.Registry.WmiRegKey(scope, Microsoft.Win32.RegistryHive.Users, @"\", Microsoft.Win32.RegistryView.Registry32);
-            var subNames = reg.GetSubKeyNames();
-            foreach (var subName in subNames)
+            foreach (var subName in reg.GetSubKeyNames())
             {
                 var retUserDictionary = GetProductsFromRegistryBranch(scope, Microsoft.Win32.RegistryHive.Users,
                     $@"\{subName}\SOFTWARE\\Microsoft\Windows\CurrentVersion\Uninstall",
@@ -2379,16 +2374,16 @@ namespace Check.R.Crawlers.SystemInfoLib
                         // underscore and dash, such as ".DEFAULT", fails the match. The product is
                         // then skipped entirely rather than listed without a user.
                         var regex = new Regex("^\\\\([\\w-]+)\\\\", RegexOptions.IgnoreCase);
-                        var userSidRegEx = regex.Match(registryBranch);
-                        if (!userSidRegEx.Groups[1].Success)
+                        var userSidMatch = regex.Match(registryBranch);
+                        if (!userSidMatch.Groups[1].Success)
                         {
                             continue;
                         }
 
-                        var userArray = LocalUsers.FirstOrDefault(x => x.SID == userSidRegEx.Groups[1].Value);
-                        if (userArray != null)
+                        var user = LocalUsers.FirstOrDefault(x => x.SID == userSidMatch.Groups[1].Value);
+                        if (user != null)
                         {
-                            product.User = userArray.Name;
+                            product.User = user.Name;
                         }
                     }
                     // The order of these tests decides the bucket when several hold. First come
@@ -2433,16 +2428,16 @@ namespace Check.R.Crawlers.SystemInfoLib
                         if (product.WindowsInstaller == "1")
                         {
                             var regex = new Regex(@"^\{([\w-]+)\}$", RegexOptions.IgnoreCase);
-                            var uninstKeyNameRegEx = regex.Match(subKeyName);
+                            var uninstKeyNameMatch = regex.Match(subKeyName);
 
-                            if (!uninstKeyNameRegEx.Groups[1].Success)
+                            if (!uninstKeyNameMatch.Groups[1].Success)
                             {
                                 continue;
                             }
 
                             // Example: key "{12345678-ABCD-EF01-2345-6789ABCDEF01}" opens msi
                             // subkey "87654321DCBA10FE32547698BADCFE10".
-                            var winInstKeyName = ConvertUKeyNameToWIKeyName(uninstKeyNameRegEx.Groups[1].Value);
+                            var winInstKeyName = ConvertUKeyNameToWIKeyName(uninstKeyNameMatch.Groups[1].Value);
                             var msiKey = msiReg.OpenSubKey(winInstKeyName);
 
                             // Trying to get a caption from the subkey opened
@@ -2540,10 +2535,10 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// Maps Win32_Share Type to text. The second four values are the first four plus
         /// 0x80000000, e.g. 0x80000001 gives "Print Queue Admin". Unlisted values give "".
         /// </summary>
-        private static string GetShareTypeString(uint p)
+        private static string GetShareTypeString(uint shareType)
         {
             // See https://docs.microsoft.com/en-us/windows/desktop/CIMWin32Prov/win32-share
-            switch (p)
+            switch (shareType)
             {
                 case STYPE_DISKTREE:
                     return "Disk Drive";
@@ -2629,24 +2624,24 @@ namespace Check.R.Crawlers.SystemInfoLib
         /// set and ToString throws. The catch then logs at Error level and returns "", so callers
         /// cannot tell a missing value from a failed read.
         /// </summary>
-        private static string GetRegValue(ManagementScope scope, string subKeyName, string valeName)
+        private static string GetRegValue(ManagementScope scope, string subKeyName, string valueName)
         {
-            ManagementClass hive;
+            ManagementClass provider;
             if (scope != null)
             {
-                hive = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(scope, new ManagementPath(STD_REG_PROV), null);
             }
             else
             {
-                hive = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
+                provider = new ManagementClass(new ManagementPath(STD_REG_PROV), null);
             }
 
             try
             {
-                ManagementBaseObject inputArgs = hive.GetMethodParameters("GetStringValue");
+                ManagementBaseObject inputArgs = provider.GetMethodParameters("GetStringValue");
                 inputArgs["sSubKeyName"] = subKeyName;
-                inputArgs["sValueName"] = valeName;
-                ManagementBaseObject outputParams = hive.InvokeMethod("GetStringValue", inputArgs, null);
+                inputArgs["sValueName"] = valueName;
+                ManagementBaseObject outputParams = provider.InvokeMethod("GetStringValue", inputArgs, null);
 
                 return outputParams["sValue"].ToString();
             }
