@@ -789,7 +789,7 @@ namespace Scap.Logic.VarProcessor
 
 				// This collection is lazy, so conversion errors for the first operand surface
 				// inside the loop below and are still caught by the surrounding try.
-				var date2Collection = twoDatesProvided
+				var firstDates = twoDatesProvided
 					? valuesList[0].Select(val => date1Converter(val))
 					: new List<DateTime> { DateTime.UtcNow };
 
@@ -797,16 +797,16 @@ namespace Scap.Logic.VarProcessor
 				// second minus first in whole seconds; with one operand it is subtracted from the
 				// current UTC time. Format1 is applied to the first operand and format2 to the
 				// second. Example: values "20240101" and "20240102" give 86400.
-				var date1Collection = valuesList[twoDatesProvided ? 1 : 0].Select(val => date2Converter(val)).ToList();
+				var secondDates = valuesList[twoDatesProvided ? 1 : 0].Select(val => date2Converter(val)).ToList();
 
-				foreach (var date2 in date2Collection)
+				foreach (var firstDate in firstDates)
 				{
-					foreach (var date1 in date1Collection)
+					foreach (var secondDate in secondDates)
 					{
 						// Integer division truncates toward zero, so a difference of -1.5 seconds
 						// yields -1 and a negative result means the first date is later than the
 						// second.
-						var diff = (twoDatesProvided ? date1.Ticks - date2.Ticks : date2.Ticks - date1.Ticks) / TimeSpan.TicksPerSecond;
+						var diff = (twoDatesProvided ? secondDate.Ticks - firstDate.Ticks : firstDate.Ticks - secondDate.Ticks) / TimeSpan.TicksPerSecond;
 						values.Add(diff.ToString(CultureInfo.InvariantCulture));
 					}
 				}
