@@ -184,31 +184,31 @@ namespace Scap.Logic.VarProcessor
 			{
 				return new VariableInfo(extVars, FlagEnumeration.Complete);
 			}
-			var operatorBetweenPossibleValueAndRestrictions = new List<ResultEnumeration>();
+			var valueResults = new List<ResultEnumeration>();
 			var goodVars = new HashSet<string>();
 			var errorMessages = new StringBuilder();
 			foreach (var extVar in extVars)
 			{
-				var operatorBetweenPossibleValueAndRestrictionsAndValue = new List<ResultEnumeration>();
+				var checkResults = new List<ResultEnumeration>();
 
 				foreach (var possibleValue in variable.PossibleValues)
 				{
-					operatorBetweenPossibleValueAndRestrictionsAndValue.Add(ProcessPossibleValue(extVar, possibleValue, ref errorMessages));
+					checkResults.Add(ProcessPossibleValue(extVar, possibleValue, ref errorMessages));
 				}
 				foreach (var possibleRestriction in variable.PossibleRestrictions)
 				{
-					operatorBetweenPossibleValueAndRestrictionsAndValue.Add(ProcessRestrictions(extVar, possibleRestriction, variable.Datatype, ref errorMessages));
+					checkResults.Add(ProcessRestrictions(extVar, possibleRestriction, variable.Datatype, ref errorMessages));
 				}
 
-				var result = operatorBetweenPossibleValueAndRestrictionsAndValue.CombineResultsByOperator(OperatorEnumeration.Or);
+				var result = checkResults.CombineResultsByOperator(OperatorEnumeration.Or);
 				if (result == ResultEnumeration.True)
 				{
 					goodVars.Add(extVar);
 				}
-				operatorBetweenPossibleValueAndRestrictions.Add(result);
+				valueResults.Add(result);
 			}
 
-			if (operatorBetweenPossibleValueAndRestrictions.CombineResultsByOperator(OperatorEnumeration.And) != ResultEnumeration.True)
+			if (valueResults.CombineResultsByOperator(OperatorEnumeration.And) != ResultEnumeration.True)
 			{
 				return VariableInfo.CreateErrorVariableInfo(errorMessages.ToString());
 			}
@@ -230,7 +230,7 @@ namespace Scap.Logic.VarProcessor
 
 		private static ResultEnumeration ProcessRestrictions(string externalValue, PossibleValueAndRestrictionType possibleRestriction, DatatypeEnumeration datatype, ref StringBuilder sb)
 		{
-			var operatorBetweenRestrictions = new List<ResultEnumeration>();
+			var restrictionResults = new List<ResultEnumeration>();
 			foreach (var restriction in possibleRestriction.Restrictions)
 			{
 				// Builds the "operation; value" text used in both the mismatch message and the
@@ -241,12 +241,12 @@ namespace Scap.Logic.VarProcessor
 					var comparer = ComparerProvider.Instance[datatype];
 					if (comparer.Compare(restriction.Operation, externalValue, restriction.Value, null))
 					{
-						operatorBetweenRestrictions.Add(ResultEnumeration.True);
+						restrictionResults.Add(ResultEnumeration.True);
 					}
 					else
 					{
 						sb.AppendLine("Variable Processor: Value of external variable \"" + externalValue + "\" doesn't match possible restriction: \"" + GetFriendlyName() + "\".");
-						operatorBetweenRestrictions.Add(ResultEnumeration.False);
+						restrictionResults.Add(ResultEnumeration.False);
 					}
 				}
 				catch (Exception e)
@@ -255,13 +255,13 @@ namespace Scap.Logic.VarProcessor
 					sb.AppendLine(e.Message);
 					// A comparer failure counts as Error for this restriction instead of aborting
 					// the other restrictions.
-					operatorBetweenRestrictions.Add(ResultEnumeration.Error);
+					restrictionResults.Add(ResultEnumeration.Error);
 				}
 			}
 
 			// Restrictions inside one group are joined by the group's own operator, while groups
 			// and possible values are joined by Or in the caller.
-			return operatorBetweenRestrictions.CombineResultsByOperator(possibleRestriction.RestrictionOperator);
+			return restrictionResults.CombineResultsByOperator(possibleRestriction.RestrictionOperator);
 		}
 
 		private VariableInfo Resolve(VariableType variable)
@@ -343,13 +343,13 @@ namespace Scap.Logic.VarProcessor
 			}
 			// Trims only trailing and leading newline characters so the joined messages keep their
 			// inner line breaks.
-			var m = sb.ToString().Trim(Environment.NewLine.ToCharArray());
+			var messageText = sb.ToString().Trim(Environment.NewLine.ToCharArray());
 
 			if (flag == FlagEnumeration.Error)
 			{
-				return VariableInfo.CreateErrorVariableInfo(m);
+				return VariableInfo.CreateErrorVariableInfo(messageText);
 			}
-			MessageType message2 = string.IsNullOrEmpty(m) ? null : new MessageType { Value = m };
+			MessageType variableMessage = string.IsNullOrEmpty(messageText) ? null : new MessageType { Value = messageText };
 
 			// A non-error variable without any value is reported as DoesNotExist rather than
 			// Complete.
@@ -358,7 +358,7 @@ namespace Scap.Logic.VarProcessor
 				flag = FlagEnumeration.DoesNotExist;
 			}
 
-			return new VariableInfo(values, flag, message2);
+			return new VariableInfo(values, flag, variableMessage);
 		}
 
 		private ComponentGroupResult ProcessObject(ObjectComponentType objectComponent)
@@ -424,18 +424,18 @@ namespace Scap.Logic.VarProcessor
 				return new ComponentGroupResult("Variable Processor: var_ref attribute is missed.");
 			// Goes through the indexer so referenced variables share the cache and its error
 			// handling.
-			var result = this[variableComponent.VarRef];
-			var r = new ComponentGroupResult
+			var variable = this[variableComponent.VarRef];
+			var result = new ComponentGroupResult
 			{
-				Flag = result.Flag,
-				Values = result.Values
+				Flag = variable.Flag,
+				Values = variable.Values
 			};
-			if (result.Message != null)
+			if (variable.Message != null)
 			{
-				r.Messages.Add(result.Message.Value);
+				result.Messages.Add(variable.Message.Value);
 			}
 
-			return r;
+			return result;
 		}
 
 		private ComponentGroupResult ProcessFunction(FunctionGroup function)
@@ -480,7 +480,7 @@ namespace Scap.Logic.VarProcessor
 			if (arithmeticFunc.Values.Count < 2)
 				return new ComponentGroupResult("Variable Processor: Arithmetic functions must contain at least 2 operands.");
 
-			Del operation;
+			StringOperation operation;
 			switch (arithmeticFunc.ArithmeticOperation)
 			{
 				case ArithmeticEnumeration.Add:
@@ -784,8 +784,8 @@ namespace Scap.Logic.VarProcessor
 			try
 			{
 				bool twoDatesProvided = timeDiffFunc.Values.Count == 2;
-				DateTimeGetDel date1Converter = GetDateTimeDelegate(format1);
-				DateTimeGetDel date2Converter = GetDateTimeDelegate(format2);
+				DateTimeConverter date1Converter = GetDateTimeDelegate(format1);
+				DateTimeConverter date2Converter = GetDateTimeDelegate(format2);
 
 				// This collection is lazy, so conversion errors for the first operand surface
 				// inside the loop below and are still caught by the surrounding try.
@@ -970,9 +970,9 @@ namespace Scap.Logic.VarProcessor
 			return new ComponentGroupResult($"Variable Processor: Unknown component \"{component.Type}\" in ComponentGroup.");
 		}
 
-		private delegate DateTime DateTimeGetDel(string val);
+		private delegate DateTime DateTimeConverter(string val);
 
-		private delegate string Del(string val1, string v2);
+		private delegate string StringOperation(string val1, string val2);
 
 		private static string Add(string val1, string val2)
 		{
@@ -1003,7 +1003,7 @@ namespace Scap.Logic.VarProcessor
 			return result;
 		}
 
-		private static DateTimeGetDel GetDateTimeDelegate(string format)
+		private static DateTimeConverter GetDateTimeDelegate(string format)
 		{
 			switch (format)
 			{
@@ -1048,7 +1048,7 @@ namespace Scap.Logic.VarProcessor
 		/// ["10","20"] with Add give "11","21","12","22". An empty list anywhere makes the whole
 		/// result empty.
 		/// </summary>
-		private static List<string> CartesianProduct(List<List<string>> list, int idx, Del operation)
+		private static List<string> CartesianProduct(List<List<string>> list, int idx, StringOperation operation)
 		{
 			// The last list is returned as is rather than copied, so callers share that list
 			// instance.
