@@ -193,11 +193,11 @@ namespace Scap.Logic.VarProcessor
 
 				foreach (var possibleValue in variable.PossibleValues)
 				{
-					checkResults.Add(ProcessPossibleValue(extVar, possibleValue, ref errorMessages));
+					checkResults.Add(ProcessPossibleValue(extVar, possibleValue, errorMessages));
 				}
 				foreach (var possibleRestriction in variable.PossibleRestrictions)
 				{
-					checkResults.Add(ProcessRestrictions(extVar, possibleRestriction, variable.Datatype, ref errorMessages));
+					checkResults.Add(ProcessRestrictions(extVar, possibleRestriction, variable.Datatype, errorMessages));
 				}
 
 				var result = checkResults.CombineResultsByOperator(OperatorEnumeration.Or);
@@ -218,7 +218,7 @@ namespace Scap.Logic.VarProcessor
 			return VariableInfo.GetCompleteVariableInfo(goodVars.ToList(), errorMessages.ToString());
 		}
 
-		private static ResultEnumeration ProcessPossibleValue(string externalValue, PossibleValueAndRestrictionType possibleValue, ref StringBuilder sb)
+		private static ResultEnumeration ProcessPossibleValue(string externalValue, PossibleValueAndRestrictionType possibleValue, StringBuilder sb)
 		{
 			if (externalValue == possibleValue.Value)
 			{
@@ -228,7 +228,7 @@ namespace Scap.Logic.VarProcessor
 			return ResultEnumeration.False;
 		}
 
-		private static ResultEnumeration ProcessRestrictions(string externalValue, PossibleValueAndRestrictionType possibleRestriction, DatatypeEnumeration datatype, ref StringBuilder sb)
+		private static ResultEnumeration ProcessRestrictions(string externalValue, PossibleValueAndRestrictionType possibleRestriction, DatatypeEnumeration datatype, StringBuilder sb)
 		{
 			var restrictionResults = new List<ResultEnumeration>();
 			foreach (var restriction in possibleRestriction.Restrictions)
@@ -557,7 +557,7 @@ namespace Scap.Logic.VarProcessor
 		{
 			if (concatFunc == null || concatFunc.Type != FunctionGroupEnumeration.Concat)
 				return new ComponentGroupResult("Variable Processor: Unable to get concat operation.");
-			if (concatFunc.Values.Count() < 2)
+			if (concatFunc.Values.Count < 2)
 				return new ComponentGroupResult("Variable Processor: Concat functions must contain at least 2 operands.");
 
 			List<FlagEnumeration> flags = new List<FlagEnumeration>();
@@ -927,7 +927,7 @@ namespace Scap.Logic.VarProcessor
 			{
 				try
 				{
-					var glob = new Glob(value, this.IsWindows, globToRegexFunc.GlobNoEscape);
+					var glob = new Glob(value, IsWindows, globToRegexFunc.GlobNoEscape);
 					values.Add(glob.ToRegex());
 				}
 				catch (Exception e)
