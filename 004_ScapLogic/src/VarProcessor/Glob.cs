@@ -40,15 +40,14 @@ namespace Scap.Logic.VarProcessor
 
         public static string ToRegex(string globPattern, bool isWindows, bool noEscape)
         {
-            Glob glb = new Glob(globPattern, isWindows, noEscape);
-            return glb.ToRegex();
+            return new Glob(globPattern, isWindows, noEscape).ToRegex();
         }
 
         public string ToRegex()
         {
             // Matches any single character except the path separator, so wildcards never cross
             // directory levels on Unix.
-            string seperator = $"[^{DirectoryPathSeparator}]";
+            string nonSeparator = $"[^{DirectoryPathSeparator}]";
             string startOnly = $"[^.{DirectoryPathSeparator}]";
             // Lookahead that refuses a leading dot, so a wildcard at the start of a segment skips
             // hidden entries.
@@ -56,7 +55,7 @@ namespace Scap.Logic.VarProcessor
 
             // Counts open brackets and braces together; inside them glob and regex characters are
             // copied through unchanged.
-            int curlyDepth = 0;
+            int bracketDepth = 0;
             var sb = new StringBuilder();
             sb.Append('^');
 
@@ -67,7 +66,7 @@ namespace Scap.Logic.VarProcessor
                     // An escaped glob character passes through as a regex escape; with NoEscape
                     // set, or inside brackets, the backslash is doubled into a literal one
                     // instead.
-                    if (Next(i, GlobChars) && !NoEscape && curlyDepth <= 0)
+                    if (Next(i, GlobChars) && !NoEscape && bracketDepth <= 0)
                     {
                         sb.Append(GlobPattern[i]);
 
@@ -84,7 +83,7 @@ namespace Scap.Logic.VarProcessor
                 }
                 else if (GlobPattern[i] == '[' || GlobPattern[i] == '{')
                 {
-                    curlyDepth++;
+                    bracketDepth++;
 
                     // "[!" negates the class, as "[^" does in a regex.
                     if (GlobPattern[i] == '[' && Next(i, "!"))
@@ -96,9 +95,9 @@ namespace Scap.Logic.VarProcessor
                 }
                 else if (GlobPattern[i] == ']' || GlobPattern[i] == '}')
                 {
-                    curlyDepth--;
+                    bracketDepth--;
                 }
-                else if (GlobPattern[i] == '*' && curlyDepth == 0)
+                else if (GlobPattern[i] == '*' && bracketDepth == 0)
                 {
                     // Windows patterns let '*' match any characters, separators included.
                     if (IsWindows)
@@ -114,10 +113,10 @@ namespace Scap.Logic.VarProcessor
                         sb.Append(notEmpty);
                     }
 
-                    sb.Append($"{seperator}*");
+                    sb.Append($"{nonSeparator}*");
                     continue;
                 }
-                else if (GlobPattern[i] == '?' && curlyDepth == 0)
+                else if (GlobPattern[i] == '?' && bracketDepth == 0)
                 {
                     if (IsWindows)
                     {
@@ -127,10 +126,10 @@ namespace Scap.Logic.VarProcessor
 
                     // A '?' at the start of a segment, or right after an escape, may not match a
                     // dot or a separator.
-                    sb.Append(i == 0 || Previous(i, new[] { DirectoryPathSeparator, ESCAPE_CHAR }) ? startOnly : seperator);
+                    sb.Append(i == 0 || Previous(i, new[] { DirectoryPathSeparator, ESCAPE_CHAR }) ? startOnly : nonSeparator);
                     continue;
                 }
-                else if (RegexChars.Contains(GlobPattern[i]) && curlyDepth == 0)
+                else if (RegexChars.Contains(GlobPattern[i]) && bracketDepth == 0)
                 {
                     sb.Append(ESCAPE_CHAR);
                 }
@@ -139,7 +138,7 @@ namespace Scap.Logic.VarProcessor
             }
 
             // Unbalanced brackets or braces leave the depth nonzero and reject the whole pattern.
-            if (curlyDepth != 0)
+            if (bracketDepth != 0)
             {
                 throw new Exception($"Invalid glob pattern '{GlobPattern}'. Check brackets.");
             }
