@@ -1105,12 +1105,12 @@ namespace Scap.Logic
         /// <summary>
         /// The format string receives the element name as {0}.
         /// </summary>
-        private void AddMessageError(IDataElement errorDataElmt, string formatedStringError)
+        private void AddMessageError(IDataElement errorDataElmt, string errorFormat)
         {
             var messageTypeToAdd = new MessageType
                 {
                     Level = MessageLevelEnumeration.Error,
-                    Value = string.Format(formatedStringError, errorDataElmt.Name)
+                    Value = string.Format(errorFormat, errorDataElmt.Name)
                 };
 
             _testResult.Messages.Add(messageTypeToAdd, _comparerMessage);

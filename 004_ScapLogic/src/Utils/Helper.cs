@@ -220,7 +220,7 @@ namespace Scap.Logic.Utils
             // Each item is counted by its status; any status outside the four handled ones throws
             // ArgumentOutOfRangeException.
             var existsItemsCount = 0;
-            var doesNotExistsItemsCount = 0;
+            var doesNotExistItemsCount = 0;
             var notCollectedItemsCount = 0;
             var errorItemsCount = 0;
 
@@ -232,7 +232,7 @@ namespace Scap.Logic.Utils
                         existsItemsCount++;
                         break;
                     case StatusEnumeration.DoesNotExist:
-                        doesNotExistsItemsCount++;
+                        doesNotExistItemsCount++;
                         break;
                     case StatusEnumeration.NotCollected:
                         notCollectedItemsCount++;
@@ -247,19 +247,19 @@ namespace Scap.Logic.Utils
 
             // Error only when every item is in error; one Error mixed with other statuses falls
             // through to Complete or Incomplete at the end.
-            if (errorItemsCount >= 1 && existsItemsCount == 0 && doesNotExistsItemsCount == 0 &&
+            if (errorItemsCount >= 1 && existsItemsCount == 0 && doesNotExistItemsCount == 0 &&
                 notCollectedItemsCount == 0)
             {
                 return FlagEnumeration.Error;
             }
             // Also matches an empty list, since every count is zero, so no items gives
             // DoesNotExist.
-            if (errorItemsCount == 0 && existsItemsCount == 0 && doesNotExistsItemsCount >= 0 &&
+            if (errorItemsCount == 0 && existsItemsCount == 0 && doesNotExistItemsCount >= 0 &&
                 notCollectedItemsCount == 0)
             {
                 return FlagEnumeration.DoesNotExist;
             }
-            if (errorItemsCount == 0 && existsItemsCount == 0 && doesNotExistsItemsCount == 0 &&
+            if (errorItemsCount == 0 && existsItemsCount == 0 && doesNotExistItemsCount == 0 &&
                 notCollectedItemsCount >= 1)
             {
                 return FlagEnumeration.NotCollected;
@@ -279,48 +279,48 @@ namespace Scap.Logic.Utils
         {
             var errorFlagCount = flags.Count(flag => flag == FlagEnumeration.Error);
             var completeFlagCount = flags.Count(flag => flag == FlagEnumeration.Complete);
-            var inCompleteFlagCount = flags.Count(flag => flag == FlagEnumeration.Incomplete);
+            var incompleteFlagCount = flags.Count(flag => flag == FlagEnumeration.Incomplete);
             var doesNotExistFlagCount = flags.Count(flag => flag == FlagEnumeration.DoesNotExist);
             var notCollectedFlagCount = flags.Count(flag => flag == FlagEnumeration.NotCollected);
-            var notAppliedFlagCount = flags.Count(flag => flag == FlagEnumeration.NotApplicable);
+            var notApplicableFlagCount = flags.Count(flag => flag == FlagEnumeration.NotApplicable);
 
             // One Error flag decides the combined flag ahead of every other rule.
-            if (errorFlagCount >= 1 && completeFlagCount >= 0 && inCompleteFlagCount >= 0 &&
-                doesNotExistFlagCount >= 0 && notCollectedFlagCount >= 0 && notAppliedFlagCount >= 0)
+            if (errorFlagCount >= 1 && completeFlagCount >= 0 && incompleteFlagCount >= 0 &&
+                doesNotExistFlagCount >= 0 && notCollectedFlagCount >= 0 && notApplicableFlagCount >= 0)
             {
                 return FlagEnumeration.Error;
             }
             // Complete only when all flags are Complete; any other flag mixed in moves to a later
             // rule.
-            if ((errorFlagCount == 0 && completeFlagCount >= 1 && inCompleteFlagCount == 0 &&
+            if ((errorFlagCount == 0 && completeFlagCount >= 1 && incompleteFlagCount == 0 &&
                  doesNotExistFlagCount == 0 &&
-                 notCollectedFlagCount == 0 && notAppliedFlagCount == 0))
+                 notCollectedFlagCount == 0 && notApplicableFlagCount == 0))
             {
                 return FlagEnumeration.Complete;
             }
-            if ((errorFlagCount == 0 && completeFlagCount >= 0 && inCompleteFlagCount >= 1 &&
+            if ((errorFlagCount == 0 && completeFlagCount >= 0 && incompleteFlagCount >= 1 &&
                  doesNotExistFlagCount == 0 &&
-                 notCollectedFlagCount == 0 && notAppliedFlagCount == 0))
+                 notCollectedFlagCount == 0 && notApplicableFlagCount == 0))
             {
                 return FlagEnumeration.Incomplete;
             }
-            if ((errorFlagCount == 0 && completeFlagCount >= 0 && inCompleteFlagCount >= 0 &&
+            if ((errorFlagCount == 0 && completeFlagCount >= 0 && incompleteFlagCount >= 0 &&
                  doesNotExistFlagCount >= 1 &&
-                 notCollectedFlagCount == 0 && notAppliedFlagCount == 0))
+                 notCollectedFlagCount == 0 && notApplicableFlagCount == 0))
             {
                 return FlagEnumeration.DoesNotExist;
             }
             // NotCollected requires no NotApplicable; a list holding both falls to the
             // NotApplicable rule.
-            if ((errorFlagCount == 0 && completeFlagCount >= 0 && inCompleteFlagCount >= 0 &&
+            if ((errorFlagCount == 0 && completeFlagCount >= 0 && incompleteFlagCount >= 0 &&
                  doesNotExistFlagCount >= 0 &&
-                 notCollectedFlagCount >= 1 && notAppliedFlagCount == 0))
+                 notCollectedFlagCount >= 1 && notApplicableFlagCount == 0))
             {
                 return FlagEnumeration.NotCollected;
             }
-            if ((errorFlagCount == 0 && completeFlagCount >= 0 && inCompleteFlagCount >= 0 &&
+            if ((errorFlagCount == 0 && completeFlagCount >= 0 && incompleteFlagCount >= 0 &&
                  doesNotExistFlagCount >= 0 &&
-                 notCollectedFlagCount >= 0 && notAppliedFlagCount >= 1))
+                 notCollectedFlagCount >= 0 && notApplicableFlagCount >= 1))
             {
                 return FlagEnumeration.NotApplicable;
             }

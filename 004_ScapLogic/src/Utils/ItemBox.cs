@@ -17,7 +17,7 @@ namespace Scap.Logic.Utils
     {
         #region Fields
 
-        private readonly IDictionary<ItemType, ItemType> _dictonary;
+        private readonly IDictionary<ItemType, ItemType> _dictionary;
 
         private readonly List<ItemType> _list;
 
@@ -34,7 +34,7 @@ namespace Scap.Logic.Utils
 
         public ItemBox(IEqualityComparer<ItemType> comparer)
         {
-            _dictonary = new Dictionary<ItemType, ItemType>(comparer);
+            _dictionary = new Dictionary<ItemType, ItemType>(comparer);
             _list = new List<ItemType>();
         }
 
@@ -52,7 +52,7 @@ namespace Scap.Logic.Utils
         {
             // Looks up the stored instance equal to the given item; throws KeyNotFoundException
             // when none is stored.
-            get { return _dictonary[item]; }
+            get { return _dictionary[item]; }
         }
 
         public int Count
@@ -68,7 +68,7 @@ namespace Scap.Logic.Utils
         {
             // A duplicate is rejected and keeps its existing Id, and the incoming item is left
             // unchanged.
-            if (_dictonary.ContainsKey(item))
+            if (_dictionary.ContainsKey(item))
             {
                 return false;
             }
@@ -77,7 +77,7 @@ namespace Scap.Logic.Utils
             // lookups would miss.
             item.Id = _list.Count + 1;
 
-            _dictonary.Add(item, item);
+            _dictionary.Add(item, item);
             _list.Add(item);
 
             return true;
@@ -86,7 +86,7 @@ namespace Scap.Logic.Utils
         public void Clear()
         {
             _list.Clear();
-            _dictonary.Clear();
+            _dictionary.Clear();
         }
 
         #endregion
