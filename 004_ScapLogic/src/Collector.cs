@@ -425,8 +425,7 @@ namespace Scap.Logic
             IEnumerable<List<string>> result = new[] { new List<string>() };
             foreach (var entityValues in values)
             {
-                var current = entityValues;
-                result = result.SelectMany(r => current.Select(v => new List<string>(r) { v }));
+                result = result.SelectMany(r => entityValues.Select(v => new List<string>(r) { v }));
             }
             return result;
         }
