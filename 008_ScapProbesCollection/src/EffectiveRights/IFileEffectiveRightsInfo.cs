@@ -30,6 +30,6 @@ namespace Scap.Probes.Collection.EffectiveRights
         /// <summary>
         /// Returns the SIDs that appear in the object's security descriptor.
         /// </summary>
-        List<string> GetAllSidsFromObject(string objectame);
+        List<string> GetAllSidsFromObject(string objectName);
     }
 }

@@ -20,9 +20,9 @@ namespace Scap.Probes.Collection.EffectiveRights
         /// <summary>
         /// Returns the SIDs found on the object's security descriptor, for the file object type.
         /// </summary>
-        public List<string> GetAllSidsFromObject(string objectame)
+        public List<string> GetAllSidsFromObject(string objectName)
         {
-            return WindowsCommon.GetAllSidsFromObject(SE_OBJECT_TYPE.SE_FILE_OBJECT, objectame);
+            return WindowsCommon.GetAllSidsFromObject(SE_OBJECT_TYPE.SE_FILE_OBJECT, objectName);
         }
         
         /// <summary>

@@ -14,7 +14,7 @@ using Scap.Probes.Win32;
 
 namespace Scap.Probes.Collection.EffectiveRights
 {
-    internal partial class RegKeyEffectiveRightsProber : WinProber
+    internal class RegKeyEffectiveRightsProber : WinProber
     {
         /// <summary>
         /// One searcher per prober. CollectItems resets its Target on every call, so a single

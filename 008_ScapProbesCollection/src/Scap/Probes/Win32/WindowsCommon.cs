@@ -831,7 +831,7 @@ namespace Scap.Probes.Win32
         }
 
         /// <summary>
-        /// Get effective access rights on objectame for SID. 
+        /// Get effective access rights on objectName for SID. 
         /// </summary>
         public static int GetEffectivePermissionsAccessMask(SE_OBJECT_TYPE objectType, String objectName, String sid)
         {
@@ -1104,7 +1104,7 @@ namespace Scap.Probes.Win32
         /// <summary>
         /// Get SIDs from the security descriptors (COnverted to standard string representation)
         /// </summary>
-        public static List<String> GetAllSidsFromObject(SE_OBJECT_TYPE objectType, String objectame)
+        public static List<String> GetAllSidsFromObject(SE_OBJECT_TYPE objectType, String objectName)
         {
             var result = new List<String>();
             IntPtr securityDescriptor;
@@ -1117,7 +1117,7 @@ namespace Scap.Probes.Win32
             // lists the owner, then the primary group, then DACL trustees, each SID once. A null
             // DACL adds nothing.
             var error =
-                NativeMethods.GetNamedSecurityInfo(objectame, objectType, SECURITY_INFORMATION.OWNER_SECURITY_INFORMATION | SECURITY_INFORMATION.GROUP_SECURITY_INFORMATION | SECURITY_INFORMATION.DACL_SECURITY_INFORMATION,
+                NativeMethods.GetNamedSecurityInfo(objectName, objectType, SECURITY_INFORMATION.OWNER_SECURITY_INFORMATION | SECURITY_INFORMATION.GROUP_SECURITY_INFORMATION | SECURITY_INFORMATION.DACL_SECURITY_INFORMATION,
                     out owner, out group, out dacl, out sacl, out securityDescriptor);
             if (error != 0)
             {
