@@ -98,7 +98,7 @@ namespace Scap.Probes.Collection.Environments
                                 pidEntity.Operation, pid, pidEntity.Value, null)
                     ).ToList();
                 }
-                else if (allPids.Any(p => p.ToString() == pidEntity.Value))
+                else if (allPids.Any(p => p == pidEntity.Value))
                 {
                     pids.Add(pidEntity.Value);
                 }
@@ -117,7 +117,7 @@ namespace Scap.Probes.Collection.Environments
 
                 foreach (var pid in pids)
                 {
-                    var name = new List<string>();
+                    var names = new List<string>();
                     Dictionary<string, string> envVariables;
                     try
                     {
@@ -137,7 +137,7 @@ namespace Scap.Probes.Collection.Environments
 
                     if (nameEntity.Operation != OperationEnumeration.Equals)
                     {
-                        name = envVariables.Keys.Where(n =>
+                        names = envVariables.Keys.Where(n =>
                             ComparerProvider.Instance[DatatypeEnumeration.String].Compare(
                                 nameEntity.Operation, n, nameEntity.Value,
                                 new CompareOptions { IgnoreCase = true })
@@ -145,12 +145,12 @@ namespace Scap.Probes.Collection.Environments
                     }
                     else if (envVariables.Keys.Any(k => k.Equals(nameEntity.Value, StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        name.Add(nameEntity.Value);
+                        names.Add(nameEntity.Value);
                     }
 
                     // Each matched pid that has no matching variable gets its own does-not-exist
                     // item.
-                    if (!name.Any())
+                    if (!names.Any())
                     {
                         //Doesn't exist name entity item
                         var item = new ItemType { Name = ItemName, Namespace = ItemNamespace, Status = StatusEnumeration.DoesNotExist };
@@ -160,7 +160,7 @@ namespace Scap.Probes.Collection.Environments
                     }
             #endregion *** Collect OVAL item name entity ***
 
-                    foreach (var n in name)
+                    foreach (var n in names)
                     {
                         var item = new ItemType { Name = ItemName, Namespace = ItemNamespace };
                         item.Entities.Add(new EntityItemType("pid", pid, DatatypeEnumeration.Int));
@@ -183,7 +183,7 @@ namespace Scap.Probes.Collection.Environments
                     var processCommandLines =((IProcProviderInfo)Activator.CreateInstance(target.RemotingAssembly.GetFirstTypeByInterface(typeof(IProcProviderInfo)), target)).GetAllProcessCommandLines();
                     // A pid that is not numeric throws here and is only logged, so no item is
                     // returned.
-                    int pid = int.Parse((pidEntity.Value));
+                    int pid = int.Parse(pidEntity.Value);
                     if (processCommandLines.ContainsKey(pid))
                     {
                         var item = new ItemType { Name = ItemName, Namespace = ItemNamespace, Status = StatusEnumeration.NotCollected };
@@ -206,13 +206,13 @@ namespace Scap.Probes.Collection.Environments
             else
             {
                 #region Remote collection without pid
-                var name = new List<string>();
+                var names = new List<string>();
                 // Without a pid, the variables come from the remote environment rather than a
                 // process; the comparison uses no options, so it is not forced to be
                 // case-insensitive.
                 if (nameEntity.Operation != OperationEnumeration.Equals)
                 {
-                    name = envInfo.GetEnvironmentVariables().Keys.Cast<string>().Where(n =>
+                    names = envInfo.GetEnvironmentVariables().Keys.Cast<string>().Where(n =>
                         ComparerProvider.Instance[DatatypeEnumeration.String].Compare(
                             nameEntity.Operation, n, nameEntity.Value, null)
                     ).ToList();
@@ -221,10 +221,10 @@ namespace Scap.Probes.Collection.Environments
                 {
                     // With equals the requested name is reported without checking that it exists,
                     // and its value comes straight from GetEnvironmentVariable.
-                    name.Add(nameEntity.Value);
+                    names.Add(nameEntity.Value);
                 }
 
-                if (!name.Any())
+                if (!names.Any())
                 {
                     //Doesn't exist Item
                     var item = new ItemType { Name = ItemName, Namespace = ItemNamespace, Status = StatusEnumeration.DoesNotExist };
@@ -236,7 +236,7 @@ namespace Scap.Probes.Collection.Environments
                     items.Add(item);
                 }
 
-                foreach (var n in name)
+                foreach (var n in names)
                 {
                     var item = new ItemType { Name = ItemName, Namespace = ItemNamespace };
                     item.Entities.Add(new EntityItemType("pid", StatusEnumeration.NotCollected, DatatypeEnumeration.Int));

@@ -45,7 +45,7 @@ namespace Scap.Probes.Collection.Environments
             // is created from the target's remoting assembly, with the target as its only
             // constructor argument.
             var isLocal = target == null;
-            var remoting = isLocal ? null : ((IEnvironmentInfo) Activator.CreateInstance(target.RemotingAssembly.GetFirstTypeByInterface(typeof (IEnvironmentInfo)), new object[] { target }));
+            var remoting = isLocal ? null : (IEnvironmentInfo) Activator.CreateInstance(target.RemotingAssembly.GetFirstTypeByInterface(typeof (IEnvironmentInfo)), new object[] { target });
             var items = new List<ItemType>();
 
             EntityType nameEntity = resolvedObj.Entities.Element("name");
@@ -100,7 +100,7 @@ namespace Scap.Probes.Collection.Environments
                 envItem.Entities.Add(new EntityItemType("name", envValueName));
                 // The value is fetched by name after matching, from the same machine scope or
                 // remote source that supplied the names.
-                envItem.Entities.Add(new EntityItemType("value", isLocal ? Environment.GetEnvironmentVariable(envValueName, EnvironmentVariableTarget.Machine) : (string)remoting.GetEnvironmentVariable(envValueName)));
+                envItem.Entities.Add(new EntityItemType("value", isLocal ? Environment.GetEnvironmentVariable(envValueName, EnvironmentVariableTarget.Machine) : remoting.GetEnvironmentVariable(envValueName)));
 
 
 
