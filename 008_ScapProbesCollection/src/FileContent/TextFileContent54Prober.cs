@@ -125,11 +125,11 @@ namespace Scap.Probes.Collection.FileContent
                 }
                 else
                 {
-                    EntityType filepathpath = resolvedObj.Entities.Element("path");
-                    string folderPath = filepathpath == null ? String.Empty : filepathpath.Value;
+                    EntityType pathEntity = resolvedObj.Entities.Element("path");
+                    string folderPath = pathEntity == null ? String.Empty : pathEntity.Value;
 
-                    EntityType filepathfilename = resolvedObj.Entities.Element("filename");
-                    string file = filepathfilename == null ? String.Empty : filepathfilename.Value;
+                    EntityType filenameEntity = resolvedObj.Entities.Element("filename");
+                    string file = filenameEntity == null ? String.Empty : filenameEntity.Value;
 
                     // Directory.Exists is called on the local file system, so for a remote target
                     // this check reflects the scanning host.

@@ -113,11 +113,11 @@ namespace Scap.Probes.Collection.FileContent
                 }
                 else
                 {
-                    EntityType filepathpath = resolvedObj.Entities.Element("path");
-                    string folderPath = filepathpath == null ? String.Empty : filepathpath.Value;
+                    EntityType pathEntity = resolvedObj.Entities.Element("path");
+                    string folderPath = pathEntity == null ? String.Empty : pathEntity.Value;
                     
-                    EntityType filepathfilename = resolvedObj.Entities.Element("filename");
-                    string file = filepathfilename == null ? String.Empty : filepathfilename.Value;
+                    EntityType filenameEntity = resolvedObj.Entities.Element("filename");
+                    string file = filenameEntity == null ? String.Empty : filenameEntity.Value;
                     
                     if (!Directory.Exists(folderPath))
                     {
@@ -147,11 +147,11 @@ namespace Scap.Probes.Collection.FileContent
             List<ItemType> items = new List<ItemType>();
             // The text is split on both CR and LF with empty entries removed, so blank lines are
             // never tested and "a\r\n\r\nb" gives two lines.
-            var strs = 
+            var lines = 
                 GetFileContent(file.FullName).Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            foreach (string str in strs)
+            foreach (string line in lines)
             {
-                var match = _pattern.Match(str);
+                var match = _pattern.Match(line);
                 // At most one item per line: only the first match on each line is reported.
                 if (match.Success)
                 {
@@ -164,7 +164,7 @@ namespace Scap.Probes.Collection.FileContent
 
                     item.Entities.Add(new EntityItemType("path", file.DirectoryName));
                     item.Entities.Add(new EntityItemType("filename", file.Name));
-                    item.Entities.Add(new EntityItemType("line", str));
+                    item.Entities.Add(new EntityItemType("line", line));
 
                     Group[] grs =
                         match.Groups.Cast<Group>().Where(gr => gr.Success).ToArray();

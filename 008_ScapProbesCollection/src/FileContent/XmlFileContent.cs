@@ -25,7 +25,7 @@ namespace Scap.Probes.Collection.FileContent
     /// over each and emits one item per file with every value found.
     /// </summary>
     [Author(Authors.ZenvoTia, CodeQuality = CodeQualityMetric.Stable)]
-    class XmlFileContent : Scap.Bridge.Oval.Probe.WinIndProber
+    class XmlFileContent : WinIndProber
     {
         /// <summary>prober logger</summary>
         static readonly Logger Logger = LogManager.GetCurrentClassLogger();
@@ -40,7 +40,7 @@ namespace Scap.Probes.Collection.FileContent
             XmlResolver = null
         };
         
-        private readonly Scap.Probes.Collection.Files.FileSearcher _searcher;
+        private readonly FileSearcher _searcher;
         /// <summary>
         /// Set per CollectItems call and read by the searcher callbacks, so one instance must not
         /// collect two objects at once.
@@ -50,7 +50,7 @@ namespace Scap.Probes.Collection.FileContent
 
         public XmlFileContent()
         {
-            _searcher = new Scap.Probes.Collection.Files.FileSearcher
+            _searcher = new FileSearcher
                             {
                                 CreateFileItems = CreateFileItems,
                                 CreateDirItem = CreateDirItem
