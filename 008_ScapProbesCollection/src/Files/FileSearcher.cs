@@ -40,7 +40,7 @@ namespace Scap.Probes.Collection.Files
 		private bool _isLocal = true;
 		private bool _isTarget64BitOs = Environment.Is64BitOperatingSystem;
 		private string _windowsDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
-		private Type _diType;
+		private Type _directoryInfoType;
 		private Type _driveInfoType;
 		private string _objectId;
 		public bool IsWaitingForCleanCache;
@@ -87,8 +87,8 @@ namespace Scap.Probes.Collection.Files
 			// target's remoting assembly, by the interface they implement.
 			if (!_isLocal)
 			{
-				_diType = ((ScapTarget)Target).RemotingAssembly.GetFirstTypeByInterface(typeof(IDirectoryInfo));
-				_driveInfoType = ((ScapTarget)Target).RemotingAssembly.GetFirstTypeByInterface(typeof(IDriveInfo));
+				_directoryInfoType = Target.RemotingAssembly.GetFirstTypeByInterface(typeof(IDirectoryInfo));
+				_driveInfoType = Target.RemotingAssembly.GetFirstTypeByInterface(typeof(IDriveInfo));
 			}
 
 			var filepathEntity = resolvedObj.Entities.Element("filepath");
@@ -178,7 +178,7 @@ namespace Scap.Probes.Collection.Files
 			// to x64 there, and a 32-bit target is always searched with the 32-bit view.
 			_windowsView = _isTarget64BitOs && (resolvedObj.Behaviors == null || resolvedObj.Behaviors.WindowsView == WindowsViewEnumeration.x64) ? WindowsViewEnumeration.x64 : WindowsViewEnumeration.x32;
 			var items = new List<ItemType>();
-			var fileSystemView = _windowsView == WindowsViewEnumeration.x64 ? FileSystemView.SixtyFour : FileSystemView.ThirtyTwo;
+			var fileSystemView = _windowsView == WindowsViewEnumeration.x64 ? FileSystemView.FileSystem64 : FileSystemView.FileSystem32;
 
 			if (dirOperation == OperationEnumeration.PatternMatch)
 			{
@@ -190,7 +190,7 @@ namespace Scap.Probes.Collection.Files
 			}
 			else
 			{
-				var dirInfo = _isLocal ? new LocalDirectoryInfo(dir, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs) : (IDirectoryInfo)Activator.CreateInstance(_diType, Target, dir, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs, HandleCacheFlag());
+				var dirInfo = _isLocal ? new LocalDirectoryInfo(dir, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs) : (IDirectoryInfo)Activator.CreateInstance(_directoryInfoType, Target, dir, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs, HandleCacheFlag());
 
 				if (!dirInfo.Exists)
 					return items;
@@ -219,17 +219,16 @@ namespace Scap.Probes.Collection.Files
 
 		private IEnumerable<ItemType> SearchPatternMatch(bool byFilepath, RegexPath regexPath, string filename, FileSystemView fileSystemView, OperationEnumeration filenameOperation, bool isNameNil, CancellationToken ct)
 		{
-			// Despite its name this holds the last backslash in the constant prefix, so the search
-			// starts from the deepest folder that is fully known. For a constant "C:\Windows\Sys"
-			// it starts at "C:\Windows".
-			var firstBackslashIndex = !string.IsNullOrEmpty(regexPath.Constant) ? regexPath.Constant.LastIndexOf("\\", StringComparison.Ordinal) : -1;
+			// The last backslash in the constant prefix, so the search starts from the deepest folder
+			// that is fully known. For a constant "C:\Windows\Sys" it starts at "C:\Windows".
+			var lastBackslashIndex = !string.IsNullOrEmpty(regexPath.Constant) ? regexPath.Constant.LastIndexOf("\\", StringComparison.Ordinal) : -1;
 			var items = new List<ItemType>();
 
 			// If there is no usable constant folder, every ready drive is searched from its root,
 			// which can take a long time.
-			if (firstBackslashIndex > 0)
+			if (lastBackslashIndex > 0)
 			{
-				var constPath = regexPath.Constant.Substring(0, firstBackslashIndex);
+				var constPath = regexPath.Constant.Substring(0, lastBackslashIndex);
 				// A bare drive ("C:") names that drive's current folder, so its root keeps the backslash.
 				if (constPath.Length == 2 && constPath[1] == Path.VolumeSeparatorChar)
 					constPath += "\\";
@@ -239,7 +238,7 @@ namespace Scap.Probes.Collection.Files
 				if (constPath.Intersect(InvalidPathChars).Any())
 					throw new Exception("SearchPatternMatch error. Invalid path \"" + constPath + "\"!");
 
-				var dirInfo = _isLocal ? new LocalDirectoryInfo(constPath, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs) : (IDirectoryInfo)Activator.CreateInstance(_diType, Target, constPath, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs, HandleCacheFlag());
+				var dirInfo = _isLocal ? new LocalDirectoryInfo(constPath, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs) : (IDirectoryInfo)Activator.CreateInstance(_directoryInfoType, Target, constPath, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs, HandleCacheFlag());
 
 				if (!dirInfo.Exists)
 					return new List<ItemType>();
@@ -260,14 +259,13 @@ namespace Scap.Probes.Collection.Files
 					return new List<ItemType>();
 				}
 			}
-			items = new List<ItemType>();
 
 			var driveInfo = _isLocal ? new LocalDriveInfo() : (IDriveInfo)Activator.CreateInstance(_driveInfoType, Target);
 			Logger.Warn("Starting recursive search all drivers for object {0}", _objectId);
 			foreach (var readyDriveName in driveInfo.GetReadyDriveNames(_searchOnlyLocalFs))
 			{
 				ct.ThrowIfCancellationRequested();
-				var dir = _isLocal ? new LocalDirectoryInfo(readyDriveName, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs) : (IDirectoryInfo)Activator.CreateInstance(_diType, Target, readyDriveName, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs, HandleCacheFlag());
+				var dir = _isLocal ? new LocalDirectoryInfo(readyDriveName, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs) : (IDirectoryInfo)Activator.CreateInstance(_directoryInfoType, Target, readyDriveName, fileSystemView, _fileSystemRedirector, _windowsDirectory, _isTarget64BitOs, HandleCacheFlag());
 
 				items.AddRange(RecursePatternSearch(byFilepath, dir, regexPath, filename, filenameOperation, isNameNil, ct));
 			}
@@ -415,8 +413,8 @@ namespace Scap.Probes.Collection.Files
 			// On a 64-bit target the path is mapped to the physical location for the requested
 			// view and the bitness of this process, while FullName keeps the path as the caller
 			// gave it.
-			var phsPath = _is64BitTarget ? fileSystemRedirector.RedirectPath(path, fileSystemView, _windowsDirectory, Environment.Is64BitProcess) : path;
-			_dir = new DirectoryInfo(phsPath);
+			var physicalPath = _is64BitTarget ? fileSystemRedirector.RedirectPath(path, fileSystemView, _windowsDirectory, Environment.Is64BitProcess) : path;
+			_dir = new DirectoryInfo(physicalPath);
 			FullName = path;
 			View = fileSystemView;
 		}
@@ -511,11 +509,11 @@ namespace Scap.Probes.Collection.Files
 			// The physical path from enumeration is mapped back only when the parent folder was
 			// redirected, so FullName, DirectoryName and Name stay in view terms while _file reads
 			// the physical file.
-			var phsPath = is64BitTarget & isPathRedirected ? fileSystemRedirector.DirectPath(path, fileSystemView, windowsDirectory, Environment.Is64BitProcess) : path;
+			var viewPath = is64BitTarget & isPathRedirected ? fileSystemRedirector.DirectPath(path, fileSystemView, windowsDirectory, Environment.Is64BitProcess) : path;
 			View = fileSystemView;
-			FullName = phsPath;
-			DirectoryName = Path.GetDirectoryName(phsPath);
-			Name = Path.GetFileName(phsPath);
+			FullName = viewPath;
+			DirectoryName = Path.GetDirectoryName(viewPath);
+			Name = Path.GetFileName(viewPath);
 
 			if (getAllPropertiesAtOnce)
 				GetFvInfo();

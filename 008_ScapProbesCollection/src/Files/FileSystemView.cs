@@ -7,7 +7,6 @@ namespace Scap.Probes.Collection.Files
     {
         Default,
         FileSystem64,
-        FileSystem32,
-        SixtyFour = FileSystem64, ThirtyTwo = FileSystem32
+        FileSystem32
     }    
 }
