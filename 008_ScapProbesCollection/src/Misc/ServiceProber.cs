@@ -144,10 +144,10 @@ namespace Scap.Probes.Collection.Misc
 
             // For example, "a, b" gives entities "a" and "b". An empty string, or an empty piece
             // as in "a,,b", gives a not_collected entity.
-            foreach (var _val in propertyInfo.GetValue(data, null).ToString().Split(','))
+            foreach (var part in propertyInfo.GetValue(data, null).ToString().Split(','))
             {
-                item.Entities.Add(!string.IsNullOrEmpty(_val)
-                    ? new EntityItemType { Name = fieldName, Value = _val.Trim() }
+                item.Entities.Add(!string.IsNullOrEmpty(part)
+                    ? new EntityItemType { Name = fieldName, Value = part.Trim() }
                     : new EntityItemType { Name = fieldName, Status = StatusEnumeration.not_collected });
             }
         }

@@ -13,7 +13,7 @@ using System.Threading;
 
 namespace Scap.Probes.Collection.Policy
 {
-    [AuthorAttribute(Authors.TelrimexW, CodeQuality = CodeQualityMetric.Ugly)]
+    [Author(Authors.TelrimexW, CodeQuality = CodeQualityMetric.Ugly)]
     internal class AuditEventPolicyProber : WinProber
     {
         #region Private Values
@@ -73,11 +73,11 @@ namespace Scap.Probes.Collection.Policy
                 ? new LocalAuditPolicyInfo()
                 : (IAuditPolicyInfo)Activator.CreateInstance(target.RemotingAssembly.GetFirstTypeByInterface(typeof(IAuditPolicyInfo)), new object[] { target });
             
-            foreach (var subcategory in _orderPolicies)
+            foreach (var policy in _orderPolicies)
             {
                 // Each area's value is stored as the string form of whatever the indexer returns
                 // for it.
-                item.Entities.Add(new EntityItemType(subcategory, auditPolicyInfo[subcategory].ToString()));
+                item.Entities.Add(new EntityItemType(policy, auditPolicyInfo[policy].ToString()));
             }
 
             return new List<ItemType> { item };

@@ -124,7 +124,7 @@ namespace Scap.Probes.Collection.Policy
             // A null target means the local machine. Otherwise the first type in the target's
             // remoting assembly that implements IAuditPolicyInfo is built with the target as its
             // only constructor argument, so that type must have such a constructor.
-            IAuditPolicyInfo policyInfo = (target == null) ? (IAuditPolicyInfo)new LocalAuditPolicyInfo() :
+            IAuditPolicyInfo policyInfo = (target == null) ? new LocalAuditPolicyInfo() :
                 (IAuditPolicyInfo)Activator.CreateInstance(target.RemotingAssembly.GetFirstTypeByInterface(typeof(IAuditPolicyInfo)), target);
 
             foreach (var subcategory in _subcategoriesDictionary)

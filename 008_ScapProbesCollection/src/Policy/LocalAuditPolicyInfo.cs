@@ -132,7 +132,7 @@ namespace Scap.Probes.Collection.Policy
                     uint auditFlags = 0;
                     // Reads element i of that uint array; with 4-byte uints, element 3 is at
                     // offset 12 from EventAuditingOptions.
-                    auditFlags = (uint)Marshal.PtrToStructure(new System.IntPtr(policyAuditEventsInfo.EventAuditingOptions.ToInt64() + ((System.Int64)Marshal.SizeOf(typeof(uint)) * i)), auditFlags.GetType());
+                    auditFlags = (uint)Marshal.PtrToStructure(new System.IntPtr(policyAuditEventsInfo.EventAuditingOptions.ToInt64() + (Marshal.SizeOf(typeof(uint)) * i)), auditFlags.GetType());
 
                     //0 = No auditing 
                     //1 = Audit Success
@@ -172,7 +172,7 @@ namespace Scap.Probes.Collection.Policy
         {
             Dictionary<Guid, AuditEventStatus> auditSubcategories = new Dictionary<Guid, AuditEventStatus>();
 
-            // get categoy guids
+            // get category guids
             Guid[] categoryGuids = GetAuditPolicyGuids();
 
             // get subcategory guids for each category
