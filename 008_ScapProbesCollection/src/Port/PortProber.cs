@@ -17,7 +17,7 @@ using Scap.Probes.Win32;
 
 namespace Scap.Probes.Collection.Port
 {
-    [AuthorAttribute(Authors.TelrimexW, CodeQuality = CodeQualityMetric.Ugly)]
+    [Author(Authors.TelrimexW, CodeQuality = CodeQualityMetric.Ugly)]
     internal class PortProber : WinProber
     {
         #region Private Values
@@ -27,9 +27,9 @@ namespace Scap.Probes.Collection.Port
         /// The shared comparers are cast down to concrete types. If the provider returns a
         /// different type for one of these datatypes, construction fails here.
         /// </summary>
-        private readonly StrComparer _stringComparer = (StrComparer)(object)ComparerProvider.Instance[DatatypeEnumeration.string_type];
-        private readonly IntComparer _intComparer = (IntComparer)(object)ComparerProvider.Instance[DatatypeEnumeration.int_type];
-        private readonly IPComparer _ipComparer = (IPComparer)(object)ComparerProvider.Instance[DatatypeEnumeration.ipv4_address];
+        private readonly StrComparer _stringComparer = (StrComparer)ComparerProvider.Instance[DatatypeEnumeration.string_type];
+        private readonly IntComparer _intComparer = (IntComparer)ComparerProvider.Instance[DatatypeEnumeration.int_type];
+        private readonly IPComparer _ipComparer = (IPComparer)ComparerProvider.Instance[DatatypeEnumeration.ipv4_address];
         #endregion
 
         public override string Name
@@ -172,7 +172,7 @@ namespace Scap.Probes.Collection.Port
 
         /// <summary>
         /// Yields rows lazily for every protocol flag set in protocolType. Only the Extended branch
-        /// reports owning PIDs and IPv6 rows. Standart yields IPv4 only, with PID 0. Any other OS
+        /// reports owning PIDs and IPv6 rows. Standard yields IPv4 only, with PID 0. Any other OS
         /// version throws, but only once the result is enumerated.
         /// </summary>
         private IEnumerable<PortInfo> GetPortInfo(ProtocolType protocolType)
@@ -200,7 +200,7 @@ namespace Scap.Probes.Collection.Port
 
                     break; 
                 }
-                case SupportVersionEnum.Standart: {
+                case SupportVersionEnum.Standard: {
                     if ((protocolType & ProtocolType.TCPv4) == ProtocolType.TCPv4)
                         foreach (var tcpRow in _ipHlpApi.GetTcpRow())
                             yield return new PortInfo(0, GetIpAddress(tcpRow.dwLocalAddr), Convert.ToUInt16(GetPort(tcpRow.dwLocalPort)), GetIpAddress(tcpRow.dwRemoteAddr), Convert.ToUInt16(GetPort(tcpRow.dwRemotePort)), ProtocolType.TCPv4);

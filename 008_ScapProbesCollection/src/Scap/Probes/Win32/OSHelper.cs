@@ -29,7 +29,7 @@ namespace Scap.Probes.Win32
                     return SupportVersionEnum.NotSupported;
                 if (v.Major > 5 || v.Minor == 1 && v.MajorRevision >= 2 || v.Minor >= 2 && v.MajorRevision >= 1)
                     return SupportVersionEnum.Extended;
-                return SupportVersionEnum.Standart;
+                return SupportVersionEnum.Standard;
             }
         }
 

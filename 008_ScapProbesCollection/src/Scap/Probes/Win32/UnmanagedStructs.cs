@@ -314,7 +314,7 @@ namespace Scap.Probes.Win32
     internal enum SupportVersionEnum
     {
         Unknown,
-        Standart,
+        Standard,
         Extended,
         NotSupported
     }
