@@ -321,12 +321,12 @@ namespace Scap.Probes.Collection.Registries
         {
             switch (regHive)
             {
-                case RegistryHive.ClassesRoot: return 2147483648u;
-                case RegistryHive.CurrentUser: return 2147483649u;
-                case RegistryHive.LocalMachine: return 2147483650u;
-                case RegistryHive.Users: return 2147483651u;
-                case RegistryHive.CurrentConfig: return 2147483653u;
-                case RegistryHive.DynData: return 2147483654u;
+                case RegistryHive.ClassesRoot: return (uint)BaseKey.HKeyClassesRoot;
+                case RegistryHive.CurrentUser: return (uint)BaseKey.HKeyCurrentUser;
+                case RegistryHive.LocalMachine: return (uint)BaseKey.HKeyLocalMachine;
+                case RegistryHive.Users: return (uint)BaseKey.HKeyUsers;
+                case RegistryHive.CurrentConfig: return (uint)BaseKey.HKeyCurrentConfig;
+                case RegistryHive.DynData: return (uint)BaseKey.HKeyDynData;
                 default:
                     throw new ArgumentException(string.Format("Unable to match type \"{0}\".", regHive));
             }

@@ -135,13 +135,13 @@ namespace Scap.Probes.Collection.Registries
 						var tempFileNTUserPath = TempFileStorage.Instance.CopyTo(profile.Value.FilePath, profile.Key, SessionId.ToString());
 						// The mount name takes the SID plus a random suffix so that two loads of
 						// the same profile never collide under HKEY_USERS.
-						var randomStr = profile.Key + "-" + Convert.ToBase64String(Guid.NewGuid().ToByteArray());
+						var mountName = profile.Key + "-" + Convert.ToBase64String(Guid.NewGuid().ToByteArray());
 
 						// Disposing the loader is expected to unload the hive, so the search has
 						// to finish inside this block.
-						using (RegKeyLoader.Load(scapTarget, tempFileNTUserPath, RegistryHive.Users, randomStr))
+						using (RegKeyLoader.Load(scapTarget, tempFileNTUserPath, RegistryHive.Users, mountName))
 						{
-							itemBlock.AddRange(_searcher.Search(resolvedObj, ct, @"HKEY_USERS\" + randomStr, specificTunnel));
+							itemBlock.AddRange(_searcher.Search(resolvedObj, ct, @"HKEY_USERS\" + mountName, specificTunnel));
 						}
 					}
 
@@ -203,7 +203,7 @@ namespace Scap.Probes.Collection.Registries
 		/// </summary>
 		private Dictionary<string, ProfileInfo> GetProfileInfos(ScapTarget target, IRegKey profileListKey, bool includeDefault)
 		{
-			var profileImagePaths = new Dictionary<string, ProfileInfo>();
+			var profileInfos = new Dictionary<string, ProfileInfo>();
 
 			if (includeDefault)
 			{
@@ -213,7 +213,7 @@ namespace Scap.Probes.Collection.Registries
 
 					IFileInfo ntUser = GetFileInfo(target, defaultProfilesPath, NTUSER_FILENAME);
 
-					profileImagePaths.Add(
+					profileInfos.Add(
 						"default",
 						new ProfileInfo
 						{
@@ -255,7 +255,7 @@ namespace Scap.Probes.Collection.Registries
 
 					IFileInfo ntUser = GetFileInfo(target, profileImagePath, NTUSER_FILENAME);
 
-					profileImagePaths.Add(
+					profileInfos.Add(
 						sid.Value,
 						new ProfileInfo
 						{
@@ -274,7 +274,7 @@ namespace Scap.Probes.Collection.Registries
 				}
 			}
 
-			return profileImagePaths;
+			return profileInfos;
 		}
 
 		/// <summary>
@@ -283,20 +283,20 @@ namespace Scap.Probes.Collection.Registries
 		/// </summary>
 		private IFileInfo GetFileInfo(ScapTarget target, string dirpath, string filename)
 		{
-			var windows = target as WinTarget;
+			var winTarget = target as WinTarget;
 
-			if (target != null && windows == null)
+			if (target != null && winTarget == null)
 			{
 				throw new System.InvalidOperationException("NtUserProber supports only WinTarget.");
 			}
 
 			var windowsDirectory = target == null
 				? Environment.GetFolderPath(Environment.SpecialFolder.Windows)
-				: WmiAssistant.GetWindowsDirectory(windows);
+				: WmiAssistant.GetWindowsDirectory(winTarget);
 
 			var is64BitOs = target == null
 				? Environment.Is64BitOperatingSystem
-				: WmiAssistant.IsRemoteOs64Bit(windows);
+				: WmiAssistant.IsRemoteOs64Bit(winTarget);
 
 			var directoryInfo = (target != null)
 				? (IDirectoryInfo)Activator.CreateInstance(target.RemotingAssembly.GetFirstTypeByInterface(typeof(IDirectoryInfo)),
@@ -355,8 +355,7 @@ namespace Scap.Probes.Collection.Registries
 			item.Entities.Add(GenProfileEntities(_currentProfile, out messages));
 			item.Messages = messages;
 
-			// The shown code never reads the key's write time, so it is always reported as not
-			// collected.
+			// The key's write time is never read, so it is always reported as not collected.
 			item.Entities.Add(new EntityItemType
 			{
 				Name = "last_write_time",

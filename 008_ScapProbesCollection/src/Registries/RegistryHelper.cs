@@ -121,9 +121,9 @@ namespace Scap.Probes.Collection.Registries
 				case RegistryView.Default:
 					throw new Exception("RegistryView must be determined (not default) before putting in a item entity");
 				case RegistryView.Registry64:
-					return WindowsViewEnumeration.@Microsoft_64_bit.GetNameOrDescription();
+					return WindowsViewEnumeration.Microsoft_64_bit.GetNameOrDescription();
 				case RegistryView.Registry32:
-					return WindowsViewEnumeration.@Microsoft_32_bit.GetNameOrDescription();
+					return WindowsViewEnumeration.Microsoft_32_bit.GetNameOrDescription();
 				default:
 					throw new ArgumentOutOfRangeException("view", view, null);
 			}

@@ -87,7 +87,7 @@ namespace Scap.Probes.Collection.Registries
                                          Name = "hive",
                                          Value = resolvedObj.Entities.Element("hive").Value
                                      };
-                ((EntityAttributeGroup)hiveEntity).Status = StatusEnumeration.DoesNotExist;
+                hiveEntity.Status = StatusEnumeration.DoesNotExist;
                 noKeyItem.Entities.Add(hiveEntity);
 
                 itemsToReturn.Add(noKeyItem);
@@ -109,7 +109,7 @@ namespace Scap.Probes.Collection.Registries
             // A key-only item has no value name, so name is nil and marked not collected rather
             // than left empty.
             var nameEntity = new EntityItemType("name") { XsiNil = true };
-            ((EntityAttributeGroup)nameEntity).Status = StatusEnumeration.NotCollected;
+            nameEntity.Status = StatusEnumeration.NotCollected;
             item.Entities.Add(nameEntity);
             item.Entities.Add(new EntityItemType { Name = "windows_view", Value = RegistryHelper.GetItemWindowView(key.View) });
 
@@ -128,8 +128,8 @@ namespace Scap.Probes.Collection.Registries
             item.Entities.Add(RegistryHelper.GenKeyEntity(() => _searcher.GetKeyName(key.Name)));
             item.Entities.Add(new EntityItemType("name", valueName));
             var lastWriteTimeEntity = new EntityItemType { Name = "last_write_time" };
-            ((EntityAttributeGroup)lastWriteTimeEntity).DataType = DatatypeEnumeration.Int;
-            ((EntityAttributeGroup)lastWriteTimeEntity).Status = StatusEnumeration.NotCollected;
+            lastWriteTimeEntity.DataType = DatatypeEnumeration.Int;
+            lastWriteTimeEntity.Status = StatusEnumeration.NotCollected;
             item.Entities.Add(lastWriteTimeEntity);
 
             var regType = RegistryHelper.ValueKindToRegistryType(valueKind);
@@ -139,7 +139,7 @@ namespace Scap.Probes.Collection.Registries
             if (string.IsNullOrEmpty(regType))
             {
                 typeEntity = new EntityItemType { Name = "type" };
-                ((EntityAttributeGroup)typeEntity).Status = StatusEnumeration.DoesNotExist;
+                typeEntity.Status = StatusEnumeration.DoesNotExist;
             }
             else
             {
@@ -152,7 +152,7 @@ namespace Scap.Probes.Collection.Registries
             if (values == null)
             {
                 var valueEntity = new EntityItemType { Name = "value" };
-                ((EntityAttributeGroup)valueEntity).Status = StatusEnumeration.DoesNotExist;
+                valueEntity.Status = StatusEnumeration.DoesNotExist;
                 item.Entities.Add(valueEntity);
             }
             else
@@ -164,7 +164,7 @@ namespace Scap.Probes.Collection.Registries
                 item.Entities.Add(values.Select(v =>
                                                     {
                                                         var valueEntity = new EntityItemType { Name = "value", Value = v };
-                                                        ((EntityAttributeGroup)valueEntity).DataType = ovalDatatype;
+                                                        valueEntity.DataType = ovalDatatype;
                                                         return valueEntity;
                                                     }));
             }

@@ -67,22 +67,22 @@ namespace Scap.Probes.Collection.Registries
 			// SOFTWARE under LocalMachine.
 			var hiveKey = ExtractHiveAndKeyFromPath(string.IsNullOrEmpty(BaseKeyName) ? hiveEntity.Value : BaseKeyName);
 
-			var hLookupStr = hiveKey.Item1;
+			var hiveName = hiveKey.Item1;
 			var keyName = keyEntity.Value;
 			var keyOperation = keyEntity.Operation == OperationEnumeration.NotSet
-				? OperationEnumeration.@equals
+				? OperationEnumeration.equals
 				: keyEntity.Operation;
 
 			var valueName = nameEntity?.Value ?? string.Empty;
 			var valueOperation = nameEntity?.Operation ?? OperationEnumeration.equals;
-			var nameIsNill = nameEntity == null || nameEntity.XsiNil;
+			var nameIsNil = nameEntity == null || nameEntity.XsiNil;
 			// An empty key with downward recursion counts as nil, so the search starts at the root
 			// key itself and leaves the root out of the results.
 			var keyIsNil = keyEntity.XsiNil ||
 						   string.IsNullOrEmpty(keyEntity.Value) && behaviors != null &&
 						   behaviors.RecurseDirection == RecurseDirectionEnumeration.down;
 
-			var hive = ConvertStringToRegistryHive(hLookupStr);
+			var hive = ConvertStringToRegistryHive(hiveName);
 
 			var view = ConvertWindowViewToRegistryView(behaviors, Target);
 
@@ -96,7 +96,7 @@ namespace Scap.Probes.Collection.Registries
 				{
 					return new List<ItemType>
 						{
-							CreateEmptyKeyItem(hLookupStr, keyName)
+							CreateEmptyKeyItem(hiveName, keyName)
 						};
 				}
 
@@ -114,8 +114,7 @@ namespace Scap.Probes.Collection.Registries
 				if (keyOperation == OperationEnumeration.pattern_match)
 				{
 					var regexPath = RegexPath.Parse(keyName, null);
-					var result = SearchPatternMatch(regexPath, regRootKey, valueName, valueOperation, nameIsNill, ct).ToList();
-					return result;
+					return SearchPatternMatch(regexPath, regRootKey, valueName, valueOperation, nameIsNil, ct).ToList();
 				}
 
 				if (resolvedObj.Behaviors != null && resolvedObj.Behaviors.RecurseDirection != RecurseDirectionEnumeration.none)
@@ -127,9 +126,9 @@ namespace Scap.Probes.Collection.Registries
 					switch (resolvedObj.Behaviors.RecurseDirection)
 					{
 						case RecurseDirectionEnumeration.up:
-							return SearchUp(regRootKey, keyName, valueName, valueOperation, depth, nameIsNill, ct).ToList();
+							return SearchUp(regRootKey, keyName, valueName, valueOperation, depth, nameIsNil, ct).ToList();
 						case RecurseDirectionEnumeration.down:
-							return SearchDown(regRootKey, keyName, valueName, valueOperation, depth, nameIsNill, ct, !keyIsNil).ToList();
+							return SearchDown(regRootKey, keyName, valueName, valueOperation, depth, nameIsNil, ct, !keyIsNil).ToList();
 						default:
 							throw new ArgumentOutOfRangeException();
 					}
@@ -138,12 +137,10 @@ namespace Scap.Probes.Collection.Registries
 				regKey = keyIsNil ? regRootKey : regRootKey.OpenSubKey(keyName);
 				try
 				{
-					var result = regKey != null
+					return regKey != null
 									 ? new List<ItemType>(
-										   nameIsNill ? CreateKeyItems(regKey) : ProcessValues(regKey, valueName, valueOperation, ct))
-									 : new List<ItemType> { CreateEmptyKeyItem(hLookupStr, keyName) };
-
-					return result;
+										   nameIsNil ? CreateKeyItems(regKey) : ProcessValues(regKey, valueName, valueOperation, ct))
+									 : new List<ItemType> { CreateEmptyKeyItem(hiveName, keyName) };
 				}
 				finally
 				{
@@ -232,7 +229,7 @@ namespace Scap.Probes.Collection.Registries
 
 			var subKeys = key.GetSubKeyNames();
 
-			foreach (var subK in subKeys)
+			foreach (var subKeyName in subKeys)
 			{
 				try
 				{
@@ -241,13 +238,13 @@ namespace Scap.Probes.Collection.Registries
 					// whose relative name is empty, are compared by their own name.
 					if (!string.IsNullOrEmpty(regexPath.Constant))
 					{
-						var compareString = GetKeyName(key.Name) == string.Empty ? subK : GetKeyName(key.Name) + @"\" + subK;
+						var compareString = GetKeyName(key.Name) == string.Empty ? subKeyName : GetKeyName(key.Name) + @"\" + subKeyName;
 
 						if (!compareString.StartsWith(regexPath.Constant, StringComparison.OrdinalIgnoreCase))
 							continue;
 					}
 
-					using (var subKey = key.OpenSubKey(subK))
+					using (var subKey = key.OpenSubKey(subKeyName))
 					{
 						itemTypes.AddRange(RecursePatternSearch(subKey, regexPath, value, operation, isNameNil, ct));
 					}
@@ -260,7 +257,7 @@ namespace Scap.Probes.Collection.Registries
 				{
 					// A failing child, for example one that cannot be opened, is logged and
 					// skipped, so its siblings are still searched.
-					Logger.Warn(e, "\"" + _objectId + "\": Error on recursive child search for key: \"" + key.Name + "\" and child: \"" + subK + "\".");
+					Logger.Warn(e, "\"" + _objectId + "\": Error on recursive child search for key: \"" + key.Name + "\" and child: \"" + subKeyName + "\".");
 				}
 			}
 
@@ -433,8 +430,7 @@ namespace Scap.Probes.Collection.Registries
 					// An empty or non-array multi-string still yields one empty-string item.
 					if (values == null || values.Length == 0)
 						return new List<string> {string.Empty};
-					var result = values.Select(v => v.Replace("\0", string.Empty));
-					return result.ToList();
+					return values.Select(v => v.Replace("\0", string.Empty)).ToList();
 				default:
 					throw new ArgumentOutOfRangeException(nameof(valueKind), valueKind, null);
 			}

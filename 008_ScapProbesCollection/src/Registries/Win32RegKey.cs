@@ -81,8 +81,8 @@ namespace Scap.Probes.Collection.Registries
 			var denyRights = RegistryRights.ReadKey ^ RegistryRights.ReadKey;
 			var allowRights = RegistryRights.ReadKey ^ RegistryRights.ReadKey;
 
-			var entity = accessRules.Cast<RegistryAccessRule>().Where(ar => ar.IdentityReference.Value == sid).ToList();
-			foreach (var accessRule in entity)
+			var sidRules = accessRules.Cast<RegistryAccessRule>().Where(ar => ar.IdentityReference.Value == sid).ToList();
+			foreach (var accessRule in sidRules)
 			{
                 // Inherit-only rules apply only to children, so they are left out of this key's
                 // rights.
@@ -95,7 +95,7 @@ namespace Scap.Probes.Collection.Registries
 					allowRights |= accessRule.RegistryRights;
 			}
 
-			// Return riggts
+			// Return rights
 			return new ProbeRegistryRights((int) (allowRights | denyRights) ^ (int) denyRights);
 		}
 

@@ -80,16 +80,20 @@ namespace Scap.Probes.Collection.Registries
 
 			// Both masks start empty, since a value XORed with itself is 0. Inherit-only rules are
 			// skipped because they do not apply to this key itself.
-			var denyRights = RegistryRights.ReadKey ^ RegistryRights.ReadKey;			var allowRights = RegistryRights.ReadKey ^ RegistryRights.ReadKey;			var entity = accessRules.Cast<RegistryAccessRule>().Where(ar => ar.IdentityReference.Value == sid).ToList();
-			foreach (var accessRule in entity)
+			var denyRights = RegistryRights.ReadKey ^ RegistryRights.ReadKey;
+			var allowRights = RegistryRights.ReadKey ^ RegistryRights.ReadKey;
+			var sidRules = accessRules.Cast<RegistryAccessRule>().Where(ar => ar.IdentityReference.Value == sid).ToList();
+			foreach (var accessRule in sidRules)
 			{
                 if (accessRule.PropagationFlags.EnumHasFlag(PropagationFlags.InheritOnly))
-					continue;				
+					continue;
 				if (accessRule.AccessControlType == AccessControlType.Deny)
-					denyRights |= accessRule.RegistryRights;				else
-					allowRights |= accessRule.RegistryRights;			}
+					denyRights |= accessRule.RegistryRights;
+				else
+					allowRights |= accessRule.RegistryRights;
+			}
 
-			// Return riggts
+			// Return rights
 			return new ProbeRegistryRights((int)(allowRights | denyRights) ^ (int)denyRights);
 		}
 
