@@ -111,9 +111,9 @@ namespace Scap.Probes.Collection.SQL
                 // records of 2 fields.
                 foreach (var row in queryResult)
                 {
-                    var rEntity = new EntityItemType { Name = "result", DataType = DatatypeEnumeration.Record };
-                    helper.GetFields(row).ForEach(rEntity.Fields.Add);
-                    item.Entities.Add(rEntity);
+                    var resultEntity = new EntityItemType { Name = "result", DataType = DatatypeEnumeration.Record };
+                    helper.GetFields(row).ForEach(resultEntity.Fields.Add);
+                    item.Entities.Add(resultEntity);
                 }
             }
 

@@ -13,8 +13,6 @@ using Scap.Probes.Win32;
 
 namespace Scap.Probes.Collection.SQL
 {
-    using Data = System.Data;
-
     /// <summary>
     /// SQL database query helper.
     /// </summary>
@@ -35,9 +33,7 @@ namespace Scap.Probes.Collection.SQL
         /// <returns>Query result.</returns>
         public IList<Dictionary<string, object>> ExecuteSql(DbEngines dbEngine, string connectionString, string sqlQuery)
         {
-            IUniProvider prov;
-            
-            prov = GetProvider(dbEngine);
+            IUniProvider prov = GetProvider(dbEngine);
 
             // A missing provider is reported as an exception before any connection is created.
             if(prov == null)
@@ -100,29 +96,29 @@ namespace Scap.Probes.Collection.SQL
                 {
                     command.CommandText = sqlQuery;
 
-                    using (var readder = command.ExecuteReader())
+                    using (var reader = command.ExecuteReader())
                     {
                         // Each row becomes a dictionary keyed by column name. A query returning
                         // two columns with the same name makes Add throw ArgumentException.
-                        var res = new List<Dictionary<string, object>>();
-                        while (readder.Read())
+                        var rows = new List<Dictionary<string, object>>();
+                        while (reader.Read())
                         {
                             var row = new Dictionary<string, object>();
 
-                            for (var i = 0; i < readder.FieldCount; i++)
+                            for (var i = 0; i < reader.FieldCount; i++)
                             {
-                                var key = readder.GetName(i);
-                                var value = readder[key];
+                                var key = reader.GetName(i);
+                                var value = reader[key];
 
                                 row.Add(key, value);
                             }
 
-                            res.Add(row);
+                            rows.Add(row);
                         }
 
                         // Returning inside the using blocks disposes the reader, command and
                         // connection, so all rows are read before the connection closes.
-                        return res;
+                        return rows;
                     }
                 }
             }
