@@ -284,16 +284,16 @@ namespace Scap.Probes.Win32
 
                 if (entriesRead > 0)
                 {
-                    var groupmi = new LOCALGROUP_USERS_INFO_0[entriesRead];
+                    var groupInfos = new LOCALGROUP_USERS_INFO_0[entriesRead];
 
                     var item = lookupResult;
 
                     for (var i = 0; i < entriesRead; i++)
                     {
-                        groupmi[i] = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(item, typeof(LOCALGROUP_USERS_INFO_0));
+                        groupInfos[i] = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(item, typeof(LOCALGROUP_USERS_INFO_0));
                         item += Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0));
 
-                        result.Add(groupmi[i].groupname);
+                        result.Add(groupInfos[i].groupname);
                     }
                 }
 
@@ -315,16 +315,16 @@ namespace Scap.Probes.Win32
 
             if (entriesRead > 0)
             {
-                var groupmi = new LOCALGROUP_USERS_INFO_0[entriesRead];
+                var groupInfos = new LOCALGROUP_USERS_INFO_0[entriesRead];
 
                 var item = lookupResult;
 
                 for (var i = 0; i < entriesRead; i++)
                 {
-                    groupmi[i] = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(item, typeof(LOCALGROUP_USERS_INFO_0));
+                    groupInfos[i] = (LOCALGROUP_USERS_INFO_0)Marshal.PtrToStructure(item, typeof(LOCALGROUP_USERS_INFO_0));
                     item += Marshal.SizeOf(typeof(LOCALGROUP_USERS_INFO_0));
 
-                    result.Add(groupmi[i].groupname);
+                    result.Add(groupInfos[i].groupname);
                 }
             }
 
@@ -424,30 +424,30 @@ namespace Scap.Probes.Win32
             Marshal.WriteIntPtr(resumeHandle, IntPtr.Zero);
             while (true)
             {
-                var result2 = NativeMethods.NetGroupEnum(null, 0, out lookupResult, -1,
+                var globalReturnType = NativeMethods.NetGroupEnum(null, 0, out lookupResult, -1,
                     out entriesRead, out totalEntries, resumeHandle);
 
                 // 234 is accepted here as a partial page and the call is repeated from the resume
                 // handle. Other codes throw.
-                if (result2 != 234 && result2 != 0)
+                if (globalReturnType != 234 && globalReturnType != 0)
                 {
                     Marshal.FreeHGlobal(resumeHandle);
-                    throw new Win32Exception(result2);
+                    throw new Win32Exception(globalReturnType);
                 }
 
-                var item2 = lookupResult;
+                var globalItem = lookupResult;
 
                 for (var i = 0; i < entriesRead; i++)
                 {
-                    var groupInfo = (GROUP_INFO_0)Marshal.PtrToStructure(item2, typeof(GROUP_INFO_0));
-                    item2 += Marshal.SizeOf(typeof(GROUP_INFO_0));
+                    var groupInfo = (GROUP_INFO_0)Marshal.PtrToStructure(globalItem, typeof(GROUP_INFO_0));
+                    globalItem += Marshal.SizeOf(typeof(GROUP_INFO_0));
                     if (!result.Contains(GetFormattedName(groupInfo.grpi0_name)))
                     {
                         result.Add(GetFormattedName(groupInfo.grpi0_name));
                     }
                 }
 
-                if (result2 == 234)
+                if (globalReturnType == 234)
                 {
                     NativeMethods.NetApiBufferFree(lookupResult);
                     continue;
@@ -975,7 +975,7 @@ namespace Scap.Probes.Win32
         /// Standard protected and unprotected SACL APIs for auditing
         /// </summary>
         public static void GetAuditedPermissionsAccessMasks(SE_OBJECT_TYPE objectType, String objectName, String inputSid,
-            out int successfullAuditMask, out int failedAuditMask)
+            out int successfulAuditMask, out int failedAuditMask)
         {
             // Reading a SACL needs SeSecurityPrivilege. It is enabled on the process token and
             // stays enabled after return.
@@ -985,7 +985,7 @@ namespace Scap.Probes.Win32
             }
 
             // Both masks stay 0 when no explicit entry names the SID.
-            successfullAuditMask = 0;
+            successfulAuditMask = 0;
             failedAuditMask = 0;
 
             IntPtr ppSecurityDescriptor = IntPtr.Zero;
@@ -1028,7 +1028,7 @@ namespace Scap.Probes.Win32
                         if (explicitAccess.grfAccessMode ==
                             ACCESS_MODE.SET_AUDIT_SUCCESS)
                         {
-                            successfullAuditMask = (int)explicitAccess.grfAccessPermissions;
+                            successfulAuditMask = (int)explicitAccess.grfAccessPermissions;
                         }
                         if (explicitAccess.grfAccessMode ==
                             ACCESS_MODE.SET_AUDIT_FAILURE)
@@ -1052,7 +1052,7 @@ namespace Scap.Probes.Win32
             }
         }
 
-        public static void GetAuditedPermissionsAccessMasks(RegistryKey key, String sid, out int successfullAuditMask, out int failedAuditMask)
+        public static void GetAuditedPermissionsAccessMasks(RegistryKey key, String sid, out int successfulAuditMask, out int failedAuditMask)
         {
             AuthorizationRuleCollection rules = key.GetAccessControl(AccessControlSections.Audit).GetAuditRules(true, true, typeof(SecurityIdentifier));
 
@@ -1066,7 +1066,7 @@ namespace Scap.Probes.Win32
             // Not found, meaning empty audit masks
             if (filteredRules.Count == 0)
             {
-                successfullAuditMask = 0;
+                successfulAuditMask = 0;
                 failedAuditMask = 0;
                 return;
             }
@@ -1097,12 +1097,12 @@ namespace Scap.Probes.Win32
             }
 
             // Do not consider "None" rights
-            successfullAuditMask = (int)successMask;
+            successfulAuditMask = (int)successMask;
             failedAuditMask = (int)failedMask;
         }
 
         /// <summary>
-        /// Get SIDs from the security descriptors (COnverted to standard string representation)
+        /// Get SIDs from the security descriptors (converted to standard string representation)
         /// </summary>
         public static List<String> GetAllSidsFromObject(SE_OBJECT_TYPE objectType, String objectName)
         {
@@ -1364,7 +1364,7 @@ namespace Scap.Probes.Win32
             var privilegeName = WindowsCommon.String2LSAUS(privilege);
 
             var policyHandle = IntPtr.Zero;
-            var enumFilesPtr = IntPtr.Zero;
+            var enumerationBuffer = IntPtr.Zero;
             int entriesRead = 0;
 
             try
@@ -1383,7 +1383,7 @@ namespace Scap.Probes.Win32
                 }
                 #endregion
 
-                uint resultNt = NativeMethods.LsaEnumerateAccountsWithUserRight(policyHandle, new LSA_UNICODE_STRING[1] { privilegeName }, out enumFilesPtr, out entriesRead);
+                uint resultNt = NativeMethods.LsaEnumerateAccountsWithUserRight(policyHandle, new LSA_UNICODE_STRING[1] { privilegeName }, out enumerationBuffer, out entriesRead);
 
                 if (resultNt != 0)
                 {
@@ -1400,17 +1400,17 @@ namespace Scap.Probes.Win32
                     }
                 }
 
-                var item = enumFilesPtr;
+                var item = enumerationBuffer;
 
                 for (int i = 0; i < entriesRead; i++)
                 {
-                    LSA_ENUMERATION_INFORMATION LsaInfo =
+                    LSA_ENUMERATION_INFORMATION lsaInfo =
                         (LSA_ENUMERATION_INFORMATION)Marshal.PtrToStructure(item,
                         typeof(LSA_ENUMERATION_INFORMATION));
                     item += Marshal.SizeOf(typeof(LSA_ENUMERATION_INFORMATION));
 
                     String sidString;
-                    if (!NativeMethods.ConvertSidToStringSid(LsaInfo.PSid, out sidString))
+                    if (!NativeMethods.ConvertSidToStringSid(lsaInfo.PSid, out sidString))
                     {
                         throw new Win32Exception(Marshal.GetLastWin32Error());
                     }
@@ -1423,9 +1423,9 @@ namespace Scap.Probes.Win32
                 Marshal.FreeHGlobal(fullHostName.Buffer);
                 Marshal.FreeHGlobal(privilegeName.Buffer);
 
-                if (enumFilesPtr != IntPtr.Zero)
+                if (enumerationBuffer != IntPtr.Zero)
                 {
-                    NativeMethods.LsaFreeMemory(enumFilesPtr);
+                    NativeMethods.LsaFreeMemory(enumerationBuffer);
                 }
 
                 if (policyHandle != IntPtr.Zero)
@@ -1603,7 +1603,7 @@ namespace Scap.Probes.Win32
 
         private static String GetFormattedName(String name)
         {
-            // Do not process already fornatted names
+            // Do not process already formatted names
             if (name.Contains(@"\"))
             {
                 return name;
@@ -1623,7 +1623,7 @@ namespace Scap.Probes.Win32
                 return name;
             }
 
-            return name.Substring(name.IndexOf(@"\") + 1); ;
+            return name.Substring(name.IndexOf(@"\") + 1);
         }
 
         /// <summary>
