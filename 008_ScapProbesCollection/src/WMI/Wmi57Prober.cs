@@ -66,7 +66,7 @@ namespace Scap.Probes.Collection.WMI
             if (!Regex.IsMatch(query, @"^SELECT\s+(\w+\s*,\s*){0,}\w+\s+FROM\s+\w+\s*", RegexOptions.IgnoreCase))
             {
                 Logger.Warn("WQL query doesn`t matches specification format: SELECT field_1,...,field_N FROM ...");
-                return Assistant.GenSpecificResult(Name, ItemNamespace, StatusEnumeration.@error,
+                return Assistant.GenSpecificResult(Name, ItemNamespace, StatusEnumeration.error,
                     MessageLevelEnumeration.Warning,
                     "WQL query doesn`t matches specification format: SELECT field_1,...,field_N FROM ...");
             }
@@ -117,14 +117,14 @@ namespace Scap.Probes.Collection.WMI
 
             // Get runs the query; connection or query failures surface as exceptions from here or
             // during enumeration and are not caught in this method.
-            using ManagementObjectCollection items2 = searcher.Get();
+            using ManagementObjectCollection collection = searcher.Get();
 
-            foreach (ManagementObject searcher2 in items2)
-            using (searcher2)
+            foreach (ManagementObject wmiObject in collection)
+            using (wmiObject)
             {
                 // Each returned object becomes one record entity whose fields are its properties,
                 // so several objects give several "result" records.
-                var item2 = new EntityItemType
+                var resultEntity = new EntityItemType
                 {
                     Name = "result",
                     DataType = DatatypeEnumeration.recordold,
@@ -133,7 +133,7 @@ namespace Scap.Probes.Collection.WMI
 
                 // Field names are lowercased; duplicates are allowed because the record may
                 // contain repeated names.
-                foreach (var property in searcher2.Properties)
+                foreach (var property in wmiObject.Properties)
                 {
                     object dtEnum;
                     //property.Type -> CIMTYPES_ENUMERATION (System.Management) -> DatatypeEnumeration (Scap.Bridge.Oval)
@@ -141,7 +141,7 @@ namespace Scap.Probes.Collection.WMI
                         EnumExtensions.TryEnumValueWithVariants(typeof(DatatypeEnumeration), property.Type.ToString(),
                             out dtEnum))
                     {
-                        item2.Fields.Add(new ItemFieldType
+                        resultEntity.Fields.Add(new ItemFieldType
                         {
                             Name = property.Name.ToLower(),
                             Value = property.Value?.ToString(),
@@ -150,7 +150,7 @@ namespace Scap.Probes.Collection.WMI
                     }
                     else
                     {
-                        item2.Fields.Add(new ItemFieldType
+                        resultEntity.Fields.Add(new ItemFieldType
                         {
                             Name = property.Name.ToLower(),
                             Value = property.Value?.ToString()
@@ -158,12 +158,12 @@ namespace Scap.Probes.Collection.WMI
                     }
                 }
 
-                item.Entities.Add(item2);
+                item.Entities.Add(resultEntity);
             }
 
             //If query is for exists, item will have 0 child entities. 
             //If a database administrator has uninstalled or corrupted WMI or the computer is unable to talk to WMI, the count will be 0.
-            if (items2.Count == 0)
+            if (collection.Count == 0)
             {
                 // For this one setting an empty RSOP answer is not treated as "not collected": the
                 // value is read from the local security policy instead. The namespace must match
@@ -177,7 +177,7 @@ namespace Scap.Probes.Collection.WMI
                     // cannot use this fallback.
                     if (isLocalTarget)
                     {
-                        var item2 = new EntityItemType
+                        var resultEntity = new EntityItemType
                         {
                             Name = "result",
                             DataType = DatatypeEnumeration.recordold,
@@ -186,14 +186,14 @@ namespace Scap.Probes.Collection.WMI
 
                         // The record mirrors the fields an RSOP_SecuritySettingBoolean row would
                         // carry: setting, keyname and precedence.
-                        item2.Fields.Add(new ItemFieldType
+                        resultEntity.Fields.Add(new ItemFieldType
                         {
                             Name = "setting",
                             Value = WindowsCommon.GetValueFromSecEdit("System Access", "LSAAnonymousNameLookup"),
-                            DataType = DatatypeEnumeration.@boolean
+                            DataType = DatatypeEnumeration.boolean
                         });
 
-                        item2.Fields.Add(new ItemFieldType
+                        resultEntity.Fields.Add(new ItemFieldType
                         {
                             Name = "keyname",
                             Value = "LSAAnonymousNameLookup"
@@ -201,7 +201,7 @@ namespace Scap.Probes.Collection.WMI
 
                         // Precedence is fixed at 1 because the value comes from the effective
                         // local policy rather than from an RSOP row.
-                        item2.Fields.Add(new ItemFieldType
+                        resultEntity.Fields.Add(new ItemFieldType
                         {
                             Name = "precedence",
                             Value = "1",
@@ -214,7 +214,7 @@ namespace Scap.Probes.Collection.WMI
                             Value = "This result was got from secedit utility."
                         });
 
-                        item.Entities.Add(item2);
+                        item.Entities.Add(resultEntity);
 
                         Logger.Debug("Getting result for wql \"" + query + "\" using secedit utility.");
                     }

@@ -64,7 +64,7 @@ namespace Scap.Probes.Collection.WMI
             if (!Regex.IsMatch(wql, @"^SELECT\s+\w+\s+FROM\s+\w+\s*", RegexOptions.IgnoreCase))
             {
                 Logger.Warn("WQL query doesn`t matches specification format: SELECT field FROM ...");
-                return Assistant.GenSpecificResult(Name, ItemNamespace, StatusEnumeration.@error,
+                return Assistant.GenSpecificResult(Name, ItemNamespace, StatusEnumeration.error,
                     MessageLevelEnumeration.Warning, "WQL query doesn`t matches specification format: SELECT field FROM ...");
             }
 
@@ -110,13 +110,13 @@ namespace Scap.Probes.Collection.WMI
 
             using ManagementObjectCollection collection = searcher.Get();
 
-            foreach (ManagementObject searcher2 in collection)
-            using (searcher2)
+            foreach (ManagementObject wmiObject in collection)
+            using (wmiObject)
             {
                 // All properties of each returned object are emitted, so system properties
                 // included in the result also appear as results. The query is expected to select
                 // one field.
-                foreach (var property in searcher2.Properties)
+                foreach (var property in wmiObject.Properties)
                 {
                     object dtEnum;
                     // When the CIM type name has no OVAL datatype match, the entity is added
@@ -168,7 +168,7 @@ namespace Scap.Probes.Collection.WMI
                         {
                             Name = "result",
                             Value = WindowsCommon.GetValueFromSecEdit("System Access", "LSAAnonymousNameLookup"),
-                            DataType = DatatypeEnumeration.@boolean
+                            DataType = DatatypeEnumeration.boolean
                         });
                     }
                     else
