@@ -20,7 +20,7 @@ namespace Check.R.Agent
         static void Main(string[] args)
         {
             // Handle all non-handled exceptions
-            AppDomain.CurrentDomain.UnhandledException += (s, ex) => { Logger.Fatal(ex.ExceptionObject); };
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => { Logger.Fatal(e.ExceptionObject); };
 
             Logger.Info($"Start Agent. Software version: {Assembly.GetExecutingAssembly().GetName().Version}.");
             Logger.Info(AppHelper.GetOsInformation());
@@ -60,7 +60,7 @@ namespace Check.R.Agent
             {
                 // Ctrl+C stops the host. The handler does not cancel the key press, so the process
                 // then terminates.
-                Console.CancelKeyPress += (x, y) =>
+                Console.CancelKeyPress += (s, e) =>
                 {
                     svc.SvcStop();
                 };

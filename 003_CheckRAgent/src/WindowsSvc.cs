@@ -41,9 +41,9 @@ namespace Check.R.Agent
                     TimeSpan.FromSeconds(sec));
             }
 
-            if (cfg.UserAuthorizationGroupCacheRefreshAttempts is { } rfr)
+            if (cfg.UserAuthorizationGroupCacheRefreshAttempts is { } attempts)
             {
-                UserRolesResolverConfig.Global.SetGroupCacheRefreshAttempts(rfr);
+                UserRolesResolverConfig.Global.SetGroupCacheRefreshAttempts(attempts);
             }
 
             Logger.Debug(UserRolesResolverConfig.Global);

@@ -11,7 +11,7 @@ namespace Check.R.Agent.Utils
         {
             // LocalSystem is needed to read the registry and file states collected for inventory
             // and fixation.
-            var proccessInstaller = new ServiceProcessInstaller
+            var processInstaller = new ServiceProcessInstaller
             {
                 Account = ServiceAccount.LocalSystem
             };
@@ -25,7 +25,7 @@ namespace Check.R.Agent.Utils
                 ServicesDependedOn = new[]{"Winmgmt", "LanmanServer"}
             };
 
-            Installers.Add(proccessInstaller);
+            Installers.Add(processInstaller);
             Installers.Add(serviceInstaller);
         }
     }
