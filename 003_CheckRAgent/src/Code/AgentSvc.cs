@@ -87,18 +87,17 @@ namespace Check.R.Agent.Code
             {
                 agentVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
-            catch (Exception aexc)
+            catch (Exception ex)
             {
-                Logger.Error(aexc, "Unable to get agent version.");
+                Logger.Error(ex, "Unable to get agent version.");
                 agentVersion = "Unknown version.";
             }
 
             // The reply is "agentGuid|agentVersion", encoded as UTF-16LE (Encoding.Unicode), so
             // the console must decode it with the same encoding.
-            var response = string.Join("|", new object[] { agentGuid, agentVersion });
+            var response = string.Join("|", agentGuid, agentVersion);
 
-            var buf = Encoding.Unicode.GetBytes(response);
-            return buf;
+            return Encoding.Unicode.GetBytes(response);
         }
 
         [CustomPrincipalPermission(
@@ -535,7 +534,7 @@ namespace Check.R.Agent.Code
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(ex, $"{"Error creating directory"}: {workDir}.");
+                    Logger.Error(ex, $"Error creating directory: {workDir}.");
                     throw;
                 }
             }
@@ -551,7 +550,7 @@ namespace Check.R.Agent.Code
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(ex, $"{"Error deleting file"}: {filePath}.");
+                    Logger.Error(ex, $"Error deleting file: {filePath}.");
                     throw;
                 }
             }
