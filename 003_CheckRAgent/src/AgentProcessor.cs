@@ -65,11 +65,11 @@ namespace Check.R.Agent
             // XmlDocument.
             var doc = new XDocument(xJob);
 
-            System.Xml.XmlDocument root;
+            XmlDocument root;
 
             try
             {
-                root = (new SysInfoRetriever()).RetrieveAll(doc.ToXmlDocument());
+                root = new SysInfoRetriever().RetrieveAll(doc.ToXmlDocument());
             }
             catch (Exception ex)
             {
@@ -105,7 +105,7 @@ namespace Check.R.Agent
             var xFixation = xJob.Element("fixation");
 
             if (xFixation == null)
-                throw new ArgumentException($"Job parameters' XML does not contain fixation block.");
+                throw new ArgumentException("Job parameters' XML does not contain fixation block.");
 
             var fixParams = xFixation.ToFixationParameters();
             var result = FileSystemAndRegistryFixationExecutor.New.Fixate(fixParams);
