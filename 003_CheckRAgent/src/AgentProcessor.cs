@@ -117,10 +117,10 @@ namespace Check.R.Agent
         /// Unlike ExecStripEx, evaluation errors are logged and rethrown, not turned into an empty
         /// result.
         /// </summary>
-        public static XElement ExecStrip(string defFilePath, string extrVarFilePath)
+        public static XElement ExecStrip(string defFilePath, string extVarFilePath)
         {
             Logger.Info("EXECOVALSTRIP | OVALFILEPATH: \"{0}\" | EXTNLVAR: \"{1}\"",
-                defFilePath, !string.IsNullOrEmpty(extrVarFilePath) ? extrVarFilePath : string.Empty);
+                defFilePath, !string.IsNullOrEmpty(extVarFilePath) ? extVarFilePath : string.Empty);
 
             // If defFilePath is already absolute, Path.Combine returns it unchanged and RootDir is
             // ignored.
@@ -143,13 +143,13 @@ namespace Check.R.Agent
 
                 // An empty or null variable path falls back to "external-variables.xml" in
                 // RootDir.
-                if (string.IsNullOrEmpty(extrVarFilePath))
+                if (string.IsNullOrEmpty(extVarFilePath))
                 {
                     evaluator.Load(absoluteDefPath, null, ValidationKind.Transform, Path.Combine(RootDir, "external-variables.xml"), "oval-directives.xml");
                 }
                 else
                 {
-                    evaluator.Load(absoluteDefPath, null, ValidationKind.Transform, Path.Combine(RootDir, extrVarFilePath), "oval-directives.xml");
+                    evaluator.Load(absoluteDefPath, null, ValidationKind.Transform, Path.Combine(RootDir, extVarFilePath), "oval-directives.xml");
                 }
 
                 var definitionResults = evaluator.Evaluate();
@@ -184,7 +184,7 @@ namespace Check.R.Agent
         /// saved best-effort: failures in the schema or save blocks are logged, and the definition
         /// results are still returned.
         /// </summary>
-        public static XElement ExecStripEx(XElement xDefinition, XElement xExtrVar, string ovalStripName, bool isInventory, bool saveScScheme, bool saveResults, bool saveHtmlResults)
+        public static XElement ExecStripEx(XElement xDefinition, XElement xExtVar, string ovalStripName, bool isInventory, bool saveScScheme, bool saveResults, bool saveHtmlResults)
         {
             Logger.Info("EXECOVALSTRIPEX | OVALSTRIPNAME: \"{0}\"", ovalStripName);
 
@@ -193,10 +193,10 @@ namespace Check.R.Agent
 
             try
             {
-                // xExtrVar may be null; the loader then gets no variables reader.
+                // xExtVar may be null; the loader then gets no variables reader.
                 var doc = OvalDocument.Load(
                     xDefinition.CreateReader(),
-                    xExtrVar?.CreateReader(),
+                    xExtVar?.CreateReader(),
                     "oval-directives.xml");
 
                 var evaluator = new DefinitionEvaluator(new Ns(XsdDir))
