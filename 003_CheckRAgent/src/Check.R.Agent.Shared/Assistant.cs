@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Net;
 using Microsoft.Win32;
 using NLog;
 
@@ -26,7 +27,7 @@ namespace Check.R.Agent.Shared
         public static int GetAgentPort()
         {
             var setting = ConfigurationManager.AppSettings["agentPort"];
-            if (int.TryParse(setting, out var port) && port > 0 && port <= 65535)
+            if (int.TryParse(setting, out var port) && port > 0 && port <= IPEndPoint.MaxPort)
                 return port;
 
             if (setting != null)
